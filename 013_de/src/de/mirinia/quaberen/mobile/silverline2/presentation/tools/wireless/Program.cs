@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+using System.Windows.Forms;
+using de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer;
+using de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer;
+using de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics;
+
+namespace de.mirinia.quaberen.mobile.silverline2.presentation.tools.wireless
+{
+   static class Program
+   {
+      static Mutex m;
+
+      [DllImport("user32.dll", SetLastError = true)]
+      private static extern int SetForegroundWindow(IntPtr hwnd);
+      [DllImport("user32.dll")]
+      public static extern int FindWindow(string strclassName, string strWindowName);
+      [DllImport("User32", CharSet = CharSet.Auto)]
+      public static extern bool ShowWindow(IntPtr hWnd, short State);
+
+      [STAThread]
+      static void Main(string[] argv)
+      {
+         bool m_bNew;
+         string m_strConfigName = @"ConfigDefault";
+         GUIViewLayer m_rViewLayer;
+         string m_strToolName;
+
+         // The trailing backslash is needed because the config file name is appended by plain
+         // string concatenation, not Path.Combine.
+         string strExeFilePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\";
+
+         //Look if tool name is available in configuration file
+         m_strToolName = Config.getToolnameFromFile(strExeFilePath + m_strConfigName + @"_de.xml");
+
+         //Look if the app is already running, then show it in foreground
+         m = new Mutex(true, m_strToolName, out m_bNew);
+         // The tool name from the config file is both the mutex name and the window title, so a
+         // second start can find the first one's window and bring it forward.
+         if (!m_bNew)
+         {
+            // FindWindow returns the handle as an int here; zero means no window with that title
+            // exists, and then the second copy just exits.
+            int id = Program.FindWindow(null,m_strToolName);
+            IntPtr pHandle = new IntPtr(id);
+            if (pHandle != IntPtr.Zero)
+            {
+               Program.ShowWindow((IntPtr)id, 1);
+               SetForegroundWindow((IntPtr)pHandle);
+            }
+            return;
+         }
+         
+         // Visual styles must be enabled before any form or control is created, so this stays
+         // ahead of the view layer construction.
+         Application.EnableVisualStyles();
+         Application.SetCompatibleTextRenderingDefault(false);
+
+         //Init view layer and process layer and controller layer
+         m_rViewLayer = new GUIViewLayer(strExeFilePath + m_strConfigName, true);
+         ProcessLayer m_rProcessLayer = new ProcessLayer(m_strToolName);
+         ControllerWireless r_controller = new ControllerWireless(m_rViewLayer, m_rProcessLayer);
+         // The controller is set only after both layers exist because its base constructor
+         // receives both of them.
+         m_rViewLayer.Controller = r_controller;
+
+         //Start application
+         Application.Run(m_rViewLayer);
+      }
+   }
+}
