@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 using log4net;
 using log4net.Config;
@@ -12,13 +13,13 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics
     public class LogManager
     {
         /// <summary>
-        /// Every logging method below checks this flag and writes nothing while it is false. The
-        /// methods shown here only ever set it to false.
+        /// Every logging method below checks this flag and writes nothing while it is false.
+        /// configurateByFile sets it once log4net has been configured from a file.
         /// </summary>
         private static Boolean _IsConfigurate;
         private static Boolean _noConfigFile = false;
         /// <summary>
-        /// Read-only from outside. No method shown here changes the backing field.
+        /// Read-only from outside. True when configurateByFile found no configuration file.
         /// </summary>
         public static Boolean NoConfigFile
         {
@@ -33,7 +34,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics
         /// <param name="sender">der Aufrufer der Methode</param>
         public static Boolean IsDebugEnabled(Object sender)
         {
-            // This check-then-reset pattern is repeated in every entry point. Any change to how
+            // This check-then-configure pattern is repeated in every entry point. Any change to how
             // configuration is established must be made in all of them.
             if (!_IsConfigurate)
                 configurateByFile();
@@ -99,21 +100,29 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics
 
 
         /// <summary>
-        /// Setzt den Konfigurationsstatus zurück; die übergebene Datei wird nicht ausgewertet.
+        /// Konfiguriert log4net aus der übergebenen Datei im Programmordner. Fehlt die Datei, bleibt
+        /// das Logging aus und NoConfigFile wird gesetzt.
         /// </summary>
         /// <param name="filename">Das name des neuen Konfigurationsfiles</param>
         public static void configurateByFile(String filename)
         {
-            // The filename is ignored. This overload has the same effect as the parameterless one.
-            _IsConfigurate = false;
-         }
+            FileInfo configFile = new FileInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, filename));
+            _noConfigFile = !configFile.Exists;
+            if (_noConfigFile)
+            {
+                _IsConfigurate = false;
+                return;
+            }
+            XmlConfigurator.Configure(configFile);
+            _IsConfigurate = log4net.LogManager.GetRepository().Configured;
+        }
 
         /// <summary>
-        /// Setzt den Konfigurationsstatus zurück.
+        /// Konfiguriert log4net aus Diagnostics.log.config im Programmordner.
         /// </summary>
         public static void configurateByFile()
         {
-            _IsConfigurate = false;
+            configurateByFile("Diagnostics.log.config");
         }
 
         /// <summary>

@@ -1,0 +1,4 @@
+using Xunit;
+
+// The tests share the stand-in's data file, the working directory and LogManager's static state.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
