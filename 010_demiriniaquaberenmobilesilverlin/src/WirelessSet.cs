@@ -2,8 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics;
 using de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter;
-using de.mirinia.quaberen.mobile.silverline2.presentation.gui.messages;
-using de.mirinia.quaberen.mobile.silverline2.presentation.gui.misc;
 
 namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer {
     public class WirelessSet : ISet, IWirelessSet, IEventChannel {

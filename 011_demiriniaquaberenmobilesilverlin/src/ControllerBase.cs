@@ -1,10 +1,8 @@
 using System;
-using de.mirinia.quaberen.mobile.silverline2.data;
 using System.Diagnostics;
 
 using System.Windows.Forms;
 using de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer;
-using de.mirinia.quaberen.mobile.silverline2.diagnostics;
 
 namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
 {

@@ -303,7 +303,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                         String valueOfEventAsString = nameOfDevice + "," + nameOfEvent + "," + valueOfEvent;
                     
                         // Error handling due to changed threading -> Gui threading and events follows new so far unknown thread concept
-                        listener.ownerItem.component.Invoke (new Item.setPropertyDelegate (listener.ownerItem.setProperty), new Object[]{listener.property, valueOfEventAsString, listener.handling});
+                        ((Control)listener.ownerItem.component).Invoke (new Item.setPropertyDelegate (listener.ownerItem.setProperty), new Object[]{listener.property, valueOfEventAsString, listener.handling});
                 }
             }            
         }

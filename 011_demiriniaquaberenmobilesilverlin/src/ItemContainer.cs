@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Windows.Forms;
-using de.mirinia.quaberen.mobile.silverline2.data;
 
 namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
 {

@@ -1,0 +1,4 @@
+namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer {
+    public interface ISystemSet {
+    }
+}
