@@ -76,6 +76,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         /// <param name="processLayerEventArg"></param>
         public virtual void ProcessLayerEventHandler(Object sender, ProcessLayerEventArgs processLayerEventArg)
         {
+            ViewLayer.handleEvent(processLayerEventArg.nameOfDevice, processLayerEventArg.nameOfEvent, processLayerEventArg.valueOfEvent);
         // end member: ProcessLayerEventHandler(Object sender, ProcessLayerEventArgs processLayerEventArg)
         }
 

@@ -855,12 +855,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
 
                 // System.Windows.Forms types are loaded from System.Windows.Forms.dll in the same
                 // framework folder as mscorlib, found by swapping the file name in mscorlib's code
-                // base. All other types come from Silverline2GUIViewLayer.dll in the current
-                // directory.
+                // base and taking the local path of that file URI. All other types come from
+                // Silverline2GUIViewLayer.dll in the current directory.
                 if (type.StartsWith("System.Windows.Forms")) {
                     Type tmp = typeof(Object);
                     filePath = tmp.Assembly.CodeBase.Replace("mscorlib.dll", "System.Windows.Forms.dll");
-                    filePath = filePath.Replace("file:///", "");
+                    filePath = new Uri(filePath).LocalPath;
                     assemblyFullName = System.Reflection.AssemblyName.GetAssemblyName(filePath).FullName;
                 } else {
                     System.Reflection.Assembly a = System.Reflection.Assembly.LoadFile(Environment.CurrentDirectory + "\\Silverline2GUIViewLayer.dll");

@@ -35,7 +35,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 XmlReaderSettings settings = new XmlReaderSettings();
                 settings.ValidationType = ValidationType.Schema;
 
-                settings.Schemas.Add("http://ts.pelvitia.com/quaberen/silverline2tools", applicationPath
+                settings.Schemas.Add(Config.xmlNamespace, applicationPath
                         + "sl2tools.xsd");
 
                 // With no flags set, inline schemas and schema locations inside the document are
