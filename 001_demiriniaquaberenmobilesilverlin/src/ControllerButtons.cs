@@ -8,6 +8,7 @@ using System.IO;
 using System.Collections;
 using de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics;
 using de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer;
+using ViewLayer = de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer.GUIViewLayer;
 
 
 namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
@@ -38,6 +39,33 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             InfoButton = 733,
             EcoButton = 734,
             WirelessButton = 735
+        }
+        /// <summary>
+        /// Ids of the expert view's labels and result picture.
+        /// </summary>
+        private enum EXPERT_VIEW_NAMES
+        {
+            ExpertSecurityButton_ASSIGNMENT_LABEL = 911,
+            ExpertMobilityButton_ASSIGNMENT_LABEL = 912,
+            ExpertInfoButton_ASSIGNMENT_LABEL = 913,
+            ExpertEcoButton_ASSIGNMENT_LABEL = 914,
+            ExpertWirelessButton_ASSIGNMENT_LABEL = 915,
+            EXPERT_STARTBUTTON_STATE_LABEL = 941,
+            EXPERT_STARTBUTTON_RESULT_LABEL = 942,
+            EXPERT_STARTBUTTON_IMAGE = 946,
+            ExpertSecurityButtonModelessView_ASSIGNMENT_LABEL = 961,
+            ExpertMobilityButtonModelessView_ASSIGNMENT_LABEL = 962,
+            ExpertInfoButtonModelessView_ASSIGNMENT_LABEL = 963,
+            ExpertEcoButtonModelessView_ASSIGNMENT_LABEL = 964,
+            ExpertWirelessButtonModelessView_ASSIGNMENT_LABEL = 965
+        }
+        /// <summary>
+        /// Steps of the assistant that AB_AssistShowNextView is called with.
+        /// </summary>
+        private enum eAssistantDialog
+        {
+            DefaultSetting = 1,
+            Dialog_Screen03 = 3
         }
         /// <summary>
         /// Hashtable enthaelt alle ApplicationButtons, und true wenn eines der Check Boxen selektiert wurden
@@ -149,7 +177,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         private eButtons getActualButton()
         {
             // Turns the stored control id back into the process-layer enum. Anything other than
-            // 731 to 735, including the initial 0 before any selection, maps to eButtons.None.
+            // 731 to 735, including the initial 0 before any selection, maps to eButtons.UnknownButton.
             switch (this.m_iButtonsSelection)
             {
                 case (int)m_eButtons.SecurityButton:
@@ -164,8 +192,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                     return eButtons.WirelessButton;
                 default:
                     // During Init, m_iButtonsSelection is still 0, so the call above
-                    // SetDefaultSettingsForButton in Init receives eButtons.None.
-                    return eButtons.None;
+                    // SetDefaultSettingsForButton in Init receives eButtons.UnknownButton.
+                    return eButtons.UnknownButton;
             }
         }
         /// <summary>
@@ -187,11 +215,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             descriptionList.Append(getReferenceValue("MobilityCenterText"));
             descriptionList.Append(separator);
 
-            // Only WINDOWS_VISTA gets the Vista text; every other value returned by
+            // Only WindowsVista gets the Vista text; every other value returned by
             // GetOperationSystemVersion falls back to the XP text.
             switch (p_eOS)
             {
-                case eOperationSystem.WINDOWS_VISTA:
+                case eOperationSystem.WindowsVista:
                     descriptionList.Append(getReferenceValue("MobilityCenterDescriptionVista"));
                     break;
 
@@ -345,7 +373,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         /// </summary>
         public void AB_setKeyToDefault()
         {
-            // Relies on eButtons.None comparing not greater than 0, so with no button selected
+            // Relies on eButtons.UnknownButton comparing not greater than 0, so with no button selected
             // nothing is reset.
             if (getActualButton() > 0)
             {
@@ -1151,7 +1179,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         public void AB_ShowSelectioForActualButton()
         {
             eButtons prt_eButtons = getActualButton();
-            if (prt_eButtons != eButtons.None)
+            if (prt_eButtons != eButtons.UnknownButton)
             {
                 // With no valid selection, the expert view falls back to the Security button.
                 SelectExpertButton(prt_eButtons);
@@ -1228,23 +1256,23 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             }
             switch (oSet.GetButtonMode(getActualButton()))
             {
-                case eButtonMode.MODELESS_APPLICATION:
+                case eButtonMode.ProfileActive:
                     // Setting false then true makes CheckedChanged fire even when the radio button
                     // is already checked, so its handlers always refresh the view for the newly
                     // selected button.
                     getItemById<System.Windows.Forms.RadioButton>((int)ViewLayer.Names._MODELESS_RADIOBUTTON).Checked = false;
                     getItemById<System.Windows.Forms.RadioButton>((int)ViewLayer.Names._MODELESS_RADIOBUTTON).Checked = true;
                     break;
-                case eButtonMode.SYSTEM:
+                case eButtonMode.WindowKeyActive:
                     getItemById<System.Windows.Forms.RadioButton>((int)ViewLayer.Names._SYSTEM_RADIOBUTTON).Checked = false;
                     getItemById<System.Windows.Forms.RadioButton>((int)ViewLayer.Names._SYSTEM_RADIOBUTTON).Checked = true;
                     break;
-                case eButtonMode.USER_PROGRAM:
+                case eButtonMode.UserProgramActive:
                     getItemById<System.Windows.Forms.RadioButton>((int)ViewLayer.Names._PROGRAM_RADIOBUTTON).Checked = false;
                     getItemById<System.Windows.Forms.RadioButton>((int)ViewLayer.Names._PROGRAM_RADIOBUTTON).Checked = true;
                     break;
-                // For NONE, no radio button is touched and the previous check state stays visible.
-                case eButtonMode.NONE:
+                // For DefaultActive, no radio button is touched and the previous check state stays visible.
+                case eButtonMode.DefaultActive:
                     break;
 
             }
@@ -1328,24 +1356,24 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
 
                 switch (pt_eButtonMode)
                 {
-                    case eButtonMode.NONE:
+                    case eButtonMode.DefaultActive:
                         getItemById<System.Windows.Forms.Label>(iViewIndex).Text = getReferenceValue("DefaultMode");
                         break;
-                    case eButtonMode.SYSTEM:
+                    case eButtonMode.WindowKeyActive:
                         // Text is built in two steps: mode name and ": ", then the detail. For
                         // example, a SYSTEM button with key 4 reads the mode text, ": ", then the
                         // text of "4_WindowKey".
                         getItemById<System.Windows.Forms.Label>(iViewIndex).Text = getReferenceValue("WindowKeyMode") + ": ";
                         getItemById<System.Windows.Forms.Label>(iViewIndex).Text += getReferenceValue(oSet.GetWindowKeyForButton(prt_eButtons) + "_WindowKey");
                         break;
-                    case eButtonMode.USER_PROGRAM:
+                    case eButtonMode.UserProgramActive:
                         getItemById<System.Windows.Forms.Label>(iViewIndex).Text = getReferenceValue("UserProgramMode") + ": ";
                         Dictionary<string, string> strArray = oSet.GetFileProgramForButton(prt_eButtons);
                         // The three parts are joined with single spaces, so empty parts leave
                         // extra spaces. A missing key throws KeyNotFoundException.
                         getItemById<System.Windows.Forms.Label>(iViewIndex).Text += strArray["path"] + " " + strArray["workingdirectory"] + " " + strArray["parameter"]; 
                         break;
-                    case eButtonMode.MODELESS_APPLICATION:
+                    case eButtonMode.ProfileActive:
                         getItemById<System.Windows.Forms.Label>(iViewIndex).Text = getReferenceValue("ProfileMode") + ": ";
                         // The profile label uses the index stored in the process layer, without
                         // the Wireless offset applied in AB_GetProfileIndexForButtonCB.

@@ -252,6 +252,69 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             return this.changeEventListening(false);
         }
 
+        /// <summary>
+        /// Item ids of the Application Button Utility's configuration (ControllerButtons reads them
+        /// as ViewLayer.Names).
+        /// </summary>
+        public enum Names
+        {
+            AboutWindow = 5,
+            TrayIcon = 11,
+            FolderBrowseDialog = 12,
+            Version = 52,
+            DescriptionLabel = 110,
+            _Assist_02_RadioButton_YES = 606,
+            _Assist_02_Label = 652,
+            _Assist_02_Label_Image = 656,
+            _Assist_NoSelection_ForPanel = 740,
+            _Assist_ForLabel = 741,
+            _Assist_ForPanel = 750,
+            _Assist_ForImage = 751,
+            _Assist_01_ForPanel = 760,
+            _Assist_01_Image = 761,
+            _Assist_04_RadioButton_WKA = 762,
+            _Assist_04_RadioButton_PFH = 763,
+            _Assist_04_RadioButton_PFL = 764,
+            _Assist_04_WKA_ForPanel = 770,
+            _Assist_04_WKA_ForImage = 771,
+            _Assist_04_PFH_ForPanel = 780,
+            _Assist_04_PFH_ForImage = 781,
+            _Assist_04_PFH_TextBox_Path = 782,
+            _Assist_04_PFH_TextBox_WD = 783,
+            _Assist_04_PFH_TextBox_Parameter = 784,
+            Tooltip_Picture = 785,
+            _Assist_ForTooltip_picture_WorkingDir = 786,
+            _Assist_ForTooltip_picture_Parameter = 787,
+            _Assist_04_PFL_ForPanel = 790,
+            _Assist_04_PFL_ForImage = 791,
+            _Assist_04_PFL_TextBox_Path = 792,
+            _Assist_04_PFL_TextBox_WD = 793,
+            _Assist_04_PFL_TextBox_Parameter = 794,
+            _Assist_04_MODELESS_ForPanel = 800,
+            _Assist_04_MODELESS_ForImage = 801,
+            _Assist_04_MODELESS_ForPanel_SecurityButton_Profile_A_RadioButton = 802,
+            _Assist_04_MODELESS_ForPanel_MobilityButton = 810,
+            _Assist_04_MODELESS_ForImage_MobilityButton = 811,
+            _Assist_04_MODELESS_ForPanel_MobilityButton_Profile_A_RadioButton = 812,
+            _Assist_04_RADIOBUTTON_ForPanel = 820,
+            _Assist_04_RADIOBUTTON_ForImage = 821,
+            _Assist_04_MODELESS_ForPanel_InfoButton_Profile_A_RadioButton = 822,
+            _Assist_04_CHECKBOX_ForPanel = 830,
+            _Assist_04_CHECKBOX_ForImage = 831,
+            _Assist_04_MODELESS_ForPanel_EcoButton_Profile_A_RadioButton = 832,
+            _Assist_04_MODELESS_ForPanel_WirelessButton = 840,
+            _Assist_04_MODELESS_ForImage_WirelessButton = 841,
+            _Assist_04_MODELESS_ForPanel_WirelessButton_Profile_C_RadioButton = 842,
+            _Assist_03_ForPanel = 850,
+            ExpertSecurityButtonView = 901,
+            ExpertInfoButtonView = 903,
+            ExpertEcoButtonView = 904,
+            ExpertWirelessButtonView = 905,
+            _SYSTEM_RADIOBUTTON = 921,
+            _PROGRAM_RADIOBUTTON = 922,
+            _MODELESS_RADIOBUTTON = 923
+        }
+
         public String[] getButtonNames(Boolean showNames)
         {
             if (showNames)
