@@ -1057,11 +1057,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
 
             string infoAttribute4 =
                 _comAdapterOfSet.getAttributeValueByAttributeNameOfEventProfile(BTN4_PROFILE_NAME, INFO_ATTRIBUT);
-            // The Info value is a comma-separated list whose first token holds the mode. An empty
-            // or non-numeric first token makes Int32.Parse throw FormatException, which propagates
-            // out of SetUserSettingsForPSU.
+            // The Info value is a comma-separated list whose first token holds the mode. It is
+            // empty while the button profile has never been configured, which means no switching.
             string[] tokens = infoAttribute4.Split(',');
-            if (Int32.Parse(tokens[METAINFO_MODE_INDEX]) == 4)
+            if (tokens[METAINFO_MODE_INDEX] != INFO_VALUE_EMPTY && Int32.Parse(tokens[METAINFO_MODE_INDEX]) == 4)
                 result = true;
             else
                 result = false;

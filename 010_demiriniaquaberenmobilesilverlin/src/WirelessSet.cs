@@ -701,12 +701,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
         ///</summary>
         private bool IsConfiguredForProfileSwitching() {
             bool isConfigured;
-            // The Info value is read as comma-separated fields with the mode first. An Info value
-            // whose first field is not an integer makes Int32.Parse throw, and there is no handler
-            // here.
+            // The Info value is read as comma-separated fields with the mode first. It is empty
+            // while the button profile has never been configured, which means no switching.
             string metaInfo = _comAdapterOfSet.getAttributeValueByAttributeNameOfEventProfile(BTN5_PROFILE_NAME, INFO_ATTRIBUT);
             string[] tempArray = metaInfo.Split(',');
-            if (Int32.Parse(tempArray[METAINFO_MODE_INDEX]) == 4) {
+            if (tempArray[METAINFO_MODE_INDEX] != INFO_VALUE_EMPTY && Int32.Parse(tempArray[METAINFO_MODE_INDEX]) == 4) {
                 isConfigured = true;
             }
             else {
