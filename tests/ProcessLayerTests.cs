@@ -20,14 +20,14 @@ namespace Silverline2.Tests
 
         public ProcessLayerTests()
         {
-            File.Copy(Seed, CBlMDevMgObjClass.DataFile, true);
-            File.WriteAllText(CBlMDevMgObjClass.EventsFile, "");
+            Dispose();
             devices = new COMAdapter();
         }
 
         public void Dispose()
         {
             File.Copy(Seed, CBlMDevMgObjClass.DataFile, true);
+            File.WriteAllText(CBlMDevMgObjClass.EventsFile, "");
         }
 
         static T Set<T>(string toolName)
