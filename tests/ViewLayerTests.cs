@@ -88,6 +88,7 @@ namespace Silverline2.Tests
                 Assert.Same(view, label.Parent);
                 Assert.Equal(greeting, label.Text);
                 Assert.IsType<ToolTip>(view.getItemById(30).component);
+                Assert.NotNull(((Button)view.getItemById(11).component).Image);
 
                 // container with its own subitem; including-sets "red" includes "wide" and wins over the item's Width
                 Label inPanel = (Label)view.getItemById(21).component;

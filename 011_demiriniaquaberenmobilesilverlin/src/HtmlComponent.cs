@@ -502,8 +502,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                 try {
                 // Image paths are relative to the folder of the executing assembly, not the
                 // working directory. A missing or unreadable file is logged and yields null.
-                string exePath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location) + "\\";
-                return Image.FromFile(exePath + ((string)value));
+                string exePath = Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
+                return Image.FromFile(Path.Combine(exePath, (string)value));
                 } catch (Exception exc) {
                     Diagnostics.LogManager.Error(this, "Image " + value.ToString() + " was not found.", exc);
                 }
