@@ -88,7 +88,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
          ViewLayer.Resize += new EventHandler(ViewLayer_Resize);
 
          //Build the context menu of the tray icon
-         NotifyIcon trayIcon = getItemById<NotifyIcon>(EGUI_COMPONENT.TOOL_TRAY_ICON);
+         NotifyIcon trayIcon = getItemById<NotifyIcon>((int)EGUI_COMPONENT.TOOL_TRAY_ICON);
 
          ContextMenuStrip menuStrip = new ContextMenuStrip();
          ToolStripMenuItem contextMenuItem_Close = new ToolStripMenuItem();
@@ -117,7 +117,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
          }
 
          //Initialize SystemInfoForm
-         Label versionLabel = getItemById<Label>(EGUI_COMPONENT.WIRELESS_SYSTEM_INFO_VERSION_LABEL_VALUE);
+         Label versionLabel = getItemById<Label>((int)EGUI_COMPONENT.WIRELESS_SYSTEM_INFO_VERSION_LABEL_VALUE);
          if (versionLabel != null)
          {
             versionLabel.Text = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version.ToString();
@@ -168,7 +168,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
       {
          // Each branch picks a label text and image by resource key; the image path is resolved
          // relative to the executable folder.
-         if (getItemById<RadioButton>(EGUI_COMPONENT.WIRELESS_BEGINNER_RADIO_YES).Checked)
+         if (getItemById<RadioButton>((int)EGUI_COMPONENT.WIRELESS_BEGINNER_RADIO_YES).Checked)
          {
             IWirelessSet setProcessLayer = (IWirelessSet)ProcessLayer.ConcreteSet;
             if (setProcessLayer.SetDefaultSettingsForWireless())
@@ -178,23 +178,23 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                ReadAndDisplayDeviceSettings();
 
                //Set label text to succesfully
-               getItemById<Label>(EGUI_COMPONENT.WIRELESS_SETSTATUS_LABEL).Text = getReferenceValue("DefaultSettingsSuccessText");
+               getItemById<Label>((int)EGUI_COMPONENT.WIRELESS_SETSTATUS_LABEL).Text = getReferenceValue("DefaultSettingsSuccessText");
                string strExeFilePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-               getItemById<PictureBox>(EGUI_COMPONENT.SET_STATUS_WIRELESS_PICTURE).Image = Image.FromFile(Path.Combine(strExeFilePath, getReferenceValue("DefaultSettingsSuccessImage")));
+               getItemById<PictureBox>((int)EGUI_COMPONENT.SET_STATUS_WIRELESS_PICTURE).Image = Image.FromFile(Path.Combine(strExeFilePath, getReferenceValue("DefaultSettingsSuccessImage")));
             }
             else
             {
-               getItemById<Label>(EGUI_COMPONENT.WIRELESS_SETSTATUS_LABEL).Text = getReferenceValue("DefaultSettingsFailedText");
+               getItemById<Label>((int)EGUI_COMPONENT.WIRELESS_SETSTATUS_LABEL).Text = getReferenceValue("DefaultSettingsFailedText");
                string strExeFilePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-               getItemById<PictureBox>(EGUI_COMPONENT.SET_STATUS_WIRELESS_PICTURE).Image = Image.FromFile(Path.Combine(strExeFilePath, getReferenceValue("DefaultSettingsFailedImage")));
+               getItemById<PictureBox>((int)EGUI_COMPONENT.SET_STATUS_WIRELESS_PICTURE).Image = Image.FromFile(Path.Combine(strExeFilePath, getReferenceValue("DefaultSettingsFailedImage")));
             }
          }
          else
          {
             //Set label text to no action
-            getItemById<Label>(EGUI_COMPONENT.WIRELESS_SETSTATUS_LABEL).Text = getReferenceValue("DefaultSettingsNoNText");
+            getItemById<Label>((int)EGUI_COMPONENT.WIRELESS_SETSTATUS_LABEL).Text = getReferenceValue("DefaultSettingsNoNText");
             string strExeFilePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            getItemById<PictureBox>(EGUI_COMPONENT.SET_STATUS_WIRELESS_PICTURE).Image = Image.FromFile(Path.Combine(strExeFilePath, getReferenceValue("DefaultSettingsNoNImage")));
+            getItemById<PictureBox>((int)EGUI_COMPONENT.SET_STATUS_WIRELESS_PICTURE).Image = Image.FromFile(Path.Combine(strExeFilePath, getReferenceValue("DefaultSettingsNoNImage")));
          }
       }
 
@@ -218,31 +218,31 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                // from the hardware, so the summary shows what was requested.
                ReadAndDisplayDeviceSettings();
 
-               getItemById<Label>(EGUI_COMPONENT.WIRELESS_EXPERT_SETSTATUS_LABEL).Text = getReferenceValue("ExpertStateSuccessText");
+               getItemById<Label>((int)EGUI_COMPONENT.WIRELESS_EXPERT_SETSTATUS_LABEL).Text = getReferenceValue("ExpertStateSuccessText");
                string strExeFilePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-               getItemById<PictureBox>(EGUI_COMPONENT.WIRELESS_EXPERT_PICTURE).Image = Image.FromFile(Path.Combine(strExeFilePath, getReferenceValue("ExpertStateSuccessImage")));
+               getItemById<PictureBox>((int)EGUI_COMPONENT.WIRELESS_EXPERT_PICTURE).Image = Image.FromFile(Path.Combine(strExeFilePath, getReferenceValue("ExpertStateSuccessImage")));
             }
             else
             {
-               getItemById<Label>(EGUI_COMPONENT.WIRELESS_EXPERT_SETSTATUS_LABEL).Text = getReferenceValue("ExpertStateFailedText");
+               getItemById<Label>((int)EGUI_COMPONENT.WIRELESS_EXPERT_SETSTATUS_LABEL).Text = getReferenceValue("ExpertStateFailedText");
                string strExeFilePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-               getItemById<PictureBox>(EGUI_COMPONENT.WIRELESS_EXPERT_PICTURE).Image = Image.FromFile(Path.Combine(strExeFilePath, getReferenceValue("ExpertStateFailedImage")));
+               getItemById<PictureBox>((int)EGUI_COMPONENT.WIRELESS_EXPERT_PICTURE).Image = Image.FromFile(Path.Combine(strExeFilePath, getReferenceValue("ExpertStateFailedImage")));
 
                LogManager.Error(this, "SetUserSettingsForWireless (processlayer) has finished with error!");
             }
          }
          else
          {
-            getItemById<Label>(EGUI_COMPONENT.WIRELESS_EXPERT_SETSTATUS_LABEL).Text = getReferenceValue("ExpertStateFailedText");
+            getItemById<Label>((int)EGUI_COMPONENT.WIRELESS_EXPERT_SETSTATUS_LABEL).Text = getReferenceValue("ExpertStateFailedText");
             string strExeFilePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            getItemById<PictureBox>(EGUI_COMPONENT.WIRELESS_EXPERT_PICTURE).Image = Image.FromFile(Path.Combine(strExeFilePath, getReferenceValue("ExpertStateFailedImage")));
+            getItemById<PictureBox>((int)EGUI_COMPONENT.WIRELESS_EXPERT_PICTURE).Image = Image.FromFile(Path.Combine(strExeFilePath, getReferenceValue("ExpertStateFailedImage")));
          }
       }
 
       private void BuildGridViewForSummaryView()
       {
          //Build up the grid view for the summary view
-         DataGridView summaryDataGridView = getItemById<DataGridView>(EGUI_COMPONENT.WIRELESS_SUMMARY_VIEW_SUMMARY);
+         DataGridView summaryDataGridView = getItemById<DataGridView>((int)EGUI_COMPONENT.WIRELESS_SUMMARY_VIEW_SUMMARY);
 
          if (summaryDataGridView != null)
          {
@@ -387,11 +387,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                if (comboBoxInRowAction != null)
                {
                   DataGridViewImageCell imageInRow = row.Cells["image"] as DataGridViewImageCell;
-                  string strExeFilePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\";
+                  string strExeFilePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                   if (imageInRow != null)
                   {
                      // The icon file is loaded again for every row on every event.
-                     imageInRow.Value = new Bitmap(strExeFilePath + @"images\icon.ico");
+                     imageInRow.Value = new Bitmap(Path.Combine(strExeFilePath, "images", "icon.ico"));
                   }
 
                   string strDeviceId = row.Cells["deviceId"].Value.ToString();
@@ -414,7 +414,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
       /// </summary>
       private void ViewLayerClosing(object sender, FormClosingEventArgs e)
       {
-         NotifyIcon trayIcon = getItemById<NotifyIcon>(EGUI_COMPONENT.TOOL_TRAY_ICON);
+         NotifyIcon trayIcon = getItemById<NotifyIcon>((int)EGUI_COMPONENT.TOOL_TRAY_ICON);
          if (trayIcon != null)
          {
             // Hiding before disposing removes the icon from the tray at once instead of leaving it
@@ -435,12 +435,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
          string deviceState = processLayerEventArg.valueOfEvent;
 
          //Set balloon tip text and show it
-         Item ViewLayerItem = ViewLayer.getItemById(EGUI_COMPONENT.TOOL_TRAY_ICON);
+         Item ViewLayerItem = ViewLayer.getItemById((int)EGUI_COMPONENT.TOOL_TRAY_ICON);
          // The item is checked to be a NotifyIcon before it is cast, so a different component
          // under this id just drops the event.
          if ((ViewLayerItem != null) && (ViewLayerItem.component.GetType() == typeof(NotifyIcon)))
          {
-            NotifyIcon notifyIcon = getItemById<NotifyIcon>(EGUI_COMPONENT.TOOL_TRAY_ICON);
+            NotifyIcon notifyIcon = getItemById<NotifyIcon>((int)EGUI_COMPONENT.TOOL_TRAY_ICON);
             // Example: device "wlan", event "state", value "on" gives the text "wlan - state -
             // on".
             notifyIcon.BalloonTipText = device + " - " + eventType + " - " + deviceState;
@@ -454,7 +454,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
       /// </summary>
       public override void SystemInfoMenu_Clicked()
       {
-         Form SystemInfoForm = getItemById<Form>(EGUI_COMPONENT.WIRELESS_INFOFORM);
+         Form SystemInfoForm = getItemById<Form>((int)EGUI_COMPONENT.WIRELESS_INFOFORM);
 
          if (SystemInfoForm != null)
          {
@@ -482,7 +482,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
       {
          // Shared by the result and summary grids; returns null if no grid has this id, and the
          // caller must check that.
-         DataGridView dataGridView = getItemById<DataGridView>(p_iControlI);
+         DataGridView dataGridView = getItemById<DataGridView>((int)p_iControlI);
 
          if (dataGridView != null)
          {
@@ -652,7 +652,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
       {
          //Get the devices from hardware layer
          IWirelessSet setProcessLayer = (IWirelessSet)ProcessLayer.ConcreteSet;
-         CheckBox checkBox = getItemById<CheckBox>(EGUI_COMPONENT.WIRELESS_CHECKBOX_ASKUSER);
+         CheckBox checkBox = getItemById<CheckBox>((int)EGUI_COMPONENT.WIRELESS_CHECKBOX_ASKUSER);
          if (checkBox != null)
          {
             checkBox.Checked = setProcessLayer.AskUserBeforeSwitchingDevices;
@@ -663,7 +663,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
       {
          //Get the devices from hardware layer
          IWirelessSet setProcessLayer = (IWirelessSet)ProcessLayer.ConcreteSet;
-         CheckBox checkBox = getItemById<CheckBox>(EGUI_COMPONENT.WIRELESS_CHECKBOX_SWITCHDEVICES);
+         CheckBox checkBox = getItemById<CheckBox>((int)EGUI_COMPONENT.WIRELESS_CHECKBOX_SWITCHDEVICES);
          if (checkBox != null)
          {
             // When switching is not available the box is disabled and its checked state is left as
@@ -682,7 +682,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
 
       private void SetAskUserCheckBoxValue()
       {
-         CheckBox checkBox = getItemById<CheckBox>(EGUI_COMPONENT.WIRELESS_CHECKBOX_ASKUSER);
+         CheckBox checkBox = getItemById<CheckBox>((int)EGUI_COMPONENT.WIRELESS_CHECKBOX_ASKUSER);
          //Get the devices from hardware layer
          IWirelessSet setProcessLayer = (IWirelessSet)ProcessLayer.ConcreteSet;
          if (checkBox != null)
@@ -693,7 +693,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
 
       private void SetSwitchDevicesCheckBoxValue()
       {
-         CheckBox checkBox = getItemById<CheckBox>(EGUI_COMPONENT.WIRELESS_CHECKBOX_SWITCHDEVICES);
+         CheckBox checkBox = getItemById<CheckBox>((int)EGUI_COMPONENT.WIRELESS_CHECKBOX_SWITCHDEVICES);
          //Get the devices from hardware layer
          IWirelessSet setProcessLayer = (IWirelessSet)ProcessLayer.ConcreteSet;
          if (checkBox != null)
@@ -748,7 +748,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
          SetAskUserCheckBoxValue();
          SetSwitchDevicesCheckBoxValue();
 
-         DataGridView dataGridView = getItemById<DataGridView>(EGUI_COMPONENT.WIRELESS_VIEW_RESULT);
+         DataGridView dataGridView = getItemById<DataGridView>((int)EGUI_COMPONENT.WIRELESS_VIEW_RESULT);
 
          if (dataGridView != null)
          {
@@ -765,7 +765,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                      if (null != deviceSet)
                      {
                         // The action text is turned back into a state id; any text that is neither
-                        // Off nor On becomes Unknown.
+                        // Off nor On becomes eNoAction.
                         deviceSet.StatusGUI = GetDeviceState(row.Cells["action"].Value.ToString());
                      }
                   }
@@ -783,7 +783,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
       /// </summary>
       private void ReadAndDisplayDeviceSettings()
       {
-         DataGridView view = getItemById<DataGridView>(EGUI_COMPONENT.WIRELESS_VIEW_RESULT);
+         DataGridView view = getItemById<DataGridView>((int)EGUI_COMPONENT.WIRELESS_VIEW_RESULT);
          if (view != null)
          {
             IWirelessSet setProcessLayer = (IWirelessSet)ProcessLayer.ConcreteSet;
@@ -827,17 +827,17 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
       /// <returns></returns>
       private int GetDeviceState(string p_strDeviceState)
       {
-         eDeviceState deviceState = eDeviceState.Unknown;
+         eDeviceState deviceState = eDeviceState.eNoAction;
          if (p_strDeviceState == getReferenceValue("ItemAction_Off"))
          {
-            deviceState = eDeviceState.Off;
+            deviceState = eDeviceState.eOff;
          }
          else if (p_strDeviceState == getReferenceValue("ItemAction_On"))
          {
-            deviceState = eDeviceState.On;
+            deviceState = eDeviceState.eOn;
          }
 
-         // Unknown is returned for "no action" and for any other text.
+         // eNoAction is returned for "no action" and for any other text.
          return (int)deviceState;
       }
 
@@ -848,15 +848,15 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
       /// <returns></returns>
       private string GetDeviceStateDescription(int p_iDeviceState)
       {
-         // Any id other than Off or On, including Unknown, shows as "no action".
+         // Any id other than Off or On, including eNoAction, shows as "no action".
          string strDeviceStateDescription = getReferenceValue("ItemAction_NoAction");
          switch (p_iDeviceState)
          {
-            case (int)(eDeviceState.Off):
+            case (int)(eDeviceState.eOff):
                strDeviceStateDescription = getReferenceValue("ItemAction_Off");
                break;
 
-            case (int)(eDeviceState.On):
+            case (int)(eDeviceState.eOn):
                strDeviceStateDescription = getReferenceValue("ItemAction_On");
                break;
          }
