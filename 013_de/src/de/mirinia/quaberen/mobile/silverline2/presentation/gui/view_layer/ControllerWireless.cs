@@ -153,6 +153,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             // BuildGridViewForSummaryView after settings are applied.
             bindingsource.DataSource = BuildAndFillDataSource();
             resultView.DataSource = bindingsource;
+            // Mono raises no RowsAdded for bound rows, so the rows are filled here as well.
+            view_RowsAdded(resultView, null);
          }
       }
 
@@ -250,6 +252,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             BindingSource bindingsource = new BindingSource();
             bindingsource.DataSource = BuildAndFillDataSource();
             summaryDataGridView.DataSource = bindingsource;
+            view_RowsAdded(summaryDataGridView, null);
 
             //Set view color
             SetSummaryViewFormat(summaryDataGridView);
@@ -429,6 +432,14 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
       /// </summary>
       public override void ProcessLayerEventHandler(object sender, ProcessLayerEventArgs processLayerEventArg)
       {
+         // Device events come on another thread; under Mono the balloon shows only from the GUI
+         // thread, so the call is sent to that thread and runs there again.
+         if (ViewLayer.InvokeRequired)
+         {
+            ViewLayer.Invoke(new WirelessSet.SetEventHandler(ProcessLayerEventHandler), new object[] { sender, processLayerEventArg });
+            return;
+         }
+
          //Forward all event stuff to balloon tip text of tray icon.
          string device = processLayerEventArg.nameOfDevice;
          string eventType = processLayerEventArg.nameOfEvent;
