@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -134,6 +135,8 @@ namespace Silverline2.Tests
             }
             Assert.Equal("Wireless Event", tray.BalloonTipTitle);
             Assert.Equal("WLAN 1 - SwitchedOff - ", tray.BalloonTipText);
+            // under Mono the balloon is a form; it shows only when made on the GUI thread
+            Assert.Contains(Application.OpenForms.Cast<Form>(), form => form.Visible && form.Text == tray.BalloonTipText && !form.InvokeRequired);
         }
 
         [Fact]
