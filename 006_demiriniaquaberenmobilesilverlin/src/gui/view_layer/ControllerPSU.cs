@@ -6,9 +6,6 @@ using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
 
-//##############################SystemUtil##############################
-using de.mirinia.quaberen.mobile.silverline2.core.systemutil.Diagnostics;
-
 //##############################Presentation##############################
 using de.mirinia.quaberen.mobile.silverline2.presentation;
 using de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer;
@@ -421,9 +418,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                                     // on / off / no action posibility
                                     // in this case it is a disabled within bios cell 
                                     // or a forbidden state because the other resource is on!
-                                    if ((iStatusGuiIdId == (int)eDeviceState.DisabledInBios)||
-                                        (iStatusGuiIdId == (int)eDeviceState.DisabledInSwitch)||
-                                        (iStatusGuiIdId == (int)eDeviceState.NotPresent))
+                                    if ((iStatusGuiIdId == (int)eDeviceState.eDisabledInBios)||
+                                        (iStatusGuiIdId == (int)eDeviceState.eDisabledInSwitch)||
+                                        (iStatusGuiIdId == (int)eDeviceState.eNotPresent))
                                     {
                                         // Devices disabled in the BIOS, disabled by switch, or not
                                         // present are locked. Their action cannot be changed, and
@@ -966,27 +963,27 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             // States not listed below are shown as "No action".
             String strState = getReferenceValue("ItemAction_NoAction");
 
-            if (p_iDeviceState == (int)eDeviceState.Off)
+            if (p_iDeviceState == (int)eDeviceState.eOff)
             {
                 strState = getReferenceValue("ItemAction_Off");
             }
-            else if (p_iDeviceState == (int)eDeviceState.On)
+            else if (p_iDeviceState == (int)eDeviceState.eOn)
             {
                 strState = getReferenceValue("ItemAction_On");
             }
-            else if (p_iDeviceState == (int)eDeviceState.NotPresent)
+            else if (p_iDeviceState == (int)eDeviceState.eNotPresent)
             {
                 strState = getReferenceValue("ItemAction_NotPresent");
             }
-            else if (p_iDeviceState == (int)eDeviceState.DisabledInSwitch)
+            else if (p_iDeviceState == (int)eDeviceState.eDisabledInSwitch)
             {
                 strState = getReferenceValue("ItemAction_DisabledInSwitch");
             }
-            else if (p_iDeviceState == (int)eDeviceState.DisabledInBios)
+            else if (p_iDeviceState == (int)eDeviceState.eDisabledInBios)
             {
                 strState = getReferenceValue("ItemAction_DisabledInBios");
             }
-            else if (p_iDeviceState == (int)eDeviceState.TOGGLE)
+            else if (p_iDeviceState == (int)eDeviceState.eTOGGLE)
             {
                 strState = getReferenceValue("ItemAction_TOGGLE");
             }
@@ -997,33 +994,33 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         //=================================================================================
         private int GetDeviceState(String p_strDeviceState)
         {
-            // Text that matches no localized action maps to NoActionPossible. Matching compares
+            // Text that matches no localized action maps to eNoAction. Matching compares
             // exact localized strings, so it depends on the same reference texts used to fill the
             // combo box.
-            eDeviceState eResult = eDeviceState.NoActionPossible;
+            eDeviceState eResult = eDeviceState.eNoAction;
             if (p_strDeviceState == getReferenceValue("ItemAction_Off"))
             {
-                eResult = eDeviceState.Off;
+                eResult = eDeviceState.eOff;
             }
             else if (p_strDeviceState == getReferenceValue("ItemAction_On"))
             {
-                eResult = eDeviceState.On;
+                eResult = eDeviceState.eOn;
             }
             else if (p_strDeviceState == getReferenceValue("ItemAction_NotPresent"))
             {
-                eResult = eDeviceState.NotPresent;
+                eResult = eDeviceState.eNotPresent;
             }
             else if (p_strDeviceState == getReferenceValue("ItemAction_DisabledInSwitch"))
             {
-                eResult = eDeviceState.DisabledInSwitch;
+                eResult = eDeviceState.eDisabledInSwitch;
             }
             else if (p_strDeviceState == getReferenceValue("ItemAction_DisabledInBios"))
             {
-                eResult = eDeviceState.DisabledInBios;
+                eResult = eDeviceState.eDisabledInBios;
             }
             else if (p_strDeviceState == getReferenceValue("ItemAction_TOGGLE"))
             {
-                eResult = eDeviceState.TOGGLE;
+                eResult = eDeviceState.eTOGGLE;
             }
 
             return (int)eResult;
