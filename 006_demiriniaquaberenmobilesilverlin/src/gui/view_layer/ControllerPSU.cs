@@ -127,6 +127,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 // shown. view_RowsAdded fills the combo box and sets its text instead.
                 bs.DataSource = BuildAndFillDataSource();
                 viewDevices.DataSource = bs; 
+                // Mono raises no RowsAdded for bound rows, so the combo boxes are filled here too.
+                view_RowsAdded(viewDevices, null);
             }
 
         }
@@ -206,6 +208,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 BindingSource bs = new BindingSource();
                 bs.DataSource = BuildAndFillDataSource();
                 viewDevices.DataSource = bs; 
+                // Mono raises no RowsAdded for bound rows, so the combo boxes are filled here too.
+                view_RowsAdded(viewDevices, null);
 
                 SetSummaryViewFormat(viewDevices);
             }
