@@ -167,7 +167,7 @@ namespace Silverline2.Tests
                 "EnabledInAp DisabledInAp NotPresent DisabledInSwitch DisabledInBios").Split(' ')
                 .Concat(new[] { "WLAN 1", "Bluetooth 1", "UMTS 1", "LAN 1", "Modem 1", "Fire Wire 1", "PCMCIA Slot 1", "DriveBay 1", "WebCam 1", "Monitor 1", "Monitor 2" })
                 .ToArray();
-            Assert.Empty(keys.Where(k => texts.getReferenceValue(k) == ""));
+            Assert.DoesNotContain(keys, k => texts.getReferenceValue(k) == "");
             foreach (string image in "ExpertStateSuccessImage ExpertStateFailedImage DefaultSettingsSuccessImage DefaultSettingsFailedImage DefaultSettingsNoNImage".Split(' '))
                 Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, texts.getReferenceValue(image))), image);
             Assert.Equal("", texts.getReferenceValue("SystemMenuItem_Info_Text"));
