@@ -113,6 +113,7 @@ namespace Silverline2.Tests
 
             // Info button: a program, its default shown first
             Assert.True(Item<Panel>(750).Visible);
+            Assert.NotNull(Item<PictureBox>(751).Image);
             Check(754);
             Click(759);
             Check(763);
@@ -154,6 +155,7 @@ namespace Silverline2.Tests
             Check(606);
             Click(610);
             Assert.Equal("All buttons got their default assignment.", Item<Label>(652).Text);
+            Assert.NotNull(Item<PictureBox>(656).Image);
             Assert.Equal("1,0,-1", Attribute("Button 1 pressed", "Info"));
             Assert.Equal("4,-1,0", Attribute("Button 4 pressed", "Info"));
             Assert.Equal("WirelessSelectorEasy.exe", devices.getPropertyValueByPropertyNameOfEventProfile("Button 5 pressed", "SHELLEXECUTE", "COMMAND"));
@@ -183,6 +185,7 @@ namespace Silverline2.Tests
 
             Click(940);
             Assert.Equal("All settings were saved.", Item<Label>(942).Text);
+            Assert.NotNull(Item<PictureBox>(946).Image);
         }
 
         [Fact]
