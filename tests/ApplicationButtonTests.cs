@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using BlMDevMg;
@@ -195,9 +196,14 @@ namespace Silverline2.Tests
             File.AppendAllText(CBlMDevMgObjClass.EventsFile, "Button3,pressed\n");
             NotifyIcon tray = Item<NotifyIcon>(11);
             for (int i = 0; tray.BalloonTipText == "" && i < 200; i++)
+            {
+                Application.DoEvents();
                 Thread.Sleep(10);
+            }
             Assert.Equal("Button3 - pressed - ", tray.BalloonTipText);
             Assert.Equal("Application Button pressed", tray.BalloonTipTitle);
+            // under Mono the balloon is a form; it shows only when made on the GUI thread
+            Assert.Contains(Application.OpenForms.Cast<Form>(), form => form.Visible && form.Text == tray.BalloonTipText && !form.InvokeRequired);
         }
 
         [Fact]
