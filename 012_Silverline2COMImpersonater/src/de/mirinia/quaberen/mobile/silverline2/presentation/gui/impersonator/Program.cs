@@ -1,4 +1,6 @@
 using System;
+using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer;
 
@@ -7,8 +9,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
     static class Program
     {
         /// <summary>
-        /// Started in its own folder: the view layer loads only the texts of ConfigDefault_<lang>.xml
-        /// for Form1, which opens the "Impersonater" set itself.
+        /// The view layer loads only the texts of ConfigDefault_&lt;lang&gt;.xml beside the exe for
+        /// Form1, which opens the "Impersonater" set itself.
         /// </summary>
         [STAThread]
         static void Main()
@@ -16,7 +18,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
             Application.EnableVisualStyles();
             Application.SetCompatibleTextRenderingDefault(false);
 
-            GUIViewLayer viewLayer = new GUIViewLayer("ConfigDefault", true, true);
+            string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\";
+            GUIViewLayer viewLayer = new GUIViewLayer(path + "ConfigDefault", true, true);
             Application.Run(new Form1(viewLayer));
         }
     }
