@@ -240,11 +240,6 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
         /// <param name="sender"></param>
         /// <param name="processLayerEventArg"></param>
         public override void ProcessLayerEventHandler(object sender, ProcessLayerEventArgs processLayerEventArg) {
-            // Device events arrive on the event channel's thread; the tray icon is shown from the GUI thread.
-            if (((Control)this.ViewLayer).InvokeRequired) {
-                ((Control)this.ViewLayer).Invoke(new GSensorSet.SetEventHandler(this.ProcessLayerEventHandler), new object[] { sender, processLayerEventArg });
-                return;
-            }
             string nameOfDevice = processLayerEventArg.nameOfDevice;
             string nameOfEvent = processLayerEventArg.nameOfEvent;
             string valueOfEvent = processLayerEventArg.valueOfEvent;

@@ -432,14 +432,6 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
       /// </summary>
       public override void ProcessLayerEventHandler(object sender, ProcessLayerEventArgs processLayerEventArg)
       {
-         // Device events come on another thread; under Mono the balloon shows only from the GUI
-         // thread, so the call is sent to that thread and runs there again.
-         if (ViewLayer.InvokeRequired)
-         {
-            ViewLayer.Invoke(new WirelessSet.SetEventHandler(ProcessLayerEventHandler), new object[] { sender, processLayerEventArg });
-            return;
-         }
-
          //Forward all event stuff to balloon tip text of tray icon.
          string device = processLayerEventArg.nameOfDevice;
          string eventType = processLayerEventArg.nameOfEvent;
