@@ -283,13 +283,6 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         /// <param name="processLayerEventArg">Event args.</param>
         public override void ProcessLayerEventHandler(System.Object sender, ProcessLayerEventArgs processLayerEventArg)
         {
-            // Device events arrive on the event channel's thread; under Mono the balloon shows only
-            // from the GUI thread, so the call is sent to that thread and runs there again.
-            if (ViewLayer.InvokeRequired)
-            {
-                ViewLayer.Invoke(new ApplicationButtonSet.SetEventHandler(this.ProcessLayerEventHandler), new object[] { sender, processLayerEventArg });
-                return;
-            }
             // The three event fields are joined with " - " to form the balloon text, for example
             // "dev - evt - 1".
             string nameOfDevice = processLayerEventArg.nameOfDevice;
