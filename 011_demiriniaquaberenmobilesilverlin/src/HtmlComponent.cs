@@ -151,7 +151,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
         /// current document.
         /// </summary>
         public object getProperty(string pname) {
-            object result = Item.getStandardProperty(this, pname);
+            object result = null;
+            try {
+                result = Item.getStandardProperty(this, pname);
+            } catch (MissingMemberException) {
+                // no member of the control: the name is "elementId.attribute"
+            }
             if (result == null) {
 
                 if (Document.GetElementById(pname.Split('.')[0]) != null) {
