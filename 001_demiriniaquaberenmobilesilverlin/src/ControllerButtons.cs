@@ -71,6 +71,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         /// Hashtable enthaelt alle ApplicationButtons, und true wenn eines der Check Boxen selektiert wurden
         /// </summary>
         private Hashtable m_htCheckBoxButtons = new Hashtable();
+        //One ToolTip serves every call of AB_ShowToolTip
+        private ToolTip m_oToolTip = new ToolTip();
         #endregion
 
         #region public methods
@@ -697,8 +699,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             string strTitle = String.Empty;
             string strText = String.Empty;
 
-            // A new ToolTip is created on every call and is not disposed here.
-            ToolTip oToolTip = new ToolTip();
+            ToolTip oToolTip = m_oToolTip;
             //Definiert anhand verschiedener Ids und Zuordnung auf die entsprechend Beziehung Ressource String
             switch (value)
             {
@@ -1086,9 +1087,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 }
                 else
                 {
-                    // For buttons other than Eco and Wireless, the return value is not captured,
-                    // so the method reports false even when the call succeeds.
-                    oSet.SetProfileIndexForButton(getActualButton(), index);
+                    result = oSet.SetProfileIndexForButton(getActualButton(), index);
                 }  
             }
             else

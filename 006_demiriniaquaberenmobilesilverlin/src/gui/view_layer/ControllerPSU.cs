@@ -31,6 +31,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         /// </summary>
         private DeviceSet[] m_rDeviceList;
 
+        /// <summary>
+        /// One ToolTip serves every call of PS_ShowToolTip.
+        /// </summary>
+        private ToolTip m_rToolTip = new ToolTip();
+
         //#####################################################################
         //                       PUBLIC FUNCTIONS
         //#####################################################################
@@ -309,7 +314,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             // looked up.
             String helpTextTag = String.Empty;
             String helpTitleTag = String.Empty;
-            ToolTip toolTip = new ToolTip();
+            ToolTip toolTip = m_rToolTip;
 
             switch (value)
             {

@@ -255,7 +255,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
                 {
                     try
                     {
-                        Microsoft.Win32.RegistryKey subKey = rk.OpenSubKey(COMMAND_VALUE_APPLICATIONBUTTON_UTILITY);
+                        using (Microsoft.Win32.RegistryKey subKey = rk.OpenSubKey(COMMAND_VALUE_APPLICATIONBUTTON_UTILITY))
                         if (subKey != null)
                         {
                             existingAppButton = true;
@@ -268,7 +268,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
 
                     try
                     {
-                        Microsoft.Win32.RegistryKey subKey = rk.OpenSubKey(COMMAND_VALUE_FAN_CONTROL);
+                        using (Microsoft.Win32.RegistryKey subKey = rk.OpenSubKey(COMMAND_VALUE_FAN_CONTROL))
                         if (subKey != null)
                         {
                             existingFan = true;
@@ -281,7 +281,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
 
                     try
                     {
-                        Microsoft.Win32.RegistryKey subKey = rk.OpenSubKey(COMMAND_VALUE_SHOCKSENSOR_UTILITY);
+                        using (Microsoft.Win32.RegistryKey subKey = rk.OpenSubKey(COMMAND_VALUE_SHOCKSENSOR_UTILITY))
                         if (subKey != null)
                         {
                             existingGSensor = true;
@@ -293,7 +293,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
                     }
                     try
                     {
-                        Microsoft.Win32.RegistryKey subKey = rk.OpenSubKey(COMMAND_VALUE_WIRELESS_SELECTOR);
+                        using (Microsoft.Win32.RegistryKey subKey = rk.OpenSubKey(COMMAND_VALUE_WIRELESS_SELECTOR))
                         if (subKey != null)
                         {
                             existingWirelessSelector = true;
@@ -306,7 +306,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
                     
                     try
                     {
-                        Microsoft.Win32.RegistryKey subKey = rk.OpenSubKey(COMMAND_VALUE_POWERSAVING_UTILITY);
+                        using (Microsoft.Win32.RegistryKey subKey = rk.OpenSubKey(COMMAND_VALUE_POWERSAVING_UTILITY))
                         if (subKey != null)
                         {
                             existingPowerSaving = true;
@@ -344,6 +344,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
             {
                 LogManager.Error(this, "Error in Process-Layer, no ImpersonaterSet available!");
                 this.Close();
+                return;
             }
             
             // The handler is attached before the channel is opened, so it is already in place when
@@ -439,6 +440,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
                 {
                     LogManager.Error(this, "Error in Process-Layer, no ConcreteSet available!");
                     this.Close();
+                    return;
                 }
                 // ok, a unqiue event handling machnism would be a better solution at this stage, but until now it is a working code ...
                 myImpersonaterSet.setEventChannelState(false);
@@ -459,6 +461,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
                 {
                     LogManager.Error(this, "Error in Process-Layer, no ConcreteSet available!");
                     this.Close();
+                    return;
                 }
                 // ok, a unqiue event handling machnism would be a better solution at this stage, but until now it is a working code ...
                 myGeneralSet.setEventChannelState(false);
@@ -481,6 +484,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
             myProcess.StartInfo.Arguments = PARAMETER_VALUE_APPLICATIONBUTTON_UTILITY;
             myProcess.StartInfo.WorkingDirectory = WORKINGDIR_VALUE_APPLICATIONBUTTON_UTILITY;
             myProcess.Start();
+            myProcess.Dispose();
         }
 
         private void toolStripMenuItemFan_Click(object sender, EventArgs e)
@@ -490,6 +494,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
             myProcess.StartInfo.Arguments = PARAMETER_VALUE_FAN_CONTROL;
             myProcess.StartInfo.WorkingDirectory = WORKINGDIR_VALUE_FAN_CONTROL;
             myProcess.Start();
+            myProcess.Dispose();
         }
 
         private void toolStripMenuItemGSensor_Click(object sender, EventArgs e)
@@ -499,6 +504,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
             myProcess.StartInfo.Arguments = PARAMETER_VALUE_SHOCKSENSOR_UTILITY;
             myProcess.StartInfo.WorkingDirectory = WORKINGDIR_VALUE_SHOCKSENSOR_UTILITY;
             myProcess.Start();
+            myProcess.Dispose();
         }
 
         private void toolStripMenuItemPowerSavingUtility_Click(object sender, EventArgs e)
@@ -508,6 +514,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
             myProcess.StartInfo.Arguments = PARAMETER_VALUE_POWERSAVING_UTILITY;
             myProcess.StartInfo.WorkingDirectory = WORKINGDIR_VALUE_POWERSAVING_UTILITY;
             myProcess.Start();
+            myProcess.Dispose();
         }
 
         private void toolStripMenuItemWireless_Click(object sender, EventArgs e)
@@ -517,6 +524,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
             myProcess.StartInfo.Arguments = PARAMETER_VALUE_WIRELESS_SELECTOR;
             myProcess.StartInfo.WorkingDirectory = WORKINGDIR_VALUE_WIRELESS_SELECTOR;
             myProcess.Start();
+            myProcess.Dispose();
         }
 
         /// <summary>

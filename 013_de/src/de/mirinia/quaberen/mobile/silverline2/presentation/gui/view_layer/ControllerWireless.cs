@@ -31,6 +31,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
       /// Variable from type DeviceSet array, which holds a list of available devices.
       /// </summary>
       private DeviceSet[] m_rDeviceList;
+
+      /// <summary>
+      /// One ToolTip serves every call of WS_ShowToolTip.
+      /// </summary>
+      private ToolTip m_rToolTip = new ToolTip();
       #endregion
 
       #region Constructors and Destructor
@@ -310,7 +315,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
          string strTitle = String.Empty;
          string strText = String.Empty;
 
-         ToolTip toolTip = new ToolTip();
+         ToolTip toolTip = m_rToolTip;
          // Any id without its own case falls back to the confirm texts.
          switch (value)
          {
