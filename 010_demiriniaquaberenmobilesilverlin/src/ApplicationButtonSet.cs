@@ -250,7 +250,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                                 overallSuccess = _comAdapterOfSet.getUnregisteredForAllEventsOfAllDevices();
 
                                 overallSuccess = false;
-                                break;
+                                return false;
                             }
                         }
                     }

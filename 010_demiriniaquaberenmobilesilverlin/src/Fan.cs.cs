@@ -86,15 +86,14 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                         allEventsOfDevice = _comAdapterOfSet.getAllEventsOfDevice(allDevicesOfFanClass[i]);
                         for (Int32 j = 0; j < allEventsOfDevice.Length; j++)
                         {
-                            // A single failed registration unregisters everything and stops the
-                            // inner loop for this device only; later devices are still tried, so a
-                            // later success can set the result back to true.
+                            // A single failed registration unregisters everything and ends the
+                            // registration; the channel stays closed.
                             SetEventChannelState = _comAdapterOfSet.getRegisteredForEventOfDevice(allDevicesOfFanClass[i], allEventsOfDevice[j]);
                             if (SetEventChannelState == false)
                             {
                                 SetEventChannelState = _comAdapterOfSet.getUnregisteredForAllEventsOfAllDevices();
                                 SetEventChannelState = false;
-                                break;
+                                return false;
                             }
                         }
                     }

@@ -155,9 +155,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                                 availableEvents[j] == EVENT_HARDDISC_PARKED ||
                                 availableEvents[j] == EVENT_HARDDISC_RECOVERED)
                             {
-                                // On a failed registration all events of all devices are dropped,
-                                // and the break leaves only the inner loop, so later devices and
-                                // classes are still registered.
+                                // On a failed registration all events of all devices are dropped
+                                // and the registration ends; later devices and classes are not
+                                // registered.
                                 successFullCOMRegistration = _comAdapterOfSet.getRegisteredForEventOfDevice(deviceNames[i],
                                                                                                             availableEvents[j]);
                                 if (!successFullCOMRegistration)
@@ -167,7 +167,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                                     // ends this pass as false.
                                     successFullCOMRegistration = false;
                                     LogManager.Warn(this, "Event registration on device: " + deviceNames[i] + ", event: " + availableEvents[j] + " failed!");
-                                    break;
+                                    return false;
                                 }
                                 else
                                 {
@@ -191,9 +191,6 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                                 availableEvents[j] == EVENT_SWITCHED_OFF ||
                                 availableEvents[j] == EVENT_SWITCHED_ON)
                             {
-                                // successFullCOMRegistration is reassigned on every registration,
-                                // so the final result reflects only the last registration made; an
-                                // earlier failure can be followed by a success.
                                 successFullCOMRegistration = _comAdapterOfSet.getRegisteredForEventOfDevice(deviceNames[i],
                                                                                                             availableEvents[j]);
                                 if (!successFullCOMRegistration)
@@ -201,7 +198,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                                     successFullCOMRegistration = _comAdapterOfSet.getUnregisteredForAllEventsOfAllDevices();
                                     successFullCOMRegistration = false;
                                     LogManager.Warn(this, "Event registration on device: " + deviceNames[i] + ", event: " + availableEvents[j] + " failed!");
-                                    break;
+                                    return false;
                                 }
                                 else
                                 {
@@ -232,7 +229,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                                     successFullCOMRegistration = _comAdapterOfSet.getUnregisteredForAllEventsOfAllDevices();
                                     successFullCOMRegistration = false;
                                     LogManager.Warn(this, "Event registration on device: " + deviceNames[i] + ", event: " + availableEvents[j] + " failed!");
-                                    break;
+                                    return false;
                                 }
                                 else
                                 {
@@ -262,7 +259,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                                     successFullCOMRegistration = _comAdapterOfSet.getUnregisteredForAllEventsOfAllDevices();
                                     successFullCOMRegistration = false;
                                     LogManager.Warn(this, "Event registration on device: " + deviceNames[i] + ", event: " + availableEvents[j] + " failed!");
-                                    break;
+                                    return false;
                                 }
                                 else
                                 {

@@ -325,11 +325,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                             if (result == false)
                             {
                                 // When a single registration fails, every registration is dropped
-                                // and the remaining events of this device are skipped; result is
-                                // forced to false for that device.
+                                // and the registration ends; the channel stays closed.
                                 result = _comAdapterOfSet.getUnregisteredForAllEventsOfAllDevices();
                                 result = false;
-                                break;
+                                return false;
                             }
                         }
                     }

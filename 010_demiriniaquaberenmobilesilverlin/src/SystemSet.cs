@@ -87,7 +87,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                             {
                                 SetEventChannelState = _comAdapterOfSet.getUnregisteredForAllEventsOfAllDevices();
                                 SetEventChannelState = false;
-                                break;
+                                return false;
                             }
                         }
                     }

@@ -224,8 +224,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                         allEventsOfOneDevice = _comAdapterOfSet.getAllEventsOfDevice(allDevicesOfClass[i]);
                         for (int j = 0; j < allEventsOfOneDevice.Length; j++) {
                             // Each device event is registered one by one; the first failure rolls
-                            // back every registration made so far and leaves the inner loop for
-                            // that device.
+                            // back every registration made so far and ends the registration.
                             returnValue = _comAdapterOfSet.getRegisteredForEventOfDevice(allDevicesOfClass[i], allEventsOfOneDevice[j]);
                             if (!returnValue) {
                                 // Unregister all events that have been registerd so far!
@@ -233,10 +232,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                                 returnValue = false;
                                 LogManager.Warn(this, 
                                     "Event registration on device: " + allDevicesOfClass[i] + ", event: " + allEventsOfOneDevice[j] + " failed!");
-                                // This break leaves only the inner loop, so later devices are
-                                // still registered after a rollback, and returnValue may end up
-                                // true again from a later device.
-                                break;
+                                return false;
                             }
                         }
                     }
