@@ -166,6 +166,42 @@ namespace Silverline2.Tests
         }
 
         [Fact]
+        public void AReopenedChannelDeliversEachEventOnce()
+        {
+            int[] heard = new int[7];
+            FanSet fan = Set<FanSet>("Fan Control");
+            fan.SetEvent += (s, e) => Interlocked.Increment(ref heard[0]);
+            GSensorSet sensor = Set<GSensorSet>("Shock Sensor Utility");
+            sensor.SetEvent += (s, e) => Interlocked.Increment(ref heard[1]);
+            SystemSet system = Set<SystemSet>("System");
+            system.SetEvent += (s, e) => Interlocked.Increment(ref heard[2]);
+            WirelessSet wireless = Set<WirelessSet>("Wireless Selector");
+            wireless.SetEvent += (s, e) => Interlocked.Increment(ref heard[3]);
+            PowerSavingUtilitySet psu = Set<PowerSavingUtilitySet>("Power Saving Utility");
+            psu.SetEvent += (s, e) => Interlocked.Increment(ref heard[4]);
+            ApplicationButtonSet buttons = Set<ApplicationButtonSet>("Application Button Utility");
+            buttons.SetEvent += (s, e) => Interlocked.Increment(ref heard[5]);
+            ImpersonaterSet impersonater = Set<ImpersonaterSet>("Impersonater");
+            impersonater.SetEvent += (s, e) => Interlocked.Increment(ref heard[6]);
+            IEventChannel[] sets = { fan, sensor, system, wireless, psu, buttons, impersonater };
+            foreach (IEventChannel set in sets)
+            {
+                Assert.True(set.setEventChannelState(true));
+                Assert.True(set.setEventChannelState(false));
+                Assert.True(set.setEventChannelState(true));
+            }
+
+            File.AppendAllText(CBlMDevMgObjClass.EventsFile, "Fan 1,SwitchedToEnergySavingMode\nShockSensor 1,HarddiscParked\n"
+                + "System 1,DevicesModeswitchFailed\nWLAN 1,SwitchedOff\nButton1,pressed\n");
+            Assert.True(SpinWait.SpinUntil(() => Array.TrueForAll(heard, n => n > 0), 5000));
+            Thread.Sleep(500);
+            // the impersonater hears both the sensor and the system
+            Assert.Equal(new[] { 1, 1, 1, 1, 1, 1, 2 }, heard);
+            foreach (IEventChannel set in sets)
+                set.setEventChannelState(false);
+        }
+
+        [Fact]
         public void ARefusedRegistrationLeavesTheChannelClosedAndNothingRegistered()
         {
             // a second fan and system device, so that in every class a device follows the refused one

@@ -254,9 +254,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                             }
                         }
                     }
-                    // The handler is attached even when registration failed. Calling open again
-                    // after a failure adds a second subscription, and every event is then
-                    // forwarded twice.
+                    // The handler is removed before it is attached, so opening again after a close
+                    // or a failed open keeps one subscription.
+                    this._comAdapterOfSet.COMAdapterGeneralEvent -=
+                        new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
                     this._comAdapterOfSet.COMAdapterGeneralEvent +=
                         new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
                     

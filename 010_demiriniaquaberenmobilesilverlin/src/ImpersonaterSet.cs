@@ -269,9 +269,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                         }
                     }
 
-                    // The handler is added on every successful open call, even when registration
-                    // failed, and closing never removes it; reopening after a close adds a second
-                    // handler, so events are then forwarded twice.
+                    // The handler is removed before it is added, and closing never removes it, so
+                    // reopening after a close or a failed open keeps one handler.
+                    _comAdapterOfSet.COMAdapterGeneralEvent -= new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
                     _comAdapterOfSet.COMAdapterGeneralEvent += new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
 
                     // With no matching devices or events, no registration runs, the flag stays

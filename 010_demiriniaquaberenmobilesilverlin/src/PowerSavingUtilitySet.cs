@@ -333,9 +333,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                         }
                     }
 
-                    // The handler is attached even when registration failed. Events are only
-                    // forwarded while EventChannelOpenedState is true, so nothing is bubbled in
-                    // that case.
+                    // The handler is removed before it is attached, so it is attached once however
+                    // often the channel is opened. Events are only forwarded while
+                    // EventChannelOpenedState is true.
+                    _comAdapterOfSet.COMAdapterGeneralEvent -=
+                        new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
                     _comAdapterOfSet.COMAdapterGeneralEvent +=
                         new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
 

@@ -91,7 +91,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                             }
                         }
                     }
-                    // declare event Handler
+                    // declare event Handler, once however often the channel is opened
+                    _comAdapterOfSet.COMAdapterGeneralEvent -= new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
                     _comAdapterOfSet.COMAdapterGeneralEvent += new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
 
                     if (SetEventChannelState == true)

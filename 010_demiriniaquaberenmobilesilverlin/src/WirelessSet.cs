@@ -237,9 +237,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                         }
                     }
 
-                    // The handler is attached on every open, whether registration succeeded or
-                    // not, and close never detaches it. Repeated open/close cycles therefore add
-                    // duplicate handlers.
+                    // The handler is removed before it is attached, and close never detaches it,
+                    // so repeated open/close cycles keep one handler.
+                    _comAdapterOfSet.COMAdapterGeneralEvent -=
+                        new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
                     _comAdapterOfSet.COMAdapterGeneralEvent += 
                         new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
                     if (returnValue) {//all events were registered successfully
