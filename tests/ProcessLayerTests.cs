@@ -56,6 +56,10 @@ namespace Silverline2.Tests
             Assert.True(sensor.SetGSensorSettingValue(3, false));
             Assert.Equal("YES", devices.getPropertyValueByName("ShockSensor 1", "ProtectionEnabled"));
             Assert.Equal(3, Set<GSensorSet>("Shock Sensor Utility").GetGSensorSettingValue(true));
+
+            // with no sensor present the level reads as off
+            File.WriteAllText(CBlMDevMgObjClass.DataFile, File.ReadAllText(CBlMDevMgObjClass.DataFile).Replace("SHOCK_SENSOR", "NONE"));
+            Assert.Equal(0, sensor.GetGSensorSettingValue(false));
         }
 
         [Fact]

@@ -376,7 +376,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
             const String GSENSOR_SETTING_ATTRIBUTE = "Sensitivity";
 
             String[] allDevicesOfGSensorClass = _comAdapterOfSet.getAllDevicesOfClass(_classOfSet);
-            String s = _comAdapterOfSet.getPropertyValueByName(allDevicesOfGSensorClass[0], GSENSOR_SETTING_ATTRIBUTE);
+            String s = allDevicesOfGSensorClass.Length > 0 ? _comAdapterOfSet.getPropertyValueByName(allDevicesOfGSensorClass[0], GSENSOR_SETTING_ATTRIBUTE) : String.Empty;
 
             if (s == String.Empty)
             {
