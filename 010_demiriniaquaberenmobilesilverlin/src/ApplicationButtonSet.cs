@@ -1342,9 +1342,6 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             else
                 LogManager.Debug(this, "Writing properties of profile: " + nameOfProfile + " sucessfull!");
 
-            // The result of the adapter call is only logged. This method always returns true, so
-            // callers see part2 as true whatever the write did.
-            success = true;
             return success;
         }
 
