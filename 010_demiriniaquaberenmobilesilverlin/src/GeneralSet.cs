@@ -97,9 +97,6 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                 // closed channel is harmless.
                 this._comAdapterOfSet.COMAdapterGeneralEvent -= new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
                 EventChannelOpenedState = false;
-                // Closing always reports true and overwrites the result of unregistering at the
-                // COM-Adapter, so an unregister failure is not visible to the caller.
-                eventChannelState = true;
             }
             return eventChannelState;
         }
