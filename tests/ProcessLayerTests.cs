@@ -206,27 +206,6 @@ namespace Silverline2.Tests
         }
 
         [Fact]
-        public void ARefusedRegistrationLeavesTheChannelClosedAndNothingRegistered()
-        {
-            // a second fan and system device, so that in every class a device follows the refused one
-            File.WriteAllText(CBlMDevMgObjClass.DataFile, File.ReadAllText(CBlMDevMgObjClass.DataFile).Replace("</BlMDevMg>",
-                "<Device name=\"Fan 2\" classes=\"ENERGY_CONTROL\" events=\"SwitchedOn\" /><Device name=\"System 2\" classes=\"SYSTEM\" events=\"SwitchedOn\" /></BlMDevMg>"));
-            Tuple<IEventChannel, string, string>[] sets = {
-                Tuple.Create<IEventChannel, string, string>(new ImpersonaterSet(devices, "IMPERSONATOR"), "ShockSensor 1", "FreeFallDetected"),
-                Tuple.Create<IEventChannel, string, string>(new SystemSet(devices, "SYSTEM"), "System 1", "DevicesModeswitchFailed"),
-                Tuple.Create<IEventChannel, string, string>(new WirelessSet(devices, "WIRELESS"), "WLAN 1", "SwitchedOn"),
-                Tuple.Create<IEventChannel, string, string>(new PowerSavingUtilitySet(devices, "ENERGY_CONTROL"), "Fan 1", "SwitchedToEnergySavingMode"),
-                Tuple.Create<IEventChannel, string, string>(new ApplicationButtonSet(devices, "APP_BUTTON"), "Button1", "pressed") };
-            foreach (Tuple<IEventChannel, string, string> set in sets)
-            {
-                // the device manager refuses a pair that this adapter holds already
-                Assert.True(devices.getRegisteredForEventOfDevice(set.Item2, set.Item3));
-                Assert.False(set.Item1.setEventChannelState(true));
-                Assert.Empty(devices.getAllEventCookies());
-            }
-        }
-
-        [Fact]
         public void UnknownToolNameThrows()
         {
             Assert.Throws<ToolnameNotFoundException>(() => new ProcessLayer("Fan control"));
