@@ -250,13 +250,14 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                                 overallSuccess = _comAdapterOfSet.getUnregisteredForAllEventsOfAllDevices();
 
                                 overallSuccess = false;
-                                break;
+                                return false;
                             }
                         }
                     }
-                    // The handler is attached even when registration failed. Calling open again
-                    // after a failure adds a second subscription, and every event is then
-                    // forwarded twice.
+                    // The handler is removed before it is attached, so opening again after a close
+                    // or a failed open keeps one subscription.
+                    this._comAdapterOfSet.COMAdapterGeneralEvent -=
+                        new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
                     this._comAdapterOfSet.COMAdapterGeneralEvent +=
                         new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
                     
@@ -1341,9 +1342,6 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             else
                 LogManager.Debug(this, "Writing properties of profile: " + nameOfProfile + " sucessfull!");
 
-            // The result of the adapter call is only logged. This method always returns true, so
-            // callers see part2 as true whatever the write did.
-            success = true;
             return success;
         }
 

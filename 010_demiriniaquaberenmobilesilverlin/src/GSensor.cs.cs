@@ -95,11 +95,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                             {
                                 SetEventChannelState = _comAdapterOfSet.getUnregisteredForAllEventsOfAllDevices();
                                 SetEventChannelState = false;
-                                break;
+                                return false;
                             }
                         }
                     }
-                    // declare event Handler
+                    // declare event Handler, once however often the channel is opened
+                    _comAdapterOfSet.COMAdapterGeneralEvent -= new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
                     _comAdapterOfSet.COMAdapterGeneralEvent += new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
 
                     if (SetEventChannelState == true)
@@ -375,7 +376,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
             const String GSENSOR_SETTING_ATTRIBUTE = "Sensitivity";
 
             String[] allDevicesOfGSensorClass = _comAdapterOfSet.getAllDevicesOfClass(_classOfSet);
-            String s = _comAdapterOfSet.getPropertyValueByName(allDevicesOfGSensorClass[0], GSENSOR_SETTING_ATTRIBUTE);
+            String s = allDevicesOfGSensorClass.Length > 0 ? _comAdapterOfSet.getPropertyValueByName(allDevicesOfGSensorClass[0], GSENSOR_SETTING_ATTRIBUTE) : String.Empty;
 
             if (s == String.Empty)
             {

@@ -325,18 +325,19 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                             if (result == false)
                             {
                                 // When a single registration fails, every registration is dropped
-                                // and the remaining events of this device are skipped; result is
-                                // forced to false for that device.
+                                // and the registration ends; the channel stays closed.
                                 result = _comAdapterOfSet.getUnregisteredForAllEventsOfAllDevices();
                                 result = false;
-                                break;
+                                return false;
                             }
                         }
                     }
 
-                    // The handler is attached even when registration failed. Events are only
-                    // forwarded while EventChannelOpenedState is true, so nothing is bubbled in
-                    // that case.
+                    // The handler is removed before it is attached, so it is attached once however
+                    // often the channel is opened. Events are only forwarded while
+                    // EventChannelOpenedState is true.
+                    _comAdapterOfSet.COMAdapterGeneralEvent -=
+                        new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
                     _comAdapterOfSet.COMAdapterGeneralEvent +=
                         new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
 

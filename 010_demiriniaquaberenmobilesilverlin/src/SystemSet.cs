@@ -87,11 +87,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                             {
                                 SetEventChannelState = _comAdapterOfSet.getUnregisteredForAllEventsOfAllDevices();
                                 SetEventChannelState = false;
-                                break;
+                                return false;
                             }
                         }
                     }
-                    // declare event Handler
+                    // declare event Handler, once however often the channel is opened
+                    _comAdapterOfSet.COMAdapterGeneralEvent -= new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
                     _comAdapterOfSet.COMAdapterGeneralEvent += new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
 
                     if (SetEventChannelState == true)
