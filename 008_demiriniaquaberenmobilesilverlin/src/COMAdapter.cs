@@ -1207,10 +1207,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
         }
 
         /// <summary>
-        /// Asks the server to drop the sink for this cookie and, on success, removes every local
-        /// key whose stored value equals the cookie text. Cookies are compared as strings, so the
-        /// cookie is matched in the decimal form that ToString gives when it is stored at
-        /// registration.
+        /// Asks the server to drop the sink for this cookie and, on success, removes the cookie
+        /// text from the local key that holds it; the key's other cookies stay. Cookies are
+        /// compared as strings, so the cookie is matched in the decimal form that ToString gives
+        /// when it is stored at registration.
         /// </summary>
         public Boolean getUnregisteredForEventOfDeviceByEventCookie(Int32 cookieOfEvent)
         {
@@ -1251,7 +1251,13 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
                         key = this.eventCookies.Keys[index];
 
                         if (val == cookieOfEvent.ToString())
+                        {
+                            // Remove drops the whole key, so its other cookies are added back.
                             this.eventCookies.Remove(key);
+                            foreach (String other in strings)
+                                if (other != val)
+                                    this.eventCookies.Add(key, other);
+                        }
                     }
                 }
 
