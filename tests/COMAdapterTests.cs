@@ -43,5 +43,15 @@ namespace Silverline2.Tests
             Assert.True(devices.getUnregisteredForAllEventsOfAllDevices());
             Assert.Empty(devices.getAllEventCookies());
         }
+
+        [Fact]
+        public void IntegerPropertySetToTextThatIsNoInt32FailsWithItsStatus()
+        {
+            Assert.False(devices.setPropertyValueByName("Fan 1", "Level", "high"));
+            Assert.Equal(COMAdapter.E_COM_ADAPTER_STATUS.eMethodHasThrownException, devices.ComAdapterStatus);
+            Assert.False(devices.setPropertyValueByName("Fan 1", "Level", "99999999999"));
+            Assert.IsType<OverflowException>(devices.ComAdapterException);
+            Assert.Equal("2", devices.getPropertyValueByName("Fan 1", "Level"));
+        }
     }
 }

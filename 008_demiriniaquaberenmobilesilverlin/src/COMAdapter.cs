@@ -808,7 +808,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
         /// Looks up the current value's type first. That lookup is a separate server call that
         /// overwrites the adapter status, and the status seen afterwards is the one from the set.
         /// The text is then converted to match the type, so the server receives the same boxed type
-        /// it reports.
+        /// it reports. Text that does not convert gives false, with the exception in the status.
         /// </summary>
         public Boolean setPropertyValueByName(String nameOfDevice,
                                               String nameOfProperty,
@@ -823,50 +823,51 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
             // the value is sent as the original string.
             E_COM_PROP_TYPE propertyType = getPropertyTypeByName(nameOfDevice,
                                                                  nameOfProperty);
-            if (propertyType == E_COM_PROP_TYPE.eInt)
-            {
-                de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogManager.Debug(this,
-                                                                                         "Property of type int found.");
-                
-                // cast from String to Int32
-                Int32 intValueOfProperty = Int32.Parse(valueOfProperty);
-
-                // write back value as Int32
-                propertyValues = new Object[1] {intValueOfProperty};
-            }
-            else if (propertyType == E_COM_PROP_TYPE.eString)
-            {
-                de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogManager.Debug(this,
-                                                                                         "Property of type string found.");
-            
-                // cast from String to String
-                String stringValueOfProperty = valueOfProperty;
-
-                // write back value as String
-                propertyValues = new Object[1] { stringValueOfProperty };
-            }
-            else if (propertyType == E_COM_PROP_TYPE.eLong)
-            {
-                de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogManager.Debug(this,
-                                                                                         "Property of type long found.");
-            
-                // cast from String to Int64
-                Int64 longValueOfProperty = Int64.Parse(valueOfProperty);
-
-                // write back value as Int64
-                propertyValues = new Object[1] { longValueOfProperty };
-            }
-            else if (propertyType == E_COM_PROP_TYPE.eObject)
-            {
-                de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogManager.Debug(this,
-                                                                                        "Property of type object found.");
-                Object objectValueOfProperty = (Object)valueOfProperty;
-                propertyValues = new Object[1] { objectValueOfProperty };
-            }
-
-            // result becomes true only for eSuccess; a thrown call leaves it false.
+            // result becomes true only for eSuccess; text that does not convert to the type, or a
+            // thrown call, leaves it false.
             try
             {
+                if (propertyType == E_COM_PROP_TYPE.eInt)
+                {
+                    de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogManager.Debug(this,
+                                                                                             "Property of type int found.");
+                
+                    // cast from String to Int32
+                    Int32 intValueOfProperty = Int32.Parse(valueOfProperty);
+
+                    // write back value as Int32
+                    propertyValues = new Object[1] {intValueOfProperty};
+                }
+                else if (propertyType == E_COM_PROP_TYPE.eString)
+                {
+                    de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogManager.Debug(this,
+                                                                                             "Property of type string found.");
+            
+                    // cast from String to String
+                    String stringValueOfProperty = valueOfProperty;
+
+                    // write back value as String
+                    propertyValues = new Object[1] { stringValueOfProperty };
+                }
+                else if (propertyType == E_COM_PROP_TYPE.eLong)
+                {
+                    de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogManager.Debug(this,
+                                                                                             "Property of type long found.");
+            
+                    // cast from String to Int64
+                    Int64 longValueOfProperty = Int64.Parse(valueOfProperty);
+
+                    // write back value as Int64
+                    propertyValues = new Object[1] { longValueOfProperty };
+                }
+                else if (propertyType == E_COM_PROP_TYPE.eObject)
+                {
+                    de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogManager.Debug(this,
+                                                                                            "Property of type object found.");
+                    Object objectValueOfProperty = (Object)valueOfProperty;
+                    propertyValues = new Object[1] { objectValueOfProperty };
+                }
+
                 ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.DevicePropertiesSet(nameOfDevice,
                                                                                      ref propertyNames,
                                                                                      ref propertyValues);
