@@ -952,8 +952,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
         }
 
         /// <summary>
-        /// The cast runs even when the call failed. In that case infoAccess is still a plain new
-        /// Object(), and unboxing it as UInt32 throws InvalidCastException to the caller. On
+        /// The cast runs even when the call failed. A call that fails or throws without writing
+        /// infoAccess leaves the boxed eUnknown placed there before it, so eUnknown is returned. On
         /// success the server must box the value as UInt32 for the cast to work.
         /// </summary>
         public E_COM_PROP_ACCESS_TYPE getPropertyAccessByName(String nameOfDevice,
@@ -964,7 +964,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
             E_MOBILE_DEVICE_STATUS ret = E_MOBILE_DEVICE_STATUS.eNoActionDoneOnDevice;
             object infoDesc = new Object[0];
             object infoValues = new Object();
-            object infoAccess = new Object();
+            object infoAccess = (UInt32)E_COM_PROP_ACCESS_TYPE.eUnknown;
             object infoValueSet = new Object();
 
             try
@@ -992,8 +992,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
         }
 
         /// <summary>
-        /// Same shape as getPropertyAccessByName. The UInt32 unboxing of infoValueSet throws if the
-        /// call failed, or if the server boxed a different type.
+        /// Same shape as getPropertyAccessByName: a failed call that writes nothing leaves the boxed
+        /// eUnknown in infoValueSet. The UInt32 unboxing throws if the server boxed a different type.
         /// </summary>
         public E_COM_PROP_VALUESET_TYPE getPropertyValueSetTypeByName(String nameOfDevice,
                                                                       String nameOfProperty)
@@ -1004,7 +1004,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
             object infoDesc = new Object[0];
             object infoValues = new Object();
             object infoAccess = new Object();
-            object infoValueSet = new Object();
+            object infoValueSet = (UInt32)E_COM_PROP_VALUESET_TYPE.eUnknown;
 
             try
             {
