@@ -197,9 +197,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
         /// <summary>
         /// Handler for the server's fire callback. It forwards every device event unchanged to
-        /// COMAdapterGeneralEvent. The event is raised without a null check, so at least one
-        /// subscriber must be attached before any sink is registered; otherwise a
-        /// NullReferenceException propagates back into the callback.
+        /// COMAdapterGeneralEvent. An event that arrives while no subscriber is attached is only
+        /// logged.
         /// </summary>
         private void comAdapter_Fire(System.String nameOfDevice,
                                      System.String nameOfEvent,
@@ -213,10 +212,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             // Runs subscribers synchronously on whatever thread the COM server uses for the
             // callback. A slow subscriber delays the LEAVE log line and the return to the server.
-            COMAdapterGeneralEvent(nameOfDevice,
-                                   nameOfEvent,
-                                   valueOfEvent,
-                                   cookieOfEvent);
+            if (null != COMAdapterGeneralEvent)
+                COMAdapterGeneralEvent(nameOfDevice,
+                                       nameOfEvent,
+                                       valueOfEvent,
+                                       cookieOfEvent);
 
             de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogManager.Debug(this, "[LEAVE comAdapter_Fire] Device: " + nameOfDevice +
                                                                                           " Event: " + nameOfEvent +
@@ -268,10 +268,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
             // set above is kept.
             if(ret != E_MOBILE_DEVICE_STATUS.eSuccess)
             {
-                // If a previous call threw and this call returns non-success without throwing, the
-                // status is not refreshed here and still reads eMethodHasThrownException. Only a
-                // success resets it.
-                if (this.comAdapterStatus != E_COM_ADAPTER_STATUS.eMethodHasThrownException)
+                // Only a call that has not thrown gets eMethodHasNoSuccess, even if an earlier
+                // call threw.
+                if (null == ex)
                 {
                     this.comAdapterStatus = E_COM_ADAPTER_STATUS.eMethodHasNoSuccess;
 
@@ -753,8 +752,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
         }
 
         /// <summary>
-        /// Only String and Int32 values are converted. A property whose value has another type,
-        /// such as Int64, returns String.Empty, the same as an unknown property or a failed call.
+        /// Only String, Int32 and Int64 values are converted. A property whose value has another
+        /// type returns String.Empty, the same as an unknown property or a failed call.
         /// </summary>
         public String getPropertyValueByName(String nameOfDevice,
                                              String nameOfProperty)
@@ -791,13 +790,16 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
                 if (position >= 0)
                 {
-                    // The two type tests are independent ifs, not else-if; at most one can match a
+                    // The type tests are independent ifs, not else-if; at most one can match a
                     // given boxed value.
                     if (obpropertyValues[position] is String)
                         result = (String)(obpropertyValues[position]);
 
                     if (obpropertyValues[position] is Int32)
                         result = ((Int32)(obpropertyValues[position])).ToString();
+
+                    if (obpropertyValues[position] is Int64)
+                        result = ((Int64)(obpropertyValues[position])).ToString();
                 }
            }
 
@@ -1343,10 +1345,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
         }
 
         /// <summary>
-        /// Returns one cookie per key, taken from the first value stored under that key. If a key
-        /// holds several cookies, only values[0] is returned here. For example, two registrations
-        /// of "Key1,pressed" yield one entry, not two. Int32.Parse throws if a stored value is not
-        /// numeric; only cookie.ToString() values are ever added.
+        /// Returns every stored cookie: first the first value of each key, then the further values
+        /// of keys that hold several cookies. For example, two registrations of "Key1,pressed"
+        /// yield two entries. Int32.Parse throws if a stored value is not numeric; only
+        /// cookie.ToString() values are ever added.
         /// </summary>
         public Int32[] getAllEventCookies()
         {
@@ -1360,6 +1362,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
                 String[] values = this.eventCookies.GetValues(i);
 
                 eventCookies[i] = Int32.Parse(values[0]);
+
+                for (Int32 j = 1; j < values.Length; j++)
+                {
+                    Array.Resize(ref eventCookies, eventCookies.Length + 1);
+                    eventCookies[eventCookies.Length - 1] = Int32.Parse(values[j]);
+                }
             }
 
             return eventCookies;
@@ -1505,10 +1513,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
         }
 
         /// <summary>
-        /// Collects the names and values for one device from the parallel profile arrays. The fixed
-        /// buffers hold 32 entries, so a device with more than 32 properties in the profile throws
-        /// IndexOutOfRangeException. The buffers are trimmed to the real count at the end, so an
-        /// absent device gives two empty arrays.
+        /// Collects the names and values for one device from the parallel profile arrays. The
+        /// buffers start with 32 entries and take the profile's length once it is read. They are
+        /// trimmed to the real count at the end, so an absent device gives two empty arrays.
         /// </summary>
         private void getAllPropertyListsByDeviceNameOfEventProfile(String nameOfEventProfile,
                                                                    String nameOfDevice,
@@ -1564,6 +1571,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
                 devices                         = Array.ConvertAll<object, String>(obDevices,
                                                                                    ObjectToString);
 
+                Array.Resize(ref propertyNames, devices.Length);
+                Array.Resize(ref propertyValues, devices.Length);
+
                 for (int i = 0; i < devices.Length; i++)
                 {
                     if (devices[i] == nameOfDevice)
@@ -1577,7 +1587,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
                 }
             }
 
-            // Resizing to valueCount drops the unused tail of the 32-slot buffers.
+            // Resizing to valueCount drops the unused tail of the buffers.
             Array.Resize(ref propertyNames, valueCount);
             Array.Resize(ref propertyValues, valueCount);
         }
