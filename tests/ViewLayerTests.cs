@@ -29,6 +29,11 @@ namespace Silverline2.Tests
         {
             return (++count).ToString();
         }
+
+        public string Twice(int value)
+        {
+            return (2 * value).ToString();
+        }
     }
 
     public class ViewLayerTests
@@ -122,6 +127,22 @@ namespace Silverline2.Tests
                 button.PerformClick();
                 Assert.Equal("2", ((Label)view.getItemById(13).component).Text);
                 Assert.Equal("Hello World", ((Label)view.getItemById(21).component).Text);
+            }
+            finally
+            {
+                view.Close();
+            }
+        }
+
+        [Fact]
+        public void ClickWithAnArgumentOrConditionSourceThatGivesNothingRunsNoMethod()
+        {
+            GUIViewLayer view = Open("ViewLayer", "en-US");
+            try
+            {
+                // Twice(int) gets the button's empty Tag; Count's condition names a property nothing has
+                ((Button)view.getItemById(15).component).PerformClick();
+                Assert.Equal("", ((Label)view.getItemById(13).component).Text);
             }
             finally
             {

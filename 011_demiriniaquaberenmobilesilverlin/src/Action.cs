@@ -484,14 +484,14 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 if (condValue == null)
                     condValue = this.conditionValue;
 
-                // sourceValue is assumed to be non-null. A null value here throws
-                // NullReferenceException, which is not caught.
-                result = sourceValue.Equals(condValue);
+                // A source value that cannot be read (null) meets no condition.
+                result = sourceValue != null && sourceValue.Equals(condValue);
 
                 // extra check for different value types but equal string values
                 try
                 {
                     if (!result
+                        && sourceValue != null
                         && sourceValue.GetType().GetMethod("ToString", new Type[] { }) != null
                         && condValue.GetType().GetMethod("ToString", new Type[] { }) != null
                         && sourceValue.ToString().Equals(condValue.ToString()))
@@ -572,11 +572,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                     try
                     {
                         // Converts the argument to the parameter type; for example, "8" becomes
-                        // int 8. A value that is not IConvertible throws InvalidCastException,
-                        // which escapes this method because only FormatException is caught.
+                        // int 8. A value that does not convert (null for a value type, text that is
+                        // no number, a number out of range) is logged and the method is not called.
                         parameter = new object[] { Convert.ChangeType(argValue, parameterInfos[0].ParameterType) };
                     }
-                    catch (FormatException e)
+                    catch (Exception e)
                     {
                         presentation.Diagnostics.LogManager.Error(this,
                             "Invalid cast for argument of method " + method + ".",
