@@ -151,6 +151,40 @@ namespace Silverline2.Tests
         }
 
         [Fact]
+        public void SubWindowButtonActsOnItsOwnWindow()
+        {
+            GUIViewLayer view = Open("ViewLayer", "en-US");
+            Form subWindow = (Form)view.getSubwindowComponents()[0].component;
+            try
+            {
+                subWindow.Show();
+                ((Button)view.getItemById(51).component).PerformClick();
+                Assert.False(subWindow.Visible);
+                Assert.True(view.Visible);
+            }
+            finally
+            {
+                subWindow.Close();
+                view.Close();
+            }
+        }
+
+        [Fact]
+        public void ReadingTheConfigAgainReplacesItsItemsActionsAndListeners()
+        {
+            Config config = new Config();
+            using (Form form = new Form())
+            {
+                config.mainWindow.component = form;
+                config.readConfig(Path.Combine(dir, "ViewLayer_en.xml"));
+                int[] first = { config.mainWindow.controlItems.Count, config.mainWindow.componentItems.Count, config.actions.Count, config.listeners.Count };
+                config.readConfig(Path.Combine(dir, "ViewLayer_en.xml"), 1);
+                Assert.Equal(first, new[] { config.mainWindow.controlItems.Count, config.mainWindow.componentItems.Count, config.actions.Count, config.listeners.Count });
+                Assert.All(config.actions, action => Assert.Same(config.items[action.ownerItem.id], action.ownerItem));
+            }
+        }
+
+        [Fact]
         public void ListenerReceivesADeviceEventFromAnotherThread()
         {
             GUIViewLayer view = Open("ViewLayer", "en-US");

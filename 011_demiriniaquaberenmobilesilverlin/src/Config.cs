@@ -207,6 +207,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
 
             eventQueue = iter.Current.GetAttribute("event-queue", "");
             m_items = new Dictionary<int, Item>();
+            // A second read starts again from empty lists, so the reused main window gets no
+            // duplicate children and no actions or listeners of the old items remain.
+            mainWindow.controlItems.Clear();
+            mainWindow.componentItems.Clear();
+            m_actions.Clear();
+            m_listerers.Clear();
 
             // If no matching main window exists, the id attribute is empty and int.Parse throws.
             // The process then logs the error and exits with code 0.
@@ -731,6 +737,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                     new ItemContainer(navigator.GetAttribute("type", ""));
                 subWindow.id = int.Parse(navigator.GetAttribute("id", ""));
                 m_items.Add(subWindow.id, subWindow);
+                // Like the main window, a sub-window is its own top item, which its items copy.
+                subWindow.topItem = subWindow;
 
                 readProperties(
                     subWindow,
