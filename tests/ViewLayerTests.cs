@@ -36,6 +36,15 @@ namespace Silverline2.Tests
         }
     }
 
+    public class NavigatingHtmlComponent : HtmlComponent
+    {
+        // what the browser engine reports after following a link
+        public void Navigated(string url)
+        {
+            OnNavigated(new WebBrowserNavigatedEventArgs(new Uri(url)));
+        }
+    }
+
     public class ViewLayerTests
     {
         private static readonly string dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ViewLayerConfigs");
@@ -100,6 +109,8 @@ namespace Silverline2.Tests
                 Assert.Same(view.getItemById(20).component, inPanel.Parent);
                 Assert.Equal(220, inPanel.Width);
                 Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), inPanel.ForeColor.ToArgb());
+                // "#RRGGBBAA"
+                Assert.Equal(Color.FromArgb(0x44, 0x11, 0x22, 0x33), ((Label)view.getItemById(13).component).ForeColor);
 
                 Form subWindow = (Form)view.getSubwindowComponents()[0].component;
                 Button ok = (Button)view.getItemById(51).component;
@@ -182,6 +193,24 @@ namespace Silverline2.Tests
                 Assert.Equal(first, new[] { config.mainWindow.controlItems.Count, config.mainWindow.componentItems.Count, config.actions.Count, config.listeners.Count });
                 Assert.All(config.actions, action => Assert.Same(config.items[action.ownerItem.id], action.ownerItem));
             }
+        }
+
+        [Fact]
+        public void HtmlComponentWithoutListenersNavigatesAndSetsNoControlPropertyAsAttribute()
+        {
+            using (NavigatingHtmlComponent html = new NavigatingHtmlComponent())
+            {
+                html.htmlPages["page.html"] = "<html><body>Page</body></html>";
+                html.Navigated("about:blankpage.html");
+                html.Navigated("http://www.example.com/");
+                Assert.False(html.setProperty("Text", "changed"));
+            }
+        }
+
+        [Fact]
+        public void ComponentIsCreatedWithACreationParameter()
+        {
+            Assert.IsType<Label>(Item.getDynamicObject("System.Windows.Forms.Label", "label"));
         }
 
         [Fact]

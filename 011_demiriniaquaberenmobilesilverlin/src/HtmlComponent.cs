@@ -103,11 +103,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
             if (htmlString != string.Empty) {
                 // The internal event is raised before DocumentText is replaced, so handlers can
                 // still see the document that was showing before the new page.
-                WebBrowserNavigatedInternalEventEvent(sender, new WebBrowserNavigatedEventArgs(new Uri(args.Url, localPath)));
+                if (WebBrowserNavigatedInternalEventEvent != null)
+                    WebBrowserNavigatedInternalEventEvent(sender, new WebBrowserNavigatedEventArgs(new Uri(args.Url, localPath)));
                 this.DocumentText = htmlString;
             } else {
                 //Wenn die Seite nicht die Blankseite ist, ein Event ausloesen
-                if (args.Url.LocalPath != preHTML)
+                if (args.Url.LocalPath != preHTML && WebBrowserNavigatedExternalEventEvent != null)
                     WebBrowserNavigatedExternalEventEvent(sender, new WebBrowserNavigatedEventArgs(new Uri(args.Url, localPath)));
             }
            
@@ -170,11 +171,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
         }
 
         /// <summary>
-        /// The attribute is written only when getProperty found something for the name. When it
-        /// returns false, nothing has changed.
+        /// The attribute is written only for a name of the form "elementId.attribute" for which
+        /// getProperty found something. When it returns false, nothing has changed.
         /// </summary>
         public bool setProperty(string pname, object value) {
-            if (this.getProperty(pname) != null) {
+            if (pname.Contains(".") && this.getProperty(pname) != null) {
                 HtmlElement he;
                 he = Document.GetElementById(pname.Split('.')[0]);
                 he.SetAttribute(pname.Split('.')[1], value.ToString());
@@ -394,7 +395,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                         int gruen = b[2] * 16 + b[3];
                         int blau = b[4] * 16 + b[5];
                         int alpha = b[6] * 16 + b[7];
-                        c = Color.FromArgb(rot, gruen, blau, alpha);
+                        c = Color.FromArgb(alpha, rot, gruen, blau);
                     }
                 } else {
                     // Without a leading '#', the text is taken as a known colour name, for example
@@ -878,7 +879,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                     System.Runtime.Remoting.ObjectHandle objectHandle = Activator.CreateInstance(assemblyFullName, type);
                     return objectHandle.Unwrap();
                 } else {
-                    Type returnType = Type.GetType(System.Reflection.Assembly.CreateQualifiedName(filePath, type));
+                    Type returnType = Type.GetType(System.Reflection.Assembly.CreateQualifiedName(assemblyFullName, type));
                     return Activator.CreateInstance(returnType);
                 }
 
