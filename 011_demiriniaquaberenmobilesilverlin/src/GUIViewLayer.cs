@@ -387,8 +387,13 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 return true;
             }
 
-            // The event name comes from configuration; GetEvent returns null for an unknown name.
+            // The event name comes from configuration; GetEvent returns null for an unknown name,
+            // and such an action is not wired.
             EventInfo eventInfo = action.ownerItem.component.GetType().GetEvent(action.invokingEvent);
+            if (eventInfo == null)
+            {
+                return false;
+            }
 
             Object handler;
             // Chosen by the simple name of the delegate type, so each supported signature needs

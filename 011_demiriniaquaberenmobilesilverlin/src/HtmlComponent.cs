@@ -285,7 +285,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                     result = getProperty(component, pname);
                 }
             } catch (Exception exc) {
-                Diagnostics.LogManager.Error(this, "getProperty(): Property '" + pname + "' wasn't found for item with id '" + id + "' of type '" + this.component.GetType() + ".", exc);
+                Diagnostics.LogManager.Error(this, "getProperty(): Property '" + pname + "' wasn't found for item with id '" + id + "' of type '" + (this.component == null ? null : this.component.GetType()) + ".", exc);
                 result = null;
             }
             return result;
@@ -825,7 +825,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                         InvokeMember(pname.Split('.')[0],
                         System.Reflection.BindingFlags.GetField | System.Reflection.BindingFlags.GetProperty,
                         null, current, null);
-                pname = pname.Split('.')[1];
+                pname = pname.Substring(pname.IndexOf('.') + 1);
                 current = result;
             }
 

@@ -70,7 +70,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             {
                 LogManager.Error(String.Empty, "Validator: Configfile not exists");
             }
-            else if (!File.Exists("sl2tools.xsd"))
+            else if (!File.Exists(applicationPath + "sl2tools.xsd"))
             {
                 LogManager.Error(String.Empty, "Validator: Schema not exists");
             }
