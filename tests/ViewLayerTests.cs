@@ -29,6 +29,20 @@ namespace Silverline2.Tests
         {
             return (++count).ToString();
         }
+
+        public string Twice(int value)
+        {
+            return (2 * value).ToString();
+        }
+    }
+
+    public class NavigatingHtmlComponent : HtmlComponent
+    {
+        // what the browser engine reports after following a link
+        public void Navigated(string url)
+        {
+            OnNavigated(new WebBrowserNavigatedEventArgs(new Uri(url)));
+        }
     }
 
     public class ViewLayerTests
@@ -95,6 +109,8 @@ namespace Silverline2.Tests
                 Assert.Same(view.getItemById(20).component, inPanel.Parent);
                 Assert.Equal(220, inPanel.Width);
                 Assert.Equal(Color.FromArgb(255, 0, 0).ToArgb(), inPanel.ForeColor.ToArgb());
+                // "#RRGGBBAA"
+                Assert.Equal(Color.FromArgb(0x44, 0x11, 0x22, 0x33), ((Label)view.getItemById(13).component).ForeColor);
 
                 Form subWindow = (Form)view.getSubwindowComponents()[0].component;
                 Button ok = (Button)view.getItemById(51).component;
@@ -127,6 +143,74 @@ namespace Silverline2.Tests
             {
                 view.Close();
             }
+        }
+
+        [Fact]
+        public void ClickWithAnArgumentOrConditionSourceThatGivesNothingRunsNoMethod()
+        {
+            GUIViewLayer view = Open("ViewLayer", "en-US");
+            try
+            {
+                // Twice(int) gets the button's empty Tag; Count's condition names a property nothing has
+                ((Button)view.getItemById(15).component).PerformClick();
+                Assert.Equal("", ((Label)view.getItemById(13).component).Text);
+            }
+            finally
+            {
+                view.Close();
+            }
+        }
+
+        [Fact]
+        public void SubWindowButtonActsOnItsOwnWindow()
+        {
+            GUIViewLayer view = Open("ViewLayer", "en-US");
+            Form subWindow = (Form)view.getSubwindowComponents()[0].component;
+            try
+            {
+                subWindow.Show();
+                ((Button)view.getItemById(51).component).PerformClick();
+                Assert.False(subWindow.Visible);
+                Assert.True(view.Visible);
+            }
+            finally
+            {
+                subWindow.Close();
+                view.Close();
+            }
+        }
+
+        [Fact]
+        public void ReadingTheConfigAgainReplacesItsItemsActionsAndListeners()
+        {
+            Config config = new Config();
+            using (Form form = new Form())
+            {
+                config.mainWindow.component = form;
+                config.readConfig(Path.Combine(dir, "ViewLayer_en.xml"));
+                int[] first = { config.mainWindow.controlItems.Count, config.mainWindow.componentItems.Count, config.actions.Count, config.listeners.Count };
+                config.readConfig(Path.Combine(dir, "ViewLayer_en.xml"), 1);
+                Assert.Equal(first, new[] { config.mainWindow.controlItems.Count, config.mainWindow.componentItems.Count, config.actions.Count, config.listeners.Count });
+                Assert.All(config.actions, action => Assert.Same(config.items[action.ownerItem.id], action.ownerItem));
+            }
+        }
+
+        [Fact]
+        public void HtmlComponentWithoutListenersNavigatesAndSetsNoControlPropertyAsAttribute()
+        {
+            using (NavigatingHtmlComponent html = new NavigatingHtmlComponent())
+            {
+                html.htmlPages["page.html"] = "<html><body>Page</body></html>";
+                html.Navigated("about:blankpage.html");
+                html.Navigated("http://www.example.com/");
+                Assert.False(html.setProperty("Text", "changed"));
+            }
+        }
+
+        [Fact]
+        public void ComponentIsCreatedWithACreationParameter()
+        {
+            Assert.IsType<Label>(Item.getDynamicObject("System.Windows.Forms.Label", "label"));
         }
 
         [Fact]

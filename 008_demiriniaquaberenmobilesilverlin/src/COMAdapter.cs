@@ -197,9 +197,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
         /// <summary>
         /// Handler for the server's fire callback. It forwards every device event unchanged to
-        /// COMAdapterGeneralEvent. The event is raised without a null check, so at least one
-        /// subscriber must be attached before any sink is registered; otherwise a
-        /// NullReferenceException propagates back into the callback.
+        /// COMAdapterGeneralEvent. An event that arrives while no subscriber is attached is only
+        /// logged.
         /// </summary>
         private void comAdapter_Fire(System.String nameOfDevice,
                                      System.String nameOfEvent,
@@ -213,10 +212,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             // Runs subscribers synchronously on whatever thread the COM server uses for the
             // callback. A slow subscriber delays the LEAVE log line and the return to the server.
-            COMAdapterGeneralEvent(nameOfDevice,
-                                   nameOfEvent,
-                                   valueOfEvent,
-                                   cookieOfEvent);
+            if (null != COMAdapterGeneralEvent)
+                COMAdapterGeneralEvent(nameOfDevice,
+                                       nameOfEvent,
+                                       valueOfEvent,
+                                       cookieOfEvent);
 
             de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogManager.Debug(this, "[LEAVE comAdapter_Fire] Device: " + nameOfDevice +
                                                                                           " Event: " + nameOfEvent +
@@ -268,10 +268,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
             // set above is kept.
             if(ret != E_MOBILE_DEVICE_STATUS.eSuccess)
             {
-                // If a previous call threw and this call returns non-success without throwing, the
-                // status is not refreshed here and still reads eMethodHasThrownException. Only a
-                // success resets it.
-                if (this.comAdapterStatus != E_COM_ADAPTER_STATUS.eMethodHasThrownException)
+                // Only a call that has not thrown gets eMethodHasNoSuccess, even if an earlier
+                // call threw.
+                if (null == ex)
                 {
                     this.comAdapterStatus = E_COM_ADAPTER_STATUS.eMethodHasNoSuccess;
 
@@ -753,8 +752,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
         }
 
         /// <summary>
-        /// Only String and Int32 values are converted. A property whose value has another type,
-        /// such as Int64, returns String.Empty, the same as an unknown property or a failed call.
+        /// Only String, Int32 and Int64 values are converted. A property whose value has another
+        /// type returns String.Empty, the same as an unknown property or a failed call.
         /// </summary>
         public String getPropertyValueByName(String nameOfDevice,
                                              String nameOfProperty)
@@ -791,13 +790,16 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
                 if (position >= 0)
                 {
-                    // The two type tests are independent ifs, not else-if; at most one can match a
+                    // The type tests are independent ifs, not else-if; at most one can match a
                     // given boxed value.
                     if (obpropertyValues[position] is String)
                         result = (String)(obpropertyValues[position]);
 
                     if (obpropertyValues[position] is Int32)
                         result = ((Int32)(obpropertyValues[position])).ToString();
+
+                    if (obpropertyValues[position] is Int64)
+                        result = ((Int64)(obpropertyValues[position])).ToString();
                 }
            }
 
@@ -808,7 +810,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
         /// Looks up the current value's type first. That lookup is a separate server call that
         /// overwrites the adapter status, and the status seen afterwards is the one from the set.
         /// The text is then converted to match the type, so the server receives the same boxed type
-        /// it reports.
+        /// it reports. Text that does not convert gives false, with the exception in the status.
         /// </summary>
         public Boolean setPropertyValueByName(String nameOfDevice,
                                               String nameOfProperty,
@@ -823,50 +825,51 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
             // the value is sent as the original string.
             E_COM_PROP_TYPE propertyType = getPropertyTypeByName(nameOfDevice,
                                                                  nameOfProperty);
-            if (propertyType == E_COM_PROP_TYPE.eInt)
-            {
-                de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogManager.Debug(this,
-                                                                                         "Property of type int found.");
-                
-                // cast from String to Int32
-                Int32 intValueOfProperty = Int32.Parse(valueOfProperty);
-
-                // write back value as Int32
-                propertyValues = new Object[1] {intValueOfProperty};
-            }
-            else if (propertyType == E_COM_PROP_TYPE.eString)
-            {
-                de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogManager.Debug(this,
-                                                                                         "Property of type string found.");
-            
-                // cast from String to String
-                String stringValueOfProperty = valueOfProperty;
-
-                // write back value as String
-                propertyValues = new Object[1] { stringValueOfProperty };
-            }
-            else if (propertyType == E_COM_PROP_TYPE.eLong)
-            {
-                de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogManager.Debug(this,
-                                                                                         "Property of type long found.");
-            
-                // cast from String to Int64
-                Int64 longValueOfProperty = Int64.Parse(valueOfProperty);
-
-                // write back value as Int64
-                propertyValues = new Object[1] { longValueOfProperty };
-            }
-            else if (propertyType == E_COM_PROP_TYPE.eObject)
-            {
-                de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogManager.Debug(this,
-                                                                                        "Property of type object found.");
-                Object objectValueOfProperty = (Object)valueOfProperty;
-                propertyValues = new Object[1] { objectValueOfProperty };
-            }
-
-            // result becomes true only for eSuccess; a thrown call leaves it false.
+            // result becomes true only for eSuccess; text that does not convert to the type, or a
+            // thrown call, leaves it false.
             try
             {
+                if (propertyType == E_COM_PROP_TYPE.eInt)
+                {
+                    de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogManager.Debug(this,
+                                                                                             "Property of type int found.");
+                
+                    // cast from String to Int32
+                    Int32 intValueOfProperty = Int32.Parse(valueOfProperty);
+
+                    // write back value as Int32
+                    propertyValues = new Object[1] {intValueOfProperty};
+                }
+                else if (propertyType == E_COM_PROP_TYPE.eString)
+                {
+                    de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogManager.Debug(this,
+                                                                                             "Property of type string found.");
+            
+                    // cast from String to String
+                    String stringValueOfProperty = valueOfProperty;
+
+                    // write back value as String
+                    propertyValues = new Object[1] { stringValueOfProperty };
+                }
+                else if (propertyType == E_COM_PROP_TYPE.eLong)
+                {
+                    de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogManager.Debug(this,
+                                                                                             "Property of type long found.");
+            
+                    // cast from String to Int64
+                    Int64 longValueOfProperty = Int64.Parse(valueOfProperty);
+
+                    // write back value as Int64
+                    propertyValues = new Object[1] { longValueOfProperty };
+                }
+                else if (propertyType == E_COM_PROP_TYPE.eObject)
+                {
+                    de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogManager.Debug(this,
+                                                                                            "Property of type object found.");
+                    Object objectValueOfProperty = (Object)valueOfProperty;
+                    propertyValues = new Object[1] { objectValueOfProperty };
+                }
+
                 ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.DevicePropertiesSet(nameOfDevice,
                                                                                      ref propertyNames,
                                                                                      ref propertyValues);
@@ -951,8 +954,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
         }
 
         /// <summary>
-        /// The cast runs even when the call failed. In that case infoAccess is still a plain new
-        /// Object(), and unboxing it as UInt32 throws InvalidCastException to the caller. On
+        /// The cast runs even when the call failed. A call that fails or throws without writing
+        /// infoAccess leaves the boxed eUnknown placed there before it, so eUnknown is returned. On
         /// success the server must box the value as UInt32 for the cast to work.
         /// </summary>
         public E_COM_PROP_ACCESS_TYPE getPropertyAccessByName(String nameOfDevice,
@@ -963,7 +966,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
             E_MOBILE_DEVICE_STATUS ret = E_MOBILE_DEVICE_STATUS.eNoActionDoneOnDevice;
             object infoDesc = new Object[0];
             object infoValues = new Object();
-            object infoAccess = new Object();
+            object infoAccess = (UInt32)E_COM_PROP_ACCESS_TYPE.eUnknown;
             object infoValueSet = new Object();
 
             try
@@ -991,8 +994,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
         }
 
         /// <summary>
-        /// Same shape as getPropertyAccessByName. The UInt32 unboxing of infoValueSet throws if the
-        /// call failed, or if the server boxed a different type.
+        /// Same shape as getPropertyAccessByName: a failed call that writes nothing leaves the boxed
+        /// eUnknown in infoValueSet. The UInt32 unboxing throws if the server boxed a different type.
         /// </summary>
         public E_COM_PROP_VALUESET_TYPE getPropertyValueSetTypeByName(String nameOfDevice,
                                                                       String nameOfProperty)
@@ -1003,7 +1006,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
             object infoDesc = new Object[0];
             object infoValues = new Object();
             object infoAccess = new Object();
-            object infoValueSet = new Object();
+            object infoValueSet = (UInt32)E_COM_PROP_VALUESET_TYPE.eUnknown;
 
             try
             {
@@ -1207,10 +1210,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
         }
 
         /// <summary>
-        /// Asks the server to drop the sink for this cookie and, on success, removes every local
-        /// key whose stored value equals the cookie text. Cookies are compared as strings, so the
-        /// cookie is matched in the decimal form that ToString gives when it is stored at
-        /// registration.
+        /// Asks the server to drop the sink for this cookie and, on success, removes the cookie
+        /// text from the local key that holds it; the key's other cookies stay. Cookies are
+        /// compared as strings, so the cookie is matched in the decimal form that ToString gives
+        /// when it is stored at registration.
         /// </summary>
         public Boolean getUnregisteredForEventOfDeviceByEventCookie(Int32 cookieOfEvent)
         {
@@ -1251,7 +1254,13 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
                         key = this.eventCookies.Keys[index];
 
                         if (val == cookieOfEvent.ToString())
+                        {
+                            // Remove drops the whole key, so its other cookies are added back.
                             this.eventCookies.Remove(key);
+                            foreach (String other in strings)
+                                if (other != val)
+                                    this.eventCookies.Add(key, other);
+                        }
                     }
                 }
 
@@ -1336,10 +1345,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
         }
 
         /// <summary>
-        /// Returns one cookie per key, taken from the first value stored under that key. If a key
-        /// holds several cookies, only values[0] is returned here. For example, two registrations
-        /// of "Key1,pressed" yield one entry, not two. Int32.Parse throws if a stored value is not
-        /// numeric; only cookie.ToString() values are ever added.
+        /// Returns every stored cookie: first the first value of each key, then the further values
+        /// of keys that hold several cookies. For example, two registrations of "Key1,pressed"
+        /// yield two entries. Int32.Parse throws if a stored value is not numeric; only
+        /// cookie.ToString() values are ever added.
         /// </summary>
         public Int32[] getAllEventCookies()
         {
@@ -1353,6 +1362,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
                 String[] values = this.eventCookies.GetValues(i);
 
                 eventCookies[i] = Int32.Parse(values[0]);
+
+                for (Int32 j = 1; j < values.Length; j++)
+                {
+                    Array.Resize(ref eventCookies, eventCookies.Length + 1);
+                    eventCookies[eventCookies.Length - 1] = Int32.Parse(values[j]);
+                }
             }
 
             return eventCookies;
@@ -1498,10 +1513,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
         }
 
         /// <summary>
-        /// Collects the names and values for one device from the parallel profile arrays. The fixed
-        /// buffers hold 32 entries, so a device with more than 32 properties in the profile throws
-        /// IndexOutOfRangeException. The buffers are trimmed to the real count at the end, so an
-        /// absent device gives two empty arrays.
+        /// Collects the names and values for one device from the parallel profile arrays. The
+        /// buffers start with 32 entries and take the profile's length once it is read. They are
+        /// trimmed to the real count at the end, so an absent device gives two empty arrays.
         /// </summary>
         private void getAllPropertyListsByDeviceNameOfEventProfile(String nameOfEventProfile,
                                                                    String nameOfDevice,
@@ -1557,6 +1571,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
                 devices                         = Array.ConvertAll<object, String>(obDevices,
                                                                                    ObjectToString);
 
+                Array.Resize(ref propertyNames, devices.Length);
+                Array.Resize(ref propertyValues, devices.Length);
+
                 for (int i = 0; i < devices.Length; i++)
                 {
                     if (devices[i] == nameOfDevice)
@@ -1570,7 +1587,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
                 }
             }
 
-            // Resizing to valueCount drops the unused tail of the 32-slot buffers.
+            // Resizing to valueCount drops the unused tail of the buffers.
             Array.Resize(ref propertyNames, valueCount);
             Array.Resize(ref propertyValues, valueCount);
         }
