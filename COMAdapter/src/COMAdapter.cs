@@ -490,14 +490,14 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
             String[] result = new String[0];
             E_MOBILE_DEVICE_STATUS ret = E_MOBILE_DEVICE_STATUS.eNoActionDoneOnDevice;
             object devices = new Object[0];
-            object devicesPerClass = new Object[0][];
+            object classesPerDevice = new Object[0][];
             String classFilter = String.Empty;
 
             try
             {
                 ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.DevicesEnum(classFilter,
                                                                           ref devices,
-                                                                          ref devicesPerClass);
+                                                                          ref classesPerDevice);
             }
             catch (Exception ex)
             {
@@ -523,14 +523,14 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
             String[] result = new String[0];
             E_MOBILE_DEVICE_STATUS ret = E_MOBILE_DEVICE_STATUS.eNoActionDoneOnDevice;
             object devices = new Object[0];
-            object devicesPerClass = new Object[0][];
+            object classesPerDevice = new Object[0][];
             String classFilter = nameOfClass;
 
             try
             {
                 ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.DevicesEnum(classFilter,
                                                                           ref devices,
-                                                                          ref devicesPerClass);
+                                                                          ref classesPerDevice);
             }
             catch (Exception ex)
             {
@@ -558,7 +558,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
         /// <summary>
         /// The device is located by its position in the devices array, and that same index is then
-        /// used in the devicesPerClass array. This relies on the server returning both arrays in
+        /// used in the classesPerDevice array. This relies on the server returning both arrays in
         /// matching order. The public overload passes an empty filter, and a null filter is turned
         /// into an empty one before the call.
         /// </summary>
@@ -570,7 +570,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
             Boolean deviceFound = false;
             E_MOBILE_DEVICE_STATUS ret = E_MOBILE_DEVICE_STATUS.eNoActionDoneOnDevice;
             object devices = new Object[0];
-            object devicesPerClass = new Object[0][];
+            object classesPerDevice = new Object[0][];
 
             if (classFilter == null)
                 classFilter = String.Empty;
@@ -579,7 +579,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
             {
                 ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.DevicesEnum(classFilter,
                                                                           ref devices,
-                                                                          ref devicesPerClass);
+                                                                          ref classesPerDevice);
             }
             catch (Exception ex)
             {
@@ -610,10 +610,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
                 // succeeded, so ComAdapterStatus still reads eSuccess.
                 if (deviceFound == true)
                 {
-                    object[] obClasses = (object[])devicesPerClass;
-                    object[] obClass = (object[])obClasses[devicePosition];
+                    object[] obClassesPerDevice = (object[])classesPerDevice;
+                    object[] obClassesOfDevice = (object[])obClassesPerDevice[devicePosition];
 
-                    result = Array.ConvertAll<object, String>(obClass, ObjectToString);
+                    result = Array.ConvertAll<object, String>(obClassesOfDevice, ObjectToString);
                 }
             }
 
@@ -629,13 +629,13 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
             Exception exc = null;
             String[] result = new String[0];
             E_MOBILE_DEVICE_STATUS ret = E_MOBILE_DEVICE_STATUS.eNoActionDoneOnDevice;
-            object devicesPerClass = new Object[0][];
-            object classes = new Object[0];
+            object classes = new Object[0][];
+            object devicesPerClass = new Object[0];
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.ClassesEnum(ref devicesPerClass,
-                                                                          ref classes);
+                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.ClassesEnum(ref classes,
+                                                                          ref devicesPerClass);
             }
             catch (Exception ex)
             {
@@ -647,7 +647,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             if (ret == E_MOBILE_DEVICE_STATUS.eSuccess)
             {
-                object[] obClasses = (object[])devicesPerClass;
+                object[] obClasses = (object[])classes;
 
                 result = Array.ConvertAll<object, String>(obClasses, ObjectToString);
             }
@@ -665,15 +665,15 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
         {
             Exception exc = null;
             String[] result = new String[0];
-            Boolean allDevicesFound = false;
+            Boolean classFound = false;
             E_MOBILE_DEVICE_STATUS ret = E_MOBILE_DEVICE_STATUS.eNoActionDoneOnDevice;
-            object devicesPerClass = new Object[0][];
-            object classes = new Object[0];
+            object classes = new Object[0][];
+            object devicesPerClass = new Object[0];
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.ClassesEnum(ref devicesPerClass,
-                                                                          ref classes);
+                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.ClassesEnum(ref classes,
+                                                                          ref devicesPerClass);
             }
             catch (Exception ex)
             {
@@ -685,25 +685,25 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             if (ret == E_MOBILE_DEVICE_STATUS.eSuccess)
             {
-                object[] obClasses = (object[])devicesPerClass;
+                object[] obClasses = (object[])classes;
                 Int32 classPosition = 0;
 
                 for (classPosition = 0; classPosition < obClasses.Length; classPosition++)
                 {
                     if ((String)(obClasses[classPosition]) == nameOfClass)
                     {
-                        allDevicesFound = true;
+                        classFound = true;
 
                         break;
                     }
                 }
 
-                if (allDevicesFound == true)
+                if (classFound == true)
                 {
-                    object[] obDevices = (object[])classes;
-                    object[] obClass = (object[])obDevices[classPosition];
+                    object[] obDevicesPerClass = (object[])devicesPerClass;
+                    object[] obDevicesOfClass = (object[])obDevicesPerClass[classPosition];
 
-                    result = Array.ConvertAll<object, String>(obClass, ObjectToString);
+                    result = Array.ConvertAll<object, String>(obDevicesOfClass, ObjectToString);
                 }
             }
 
