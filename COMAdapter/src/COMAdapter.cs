@@ -1635,28 +1635,28 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
         }
 
         /// <summary>
-        /// The parameters are named value and valueOfProperty but hold the device's property names
-        /// and values in turn. A property missing from the profile gives String.Empty.
+        /// Looks the property up among the names and values the profile holds for the device.
+        /// A property missing from the profile gives String.Empty.
         /// </summary>
         public String getPropertyValueByPropertyNameOfEventProfile(String nameOfEventProfile,
                                                                    String nameOfDevice,
                                                                    String nameOfProperty)
         {
-            String[] value = new String[0];
-            String[] valueOfProperty = new String[0];
+            String[] propertyNames = new String[0];
+            String[] propertyValues = new String[0];
             String result= String.Empty;
 
             this.getAllPropertyListsByDeviceNameOfEventProfile(nameOfEventProfile,
                                                                nameOfDevice,
-                                                               out value,
-                                                               out valueOfProperty);
+                                                               out propertyNames,
+                                                               out propertyValues);
 
-            Int32 position = Array.IndexOf<String>(value,
+            Int32 position = Array.IndexOf<String>(propertyNames,
                                                    nameOfProperty);
 
             if(position >= 0)
             {
-                result = valueOfProperty[position];
+                result = propertyValues[position];
             }
 
             return (result);
