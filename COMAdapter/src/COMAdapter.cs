@@ -1242,23 +1242,23 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
                 for (Int32 index = 0; index < this.eventCookies.Count; index++)
                 {
                     String key;
-                    String val;
+                    String cookie;
 
                     // Values are read by index because one key may hold several cookies.
                     // NameValueCollection.Add appends to an existing key rather than replacing it.
-                    String[] strings = this.eventCookies.GetValues(index);
+                    String[] cookies = this.eventCookies.GetValues(index);
 
-                    for (Int32 j = 0; j <= strings.GetUpperBound(0); j++)
+                    for (Int32 j = 0; j <= cookies.GetUpperBound(0); j++)
                     {
-                        val = strings[j];
+                        cookie = cookies[j];
                         key = this.eventCookies.Keys[index];
 
-                        if (val == cookieOfEvent.ToString())
+                        if (cookie == cookieOfEvent.ToString())
                         {
                             // Remove drops the whole key, so its other cookies are added back.
                             this.eventCookies.Remove(key);
-                            foreach (String other in strings)
-                                if (other != val)
+                            foreach (String other in cookies)
+                                if (other != cookie)
                                     this.eventCookies.Add(key, other);
                         }
                     }
