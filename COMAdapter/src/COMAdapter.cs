@@ -1326,10 +1326,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
             {
                 for (Int32 i = 0; i <= eventCookies.GetUpperBound(0); i++)
                 {
-                    Int32 eventCookieOfStack;
-                    eventCookieOfStack = eventCookies[i];
-
-                    if (this.getUnregisteredForEventOfDeviceByEventCookie(eventCookieOfStack) == false)
+                    if (this.getUnregisteredForEventOfDeviceByEventCookie(eventCookies[i]) == false)
                         result = false;
                 }
             }
