@@ -8,7 +8,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
         /// <summary>
         /// Creates the device manager's server object and hooks its Fire event to comAdapter_Fire.
         /// While creating it fails, it tries again every sleepingTimeForRegisteringCOMAdapter seconds
-        /// until timeoutForRegisteringCOMAdapter seconds have passed; comAdapter then stays null and
+        /// until timeoutForRegisteringCOMAdapter seconds have passed; devManager then stays null and
         /// initializeCOMAdapter refuses the instance.
         /// </summary>
         private void registerCOMAdapter(String name,
@@ -23,23 +23,23 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
             this.timeoutForRegisteringCOMAdapterHasReached = false;
             registerTimer.Start();
 
-            while (this.comAdapter == null && !this.timeoutForRegisteringCOMAdapterHasReached)
+            while (this.devManager == null && !this.timeoutForRegisteringCOMAdapterHasReached)
             {
                 try
                 {
-                    this.comAdapter = new BlMDevMg.CBlMDevMgObjClass();
-                    this.comAdapter.Fire += new BlMDevMg._IMobileDevicesEvent_FireEventHandler(this.comAdapter_Fire);
+                    this.devManager = new BlMDevMg.CBlMDevMgObjClass();
+                    this.devManager.Fire += new BlMDevMg._IMobileDevicesEvent_FireEventHandler(this.comAdapter_Fire);
                 }
                 catch (Exception ex)
                 {
-                    this.comAdapter = null;
+                    this.devManager = null;
                     LogManager.Warn(this, "COM server could not be created, next try in " + this.sleepingTimeForRegisteringCOMAdapter + " s", ex);
                     System.Threading.Thread.Sleep(this.sleepingTimeForRegisteringCOMAdapter * 1000);
                 }
             }
             registerTimer.Dispose();
 
-            LogManager.Debug(this, "[LEAVE registerCOMAdapter] Registered: " + (this.comAdapter != null));
+            LogManager.Debug(this, "[LEAVE registerCOMAdapter] Registered: " + (this.devManager != null));
         }
     }
 }

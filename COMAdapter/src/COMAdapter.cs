@@ -6,7 +6,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 {
     public partial class COMAdapter
     {
-        private BlMDevMg.CBlMDevMgObjClass comAdapter;
+        private BlMDevMg.CBlMDevMgObjClass devManager;
 
         public delegate void COMAdapterGeneralEventHandler (String nameOfDevice,
                                                             String nameOfEvent,
@@ -395,7 +395,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                result = (E_MOBILE_DEVICE_STATUS)this.comAdapter.InterfaceVersionGet(ref response);
+                result = (E_MOBILE_DEVICE_STATUS)this.devManager.InterfaceVersionGet(ref response);
             }
             catch (Exception ex)
             {
@@ -425,7 +425,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.StatusListGet(ref statusCodes,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.StatusListGet(ref statusCodes,
                                                                             ref statusStrings);
             }
             catch (Exception ex)
@@ -461,7 +461,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.StatusToString((int)status,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.StatusToString((int)status,
                                                                              ref statusString);
             }
             catch (Exception ex)
@@ -495,7 +495,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.DevicesEnum(classFilter,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.DevicesEnum(classFilter,
                                                                           ref devices,
                                                                           ref classesPerDevice);
             }
@@ -528,7 +528,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.DevicesEnum(classFilter,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.DevicesEnum(classFilter,
                                                                           ref devices,
                                                                           ref classesPerDevice);
             }
@@ -577,7 +577,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.DevicesEnum(classFilter,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.DevicesEnum(classFilter,
                                                                           ref devices,
                                                                           ref classesPerDevice);
             }
@@ -634,7 +634,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.ClassesEnum(ref classes,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.ClassesEnum(ref classes,
                                                                           ref devicesPerClass);
             }
             catch (Exception ex)
@@ -672,7 +672,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.ClassesEnum(ref classes,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.ClassesEnum(ref classes,
                                                                           ref devicesPerClass);
             }
             catch (Exception ex)
@@ -724,7 +724,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.DevicePropertiesGet(nameOfDevice,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.DevicePropertiesGet(nameOfDevice,
                                                                                   ref propertyNames,
                                                                                   ref propertyValues);
             }
@@ -766,7 +766,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.DevicePropertiesGet(nameOfDevice,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.DevicePropertiesGet(nameOfDevice,
                                                                                   ref propertyNames,
                                                                                   ref propertyValues);
             }
@@ -870,7 +870,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
                     propertyValues = new Object[1] { objectValueOfProperty };
                 }
 
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.DevicePropertiesSet(nameOfDevice,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.DevicePropertiesSet(nameOfDevice,
                                                                                      ref propertyNames,
                                                                                      ref propertyValues);
 
@@ -906,7 +906,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.DevicePropertiesGet(nameOfDevice,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.DevicePropertiesGet(nameOfDevice,
                                                                                   ref propertyNames,
                                                                                   ref propertyValues);
             }
@@ -971,7 +971,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.DevicePropertyInfoGet(nameOfDevice,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.DevicePropertyInfoGet(nameOfDevice,
                                                                                     nameOfProperty,
                                                                                     ref infoAccess,
                                                                                     ref infoValueSet,
@@ -1010,7 +1010,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.DevicePropertyInfoGet(nameOfDevice,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.DevicePropertyInfoGet(nameOfDevice,
                                                                                     nameOfProperty,
                                                                                     ref infoAccess,
                                                                                     ref infoValueSet,
@@ -1048,7 +1048,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.DevicePropertyInfoGet(nameOfDevice,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.DevicePropertyInfoGet(nameOfDevice,
                                                                                     nameOfProperty,
                                                                                     ref infoAccess,
                                                                                     ref infoValueSet,
@@ -1082,7 +1082,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.DeviceActionsEnum(nameOfDevice,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.DeviceActionsEnum(nameOfDevice,
                                                                                 ref actionStrings);
             }
             catch (Exception ex)
@@ -1117,7 +1117,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.DeviceActionExecute(nameOfDevice,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.DeviceActionExecute(nameOfDevice,
                                                                                   nameOfAction,
                                                                                   ref parameters);
 
@@ -1146,7 +1146,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.DeviceEventsEnum(nameOfDevice,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.DeviceEventsEnum(nameOfDevice,
                                                                                ref eventStrings);
             }
             catch (Exception ex)
@@ -1184,7 +1184,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.EventSinkRegister(nameOfDevice,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.EventSinkRegister(nameOfDevice,
                                                                                      nameOfEvent,
                                                                                      ref cookieOfEvent);
             }
@@ -1223,7 +1223,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.EventSinkUnregister(cookieOfEvent);
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.EventSinkUnregister(cookieOfEvent);
             }
             catch (Exception ex)
             {
@@ -1403,7 +1403,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.EventProfileDelete(nameOfEventProfile);
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.EventProfileDelete(nameOfEventProfile);
 
                 if (ret == E_MOBILE_DEVICE_STATUS.eSuccess)
                 {
@@ -1436,7 +1436,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.EventProfileCreate(nameOfEventProfile,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.EventProfileCreate(nameOfEventProfile,
                                                                                      nameOfDevice,
                                                                                      nameOfEvent,
                                                                                      actionType);
@@ -1477,7 +1477,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.EventProfilePropertiesGet(
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.EventProfilePropertiesGet(
                 nameOfEventProfile,
                 ref devicesInProfile,
                 ref propertyNamesPerDevice,
@@ -1532,7 +1532,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.EventProfilePropertiesGet(
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.EventProfilePropertiesGet(
                 nameOfEventProfile,
                 ref devicesInProfile,
                 ref propertyNamesPerDevice,
@@ -1688,7 +1688,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
             {
                 try
                 {
-                    ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.EventProfilePropertiesSet(
+                    ret = (E_MOBILE_DEVICE_STATUS)this.devManager.EventProfilePropertiesSet(
                                                                                      nameOfEventProfile,
                                                                                      ref devices,
                                                                                      ref propertyNames,
@@ -1738,7 +1738,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                 ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.EventProfilePropertiesSet(nameOfEventProfile,
+                 ret = (E_MOBILE_DEVICE_STATUS)this.devManager.EventProfilePropertiesSet(nameOfEventProfile,
                                                                                          ref devices,
                                                                                          ref propertyNames,
                                                                                          ref propertyValues);
@@ -1779,7 +1779,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.EventProfileAttributesSet(nameOfEventProfile,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.EventProfileAttributesSet(nameOfEventProfile,
                                                                                              ref attributeNames,
                                                                                              ref attributeValues);
             }
@@ -1816,7 +1816,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.EventProfilesEnum(
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.EventProfilesEnum(
                                                                              ref eventProfileNames,
                                                                              ref triggeredEventNames,
                                                                              ref actions,
@@ -1889,7 +1889,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
             {
                 try
                 {
-                    ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.EventProfileAttributesSet(nameOfEventProfile,
+                    ret = (E_MOBILE_DEVICE_STATUS)this.devManager.EventProfileAttributesSet(nameOfEventProfile,
                                                                                                  ref attributeNames,
                                                                                                  ref attributeValues);
                 }
@@ -1976,7 +1976,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.comAdapter.EventProfileAttributesGet(
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.EventProfileAttributesGet(
                                                                                    nameOfEventProfile,
                                                                                    ref AttributeNameList,
                                                                                    ref AttributeValueList);
