@@ -845,11 +845,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
                     de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogManager.Debug(this,
                                                                                              "Property of type string found.");
             
-                    // cast from String to String
-                    String stringValueOfProperty = valueOfProperty;
-
                     // write back value as String
-                    propertyValues = new Object[1] { stringValueOfProperty };
+                    propertyValues = new Object[1] { valueOfProperty };
                 }
                 else if (propertyType == E_COM_PROP_TYPE.eLong)
                 {
@@ -866,8 +863,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
                 {
                     de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogManager.Debug(this,
                                                                                             "Property of type object found.");
-                    Object objectValueOfProperty = (Object)valueOfProperty;
-                    propertyValues = new Object[1] { objectValueOfProperty };
+                    propertyValues = new Object[1] { valueOfProperty };
                 }
 
                 ret = (E_MOBILE_DEVICE_STATUS)this.devManager.DevicePropertiesSet(nameOfDevice,
