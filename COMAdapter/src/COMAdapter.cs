@@ -524,11 +524,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
             E_MOBILE_DEVICE_STATUS ret = E_MOBILE_DEVICE_STATUS.eNoActionDoneOnDevice;
             object devices = new Object[0];
             object classesPerDevice = new Object[0][];
-            String classFilter = nameOfClass;
 
             try
             {
-                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.DevicesEnum(classFilter,
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.DevicesEnum(nameOfClass,
                                                                           ref devices,
                                                                           ref classesPerDevice);
             }
