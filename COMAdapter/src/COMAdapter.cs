@@ -390,19 +390,19 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.com_adapter
         public UInt32 getInterfaceVersion()
         {
             Exception exc = null;
-            E_MOBILE_DEVICE_STATUS result = E_MOBILE_DEVICE_STATUS.eNoActionDoneOnDevice;
+            E_MOBILE_DEVICE_STATUS ret = E_MOBILE_DEVICE_STATUS.eNoActionDoneOnDevice;
             object response = 0;
 
             try
             {
-                result = (E_MOBILE_DEVICE_STATUS)this.devManager.InterfaceVersionGet(ref response);
+                ret = (E_MOBILE_DEVICE_STATUS)this.devManager.InterfaceVersionGet(ref response);
             }
             catch (Exception ex)
             {
                 exc = ex;
             }
 
-            this.refreshCOMAdapterStatus(result,
+            this.refreshCOMAdapterStatus(ret,
                                          exc);
 
             // The unboxing cast needs the server to return a boxed unsigned 32-bit integer. A
