@@ -193,18 +193,18 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             // The array starts with room for 32 entries and is trimmed to the real count
             // afterwards. More than 32 devices would throw IndexOutOfRangeException on list[i].
             DeviceSet[] list = new DeviceSet[32];
-            var count = _comAdapterOfSet.getAllDevicesOfClass(_classOfSet);
-            for (int i = 0; i < count.Length; i++)
+            var deviceNames = _comAdapterOfSet.getAllDevicesOfClass(_classOfSet);
+            for (int i = 0; i < deviceNames.Length; i++)
             {
-                string deviceCaption = _comAdapterOfSet.getPropertyValueByName(count[i], CAPTION_PROPERTY);
-                string deviceStatus = _comAdapterOfSet.getPropertyValueByName(count[i], STATUS_PROPERTY);
+                string deviceCaption = _comAdapterOfSet.getPropertyValueByName(deviceNames[i], CAPTION_PROPERTY);
+                string deviceStatus = _comAdapterOfSet.getPropertyValueByName(deviceNames[i], STATUS_PROPERTY);
 
-                list[i] = new DeviceSet(count[i], deviceStatus, deviceCaption, _classOfSet);
+                list[i] = new DeviceSet(deviceNames[i], deviceStatus, deviceCaption, _classOfSet);
             }
 
             // The array is trimmed to the number of devices found. Zero devices give an empty
             // array.
-            Array.Resize(ref list, count.Length);
+            Array.Resize(ref list, deviceNames.Length);
             return list;
         }
 
