@@ -865,7 +865,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
         private bool PersistProfileIndexForButton(eButtons button, int index)
         {
             bool overallSuccess = false;
-            string profilebutton4 = string.Empty;
+            string profileName = string.Empty;
             string metainfo;
 
             #region Check index to build profile: PROFILE-1: for Eco
@@ -895,7 +895,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             switch (button)
             {
                 case eButtons.EcoButton:
-                    profilebutton4 = BTN4_PROFILE_NAME;
+                    profileName = BTN4_PROFILE_NAME;
                     // The button's own profile is written with IsActive NO. The press is then
                     // handled by the "A" profile activated below, not by the button profile.
                     overallSuccess = SetProfileStandardAttributes(BTN4_PROFILE_NAME, GetDeviceByButton(button),
@@ -903,25 +903,25 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                                                                   eButtonMode.ProfileActive, metainfo);
                     break;
                 case eButtons.InfoButton:
-                    profilebutton4 = BTN3_PROFILE_NAME;
+                    profileName = BTN3_PROFILE_NAME;
                     overallSuccess = SetProfileStandardAttributes(BTN3_PROFILE_NAME, GetDeviceByButton(button),
                                                                   false,
                                                                   eButtonMode.ProfileActive, metainfo);
                     break;
                 case eButtons.MobilityCenter:
-                    profilebutton4 = BTN2_PROFILE_NAME;
+                    profileName = BTN2_PROFILE_NAME;
                     overallSuccess = SetProfileStandardAttributes(BTN2_PROFILE_NAME, GetDeviceByButton(button),
                                                                   false,
                                                                   eButtonMode.ProfileActive, metainfo);
                     break;
                 case eButtons.SecurityButton:
-                    profilebutton4 = BTN1_PROFILE_NAME;
+                    profileName = BTN1_PROFILE_NAME;
                     overallSuccess = SetProfileStandardAttributes(BTN1_PROFILE_NAME, GetDeviceByButton(button),
                                                                   false,
                                                                   eButtonMode.ProfileActive, metainfo);
                     break;
                 case eButtons.WirelessButton:
-                    profilebutton4 = BTN5_PROFILE_NAME;
+                    profileName = BTN5_PROFILE_NAME;
                     overallSuccess = SetProfileStandardAttributes(BTN5_PROFILE_NAME, GetDeviceByButton(button),
                                                                   false,
                                                                   eButtonMode.ProfileActive, metainfo);
@@ -972,7 +972,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             // The metainfo is written a second time through a separate attribute setter. It
             // already went into Info through SetProfileStandardAttributes, so this second write
             // decides the final result.
-            overallSuccess = SaveMetaInfo(button, profilebutton4, metainfo);
+            overallSuccess = SaveMetaInfo(button, profileName, metainfo);
             if (overallSuccess)
                 LogManager.Debug(this, "Part-2 of persist a profile for a button passed!");
             else
@@ -1369,8 +1369,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             int profile = NO_PROFIL;
             string[] metadata;
 
-            string buttonprofile = GetProfileByButton(button);
-            metadata = LoadMetaInfo(button, buttonprofile);
+            string profileName = GetProfileByButton(button);
+            metadata = LoadMetaInfo(button, profileName);
 
             if (metadata.Length != 3)
             {
@@ -1397,8 +1397,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             eButtonMode mode;
             string[] metadata;
 
-            string buttonprofile = GetProfileByButton(button);
-            metadata = LoadMetaInfo(button, buttonprofile);
+            string profileName = GetProfileByButton(button);
+            metadata = LoadMetaInfo(button, profileName);
 
             if (metadata.Length != 3)
             {
@@ -1426,8 +1426,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             int key = NO_PROFIL;
             string[] metadata;
 
-            string buttonprofile = GetProfileByButton(button);
-            metadata = LoadMetaInfo(button, buttonprofile);
+            string profileName = GetProfileByButton(button);
+            metadata = LoadMetaInfo(button, profileName);
 
             if (metadata.Length != 3)
             {
@@ -1450,8 +1450,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
         private void InitializeButtonFileProgram(eButtons button)
         {
             string[] metadata;
-            string buttonprofile = GetProfileByButton(button);
-            metadata = LoadMetaInfo(button, buttonprofile);
+            string profileName = GetProfileByButton(button);
+            metadata = LoadMetaInfo(button, profileName);
 
             // Without valid metainfo no fileprogram entry is created. GetFileProgramForButton then
             // returns its empty default.
@@ -1469,11 +1469,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                 LogManager.Debug(this, "Button is in file program mode.");
                 // Command, working directory and parameter are read back from the SHELLEXECUTE
                 // properties written by SetProfileStandardProperties.
-                string path = _comAdapterOfSet.getPropertyValueByPropertyNameOfEventProfile(buttonprofile, SHELLEXECUTE_DEVICE,
+                string path = _comAdapterOfSet.getPropertyValueByPropertyNameOfEventProfile(profileName, SHELLEXECUTE_DEVICE,
                                                                          COMMAND_NAME);
-                string workingdirectory = _comAdapterOfSet.getPropertyValueByPropertyNameOfEventProfile(buttonprofile, SHELLEXECUTE_DEVICE,
+                string workingdirectory = _comAdapterOfSet.getPropertyValueByPropertyNameOfEventProfile(profileName, SHELLEXECUTE_DEVICE,
                                                                          WORKINGDIR_NAME);
-                string parameter = _comAdapterOfSet.getPropertyValueByPropertyNameOfEventProfile(buttonprofile, SHELLEXECUTE_DEVICE,
+                string parameter = _comAdapterOfSet.getPropertyValueByPropertyNameOfEventProfile(profileName, SHELLEXECUTE_DEVICE,
                                                                          PARAMETER_NAME);
                 Dictionary<string, string> temp = new Dictionary<string, string>();
                 temp.Add("path", path);
