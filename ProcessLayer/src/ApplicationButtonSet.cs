@@ -454,11 +454,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             {
                 return fileprogram[button];
             }
-            Dictionary<string, string> retobj = new Dictionary<string, string>();
-            retobj.Add("path", WINDOW_PROGRAM_DEFAULT);
-            retobj.Add("workingdirectory", string.Empty);
-            retobj.Add("parameter", string.Empty);
-            return retobj;
+            Dictionary<string, string> programSettings = new Dictionary<string, string>();
+            programSettings.Add("path", WINDOW_PROGRAM_DEFAULT);
+            programSettings.Add("workingdirectory", string.Empty);
+            programSettings.Add("parameter", string.Empty);
+            return programSettings;
         }
 
         /// <summary>
@@ -481,17 +481,17 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                 // A new dictionary is stored on every call, so callers holding the old instance
                 // from GetFileProgramForButton do not see the change.
                 buttonmode[button] = eButtonMode.UserProgramActive;
-                Dictionary<string, string> temp = new Dictionary<string, string>();
-                temp.Add("path",path);
-                temp.Add("workingdirectory",workingdirectory);
-                temp.Add("parameter",parameter);
+                Dictionary<string, string> programSettings = new Dictionary<string, string>();
+                programSettings.Add("path",path);
+                programSettings.Add("workingdirectory",workingdirectory);
+                programSettings.Add("parameter",parameter);
                 if (fileprogram.ContainsKey(button))
                 {
-                    fileprogram[button] = temp;
+                    fileprogram[button] = programSettings;
                 }
                 else
                 {
-                    fileprogram.Add(button, temp);
+                    fileprogram.Add(button, programSettings);
                 }
             }
 
@@ -1475,18 +1475,18 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                                                                          WORKINGDIR_NAME);
                 string parameter = _comAdapterOfSet.getPropertyValueByPropertyNameOfEventProfile(profileName, SHELLEXECUTE_DEVICE,
                                                                          PARAMETER_NAME);
-                Dictionary<string, string> temp = new Dictionary<string, string>();
-                temp.Add("path", path);
-                temp.Add("workingdirectory", workingdirectory);
-                temp.Add("parameter", parameter);
+                Dictionary<string, string> programSettings = new Dictionary<string, string>();
+                programSettings.Add("path", path);
+                programSettings.Add("workingdirectory", workingdirectory);
+                programSettings.Add("parameter", parameter);
                 // Any existing entry is overwritten, so calling this again does not throw.
                 if (fileprogram.ContainsKey(button))
                 {
-                    fileprogram[button] = temp;
+                    fileprogram[button] = programSettings;
                 }
                 else
                 {
-                    fileprogram.Add(button, temp);
+                    fileprogram.Add(button, programSettings);
                 }
                 return;
             }
