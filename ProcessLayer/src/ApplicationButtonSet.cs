@@ -1462,9 +1462,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             }
 
             LogManager.Debug(this, "Structure of metainfo is correct, we use the extracted mode for this button.");
-            eButtonMode button_mode = (eButtonMode)int.Parse(metadata[METAINFO_MODE_INDEX]);
+            eButtonMode mode = (eButtonMode)int.Parse(metadata[METAINFO_MODE_INDEX]);
 
-            if (button_mode == eButtonMode.UserProgramActive)
+            if (mode == eButtonMode.UserProgramActive)
             {
                 LogManager.Debug(this, "Button is in file program mode.");
                 // Command, working directory and parameter are read back from the SHELLEXECUTE
