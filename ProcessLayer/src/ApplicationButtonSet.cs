@@ -716,7 +716,6 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             InitializeButtonFileProgram(eButtons.EcoButton);
             InitializeButtonFileProgram(eButtons.WirelessButton);
 
-            // Step .. : We done!
             return overallSuccess;
         }
 
