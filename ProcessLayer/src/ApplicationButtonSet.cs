@@ -793,11 +793,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
         private bool CreateProfileAB(string profileName, string deviceName)
         {
             bool overallSuccess;
-            bool part1;
-            bool part2;
+            bool profileCreated;
+            bool attributesWritten;
 
-            part1 = _comAdapterOfSet.createEventProfile(profileName, deviceName, EVENT_VALUE_PRESSED, ACTIONTYPE_VALUE_EXE);
-            if (part1 == false)
+            profileCreated = _comAdapterOfSet.createEventProfile(profileName, deviceName, EVENT_VALUE_PRESSED, ACTIONTYPE_VALUE_EXE);
+            if (profileCreated == false)
                 LogManager.Error(this, "Creating profile: " + profileName + " failed!");
             else
                 LogManager.Debug(this, "Creating profile: " + profileName + " sucessfull!");
@@ -805,17 +805,17 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
 
             // The Group slot receives INFO_VALUE_EMPTY. Both constants are empty strings, so the
             // group is written empty.
-            part2 = _comAdapterOfSet.setAttributesOfEventProfile(profileName,
+            attributesWritten = _comAdapterOfSet.setAttributesOfEventProfile(profileName,
                   new string[] { ISACTIVE_ATTRIBUT, GROUP_ATTRIBUT, INFO_ATTRIBUT },
                   new string[] { ISACTIVE_VALUE_NO, INFO_VALUE_EMPTY, INFO_VALUE_EMPTY });
-            if (part2 == false)
+            if (attributesWritten == false)
                 LogManager.Error(this, "Creating profile: " + profileName + " failed!");
             else
                 LogManager.Debug(this, "Creating profile: " + profileName + " sucessfull!");
 
             // Both steps always run, even when creation failed. The result is true only if both
             // succeeded.
-            overallSuccess = (part1 == false || part2 == false) ? false : true;
+            overallSuccess = (profileCreated == false || attributesWritten == false) ? false : true;
             return overallSuccess;
         }
 
@@ -994,23 +994,23 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
         {
             bool overallSuccess = false;
 
-            bool part1;
-            bool part2;
-            bool part3;
-            bool part4;
+            bool attributesWritten;
+            bool propertiesWritten;
+            bool groupProfilesDeactivated;
+            bool profileActivated;
 
             string profile = GetProfileByButton(button);
             string device = GetDeviceByButton(button);
             string metainfo = BuildMetaInfo(eButtonMode.UserProgramActive, NO_PROFIL, NO_PROFIL);
 
-            part1 = SetProfileStandardAttributes(profile, device, false, eButtonMode.UserProgramActive, metainfo);
-            if (part1 == false)
+            attributesWritten = SetProfileStandardAttributes(profile, device, false, eButtonMode.UserProgramActive, metainfo);
+            if (attributesWritten == false)
                 LogManager.Error(this, "Writing attributes of profile: " + profile + " failed!");
             else
                 LogManager.Debug(this, "Writing attribute of profile: " + profile + " sucessfull!");
 
-            part2 = SetProfileStandardProperties(profile, path, parameter, workingdirectory);
-            if (part2 == false)
+            propertiesWritten = SetProfileStandardProperties(profile, path, parameter, workingdirectory);
+            if (propertiesWritten == false)
                 LogManager.Error(this, "Writing properties of profile: " + profile + " failed!");
             else
                 LogManager.Debug(this, "Writing properties of profile: " + profile + " sucessfull!");
@@ -1018,36 +1018,36 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             //Automatically set profile for ECO to inactive to prevent current of ECO profile state from re-triggerning
             if (button == eButtons.EcoButton)
             {
-                part3 = SetProfileActiveState(PSU_PROFILE_NAME_OFF, false)
+                groupProfilesDeactivated = SetProfileActiveState(PSU_PROFILE_NAME_OFF, false)
                         && SetProfileActiveState(PSU_PROFILE_NAME_ON, false);
-                if (part3 == false)
+                if (groupProfilesDeactivated == false)
                     LogManager.Error(this, "Setting eco profile to inactive failed!");
                 else
                     LogManager.Info(this, "Setting eco profile to inactive sucessfull!");
             }
             else if (button == eButtons.WirelessButton)
             {
-                part3 = SetProfileActiveState(WIRELESS_PROFILE_NAME_OFF, false)
+                groupProfilesDeactivated = SetProfileActiveState(WIRELESS_PROFILE_NAME_OFF, false)
                         && SetProfileActiveState(WIRELESS_PROFILE_NAME_ON, false);
-                if (part3 == false)
+                if (groupProfilesDeactivated == false)
                     LogManager.Error(this, "Setting wireless profile to inactive failed!");
                 else
                     LogManager.Info(this, "Setting wireless profile to inactive sucessfull!");
             }
             else
-                part3 = true;
+                groupProfilesDeactivated = true;
 
             // The button profile is activated last, after its attributes were written with
             // IsActive NO. Until this step the profile stays inactive.
-            part4 = SetProfileActiveState(profile, true);
-            if (part4 == false)
+            profileActivated = SetProfileActiveState(profile, true);
+            if (profileActivated == false)
                 LogManager.Error(this, "Activating profile: " + profile + " failed!");
             else
                 LogManager.Debug(this, "Activating profile: " + profile + " sucessfull!");
 
             // Every step runs regardless of earlier failures, so partial writes can remain. The
             // return value is true only if all four steps succeeded.
-            overallSuccess = (part1 == false || part2 == false || part3 == false) ? false : part4;
+            overallSuccess = (attributesWritten == false || propertiesWritten == false || groupProfilesDeactivated == false) ? false : profileActivated;
             return overallSuccess;
         }
 
@@ -1061,10 +1061,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
         {
             bool overallSuccess = false;
 
-            bool part1;
-            bool part2;
-            bool part3;
-            bool part4;
+            bool attributesWritten;
+            bool propertiesWritten;
+            bool groupProfilesDeactivated;
+            bool profileActivated;
 
             // WINDOWS_NOKEY is rejected before anything is written. Other unknown keys go through
             // the default branch below and store empty command values.
@@ -1137,14 +1137,14 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                     break;
             }
 
-            part1 = SetProfileStandardAttributes(profile, device, false, eButtonMode.WindowKeyActive, metainfo);
-            if (part1 == false)
+            attributesWritten = SetProfileStandardAttributes(profile, device, false, eButtonMode.WindowKeyActive, metainfo);
+            if (attributesWritten == false)
                 LogManager.Error(this, "Writing attributes of profile: " + profile + " failed!");
             else
                 LogManager.Debug(this, "Writing attribute of profile: " + profile + " sucessfull!");
 
-            part2 = SetProfileStandardProperties(profile, command, parameter, workingdirectory);
-            if (part2 == false)
+            propertiesWritten = SetProfileStandardProperties(profile, command, parameter, workingdirectory);
+            if (propertiesWritten == false)
                 LogManager.Error(this, "Writing properties of profile: " + profile + " failed!");
             else
                 LogManager.Debug(this, "Writing properties of profile: " + profile + " sucessfull!");
@@ -1152,34 +1152,34 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             //Automatically set profile for ECO to inactive to prevent current of ECO profile state from re-triggerning
             if (button == eButtons.EcoButton)
             {
-                part3 = SetProfileActiveState(PSU_PROFILE_NAME_OFF, false)
+                groupProfilesDeactivated = SetProfileActiveState(PSU_PROFILE_NAME_OFF, false)
                         && SetProfileActiveState(PSU_PROFILE_NAME_ON, false);
-                if (part3 == false)
+                if (groupProfilesDeactivated == false)
                     LogManager.Error(this, "Setting eco profile to inactive failed!");
                 else
                     LogManager.Info(this, "Setting eco profile to inactive sucessfull!");
             }
             else if (button == eButtons.WirelessButton)
             {
-                part3 = SetProfileActiveState(WIRELESS_PROFILE_NAME_OFF, false)
+                groupProfilesDeactivated = SetProfileActiveState(WIRELESS_PROFILE_NAME_OFF, false)
                         && SetProfileActiveState(WIRELESS_PROFILE_NAME_ON, false);
-                if (part3 == false)
+                if (groupProfilesDeactivated == false)
                     LogManager.Error(this, "Setting wireless profile to inactive failed!");
                 else
                     LogManager.Info(this, "Setting wireless profile to inactive sucessfull!");
             }
             else
-                part3 = true;
+                groupProfilesDeactivated = true;
 
-            part4 = SetProfileActiveState(profile, true);
-            if (part4 == false)
+            profileActivated = SetProfileActiveState(profile, true);
+            if (profileActivated == false)
                 LogManager.Error(this, "Activating profile: " + profile + " failed!");
             else
                 LogManager.Debug(this, "Activating profile: " + profile + " sucessfull!");
 
             // The result is the same as in PersistFileProgramForButton: every step runs, and
             // success requires all four.
-            overallSuccess = (part1 == false || part2 == false || part3 == false) ? false : part4;
+            overallSuccess = (attributesWritten == false || propertiesWritten == false || groupProfilesDeactivated == false) ? false : profileActivated;
             return overallSuccess;
         }
 
