@@ -1061,7 +1061,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             // The Info value is a comma-separated list whose first token holds the mode. It is
             // empty while the button profile has never been configured, which means no switching.
             string[] tokens = infoAttribute4.Split(',');
-            if (tokens[METAINFO_MODE_INDEX] != INFO_VALUE_EMPTY && Int32.Parse(tokens[METAINFO_MODE_INDEX]) == 4)
+            if (tokens[METAINFO_MODE_INDEX] != INFO_VALUE_EMPTY && Int32.Parse(tokens[METAINFO_MODE_INDEX]) == (int)eButtonMode.ProfileActive)
                 result = true;
             else
                 result = false;

@@ -702,7 +702,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
             // while the button profile has never been configured, which means no switching.
             string metaInfo = _comAdapterOfSet.getAttributeValueByAttributeNameOfEventProfile(BTN5_PROFILE_NAME, INFO_ATTRIBUT);
             string[] tempArray = metaInfo.Split(',');
-            if (tempArray[METAINFO_MODE_INDEX] != INFO_VALUE_EMPTY && Int32.Parse(tempArray[METAINFO_MODE_INDEX]) == 4) {
+            if (tempArray[METAINFO_MODE_INDEX] != INFO_VALUE_EMPTY && Int32.Parse(tempArray[METAINFO_MODE_INDEX]) == (int)eButtonMode.ProfileActive) {
                 isConfigured = true;
             }
             else {
