@@ -233,7 +233,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                             _comAdapterOfSet.getPropertyValueByPropertyNameOfEventProfile(PSU_PROFILE_NAME_OFF,
                                                                                           devices[i], STATUS_PROPERTY);
 
-                    if (devices[i] == "Monitor 1")
+                    if (devices[i] == MONITOR_DEVICE1)
                     {
                         if (savedStateValue != INFO_VALUE_EMPTY)
                             statusGUI = Int32.Parse(savedStateValue) + 1;
