@@ -397,7 +397,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                         LogManager.Debug(this,
                                          "PSU Event; Device: " + nameOfDevice + " Event: " + nameOfEvent + " Value: " +
                                          valueOfEvent +
-                                         " Cookie: " + (string) cookieOfEvent.ToString());
+                                         " Cookie: " + cookieOfEvent.ToString());
                     }
             }
         }
