@@ -293,7 +293,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
         }
           
         public bool SetDefaultSettingsForWireless() {
-            bool hasPasssed = false;
+            bool hasPassed = false;
             // Works on the cached array itself, so the reset to 2 (no action) for every device is
             // also visible through GetDeviceList.
             DeviceSet[] newDeviceSets = GetDeviceList();
@@ -301,17 +301,17 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                 newDeviceSets[i].StatusGUI = 2;
             }
             // Switch devices on button press
-            hasPasssed = _comAdapterOfSet.setAttributeValueByAttributeNameOfEventProfile(WIRELESS_PROFILE_NAME_OFF, CONFIRMATION_DIALOG_ATTRIBUT, CONFIRMATION_DIALOG_VALUE_YES);
-            if (hasPasssed) {
+            hasPassed = _comAdapterOfSet.setAttributeValueByAttributeNameOfEventProfile(WIRELESS_PROFILE_NAME_OFF, CONFIRMATION_DIALOG_ATTRIBUT, CONFIRMATION_DIALOG_VALUE_YES);
+            if (hasPassed) {
                 _askUserBeforeSwitchingDevices = true;
                 // Defaults never switch devices immediately.
                 _switchDevicesNow = false;
-                hasPasssed = SetUserSettingsForWireless(newDeviceSets);
+                hasPassed = SetUserSettingsForWireless(newDeviceSets);
             }
             else {
                 LogManager.Error(this, "Error on switching confirmation dialog attribut!");
             }
-            return hasPasssed;
+            return hasPassed;
         }
 
         /// <summary>
@@ -319,7 +319,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
         /// which leaves the device out of the profile entirely.
         /// </summary>
         public bool SetUserSettingsForWireless(DeviceSet[] deviceSets) {
-            bool hasPasssed = true;
+            bool hasPassed = true;
             // At most 64 devices can carry a choice; more would overflow these arrays.
             string[] devices = new String[MAX_ARRAY_SIZE];
             string[] properties = new String[MAX_ARRAY_SIZE];
@@ -357,7 +357,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
 
             if (!_comAdapterOfSet.setPropertiesOfEventProfile(WIRELESS_PROFILE_NAME_OFF, devices, properties, propertyValues)) {
                 LogManager.Error(this, "Setting profile: "+WIRELESS_PROFILE_NAME_OFF+" properties failed!");
-                hasPasssed = false;
+                hasPassed = false;
             }
 
             // The ON profile gets the same devices but always with "enabled". This reuses the
@@ -370,23 +370,23 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                 }
                 if (!_comAdapterOfSet.setPropertiesOfEventProfile(WIRELESS_PROFILE_NAME_ON, devices, properties, propertyValues)) {
                     LogManager.Error(this, "Setting profile: " + WIRELESS_PROFILE_NAME_ON + " properties failed!");
-                    hasPasssed = false;
+                    hasPassed = false;
                 }
             }
             
 
             // The confirmation attribute is written only when both profile writes succeeded.
-            if (hasPasssed) {
+            if (hasPassed) {
                 if (_askUserBeforeSwitchingDevices) {
-                    hasPasssed = SetAttributeValueByAttributeNameOfEventProfile(WIRELESS_PROFILE_NAME_OFF, CONFIRMATION_DIALOG_ATTRIBUT, CONFIRMATION_DIALOG_VALUE_YES);
+                    hasPassed = SetAttributeValueByAttributeNameOfEventProfile(WIRELESS_PROFILE_NAME_OFF, CONFIRMATION_DIALOG_ATTRIBUT, CONFIRMATION_DIALOG_VALUE_YES);
                 }
                 else {
-                    hasPasssed = SetAttributeValueByAttributeNameOfEventProfile(WIRELESS_PROFILE_NAME_OFF, CONFIRMATION_DIALOG_ATTRIBUT, CONFIRMATION_DIALOG_VALUE_NO);
+                    hasPassed = SetAttributeValueByAttributeNameOfEventProfile(WIRELESS_PROFILE_NAME_OFF, CONFIRMATION_DIALOG_ATTRIBUT, CONFIRMATION_DIALOG_VALUE_NO);
                 }
             }
 
             // Switch devices if needed 
-            if (hasPasssed) {
+            if (hasPassed) {
                 if (_switchDevicesNow) {
                     for (int i = 0; i < deviceSets.Length; i++) {
                         deviceSwitched = false;
@@ -413,7 +413,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                         }
                         if (!deviceSwitched) {
                             LogManager.Warn(this, "The device: " + deviceSets[i].Id + " could not be switched!");
-                            hasPasssed = false;
+                            hasPassed = false;
                             // Stops at the first device that cannot be switched. Later devices are
                             // neither switched nor refreshed, and the profile switch below still
                             // runs.
@@ -465,7 +465,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                     }
                 }
             }
-            return hasPasssed;
+            return hasPassed;
         }
 
         // Private methods
