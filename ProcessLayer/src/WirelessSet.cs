@@ -148,17 +148,17 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
             // IndexOutOfRangeException. The array is trimmed to the real count after the loop.
             deviceSets = new DeviceSet[32];
             String status;
-            String capt;
+            String caption;
             int statusGUI;
             int counter = 0;
             string profileStatus;
             // The list is read fresh from the adapter on each call, so the cached device array is
             // replaced, never merged.
-            string[] deviceList = _comAdapterOfSet.getAllDevicesOfClass(_classOfSet);
+            string[] deviceNames = _comAdapterOfSet.getAllDevicesOfClass(_classOfSet);
 
-            for (int i = 0; i < deviceList.Length; i++) {
-                capt = _comAdapterOfSet.getPropertyValueByName(deviceList[i], CAPTION_PROPERTY);
-                status = _comAdapterOfSet.getPropertyValueByName(deviceList[i], STATUS_PROPERTY);
+            for (int i = 0; i < deviceNames.Length; i++) {
+                caption = _comAdapterOfSet.getPropertyValueByName(deviceNames[i], CAPTION_PROPERTY);
+                status = _comAdapterOfSet.getPropertyValueByName(deviceNames[i], STATUS_PROPERTY);
                 // Any one device that is not locked by BIOS or hardware switch is enough to offer
                 // "switch now"; the flag is never reset to false here.
                 if (status != STATUS_VALUE_DISABLED_IN_BIOS &&
@@ -169,7 +169,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                 // The GUI state comes from the stored choice in the OFF profile, not from the live
                 // device status: DisabledInAp maps to 0, EnabledInAp to 1, and NoAction or any
                 // other value to 2.
-                profileStatus = _comAdapterOfSet.getPropertyValueByPropertyNameOfEventProfile(WIRELESS_PROFILE_NAME_OFF, deviceList[i], STATUS_PROPERTY);
+                profileStatus = _comAdapterOfSet.getPropertyValueByPropertyNameOfEventProfile(WIRELESS_PROFILE_NAME_OFF, deviceNames[i], STATUS_PROPERTY);
                 switch (profileStatus) {
                     case STATUS_VALUE_DISABLED:
                         statusGUI = 0;
@@ -184,7 +184,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                         statusGUI = 2;
                         break;
                 }
-                deviceSets[counter++] = new DeviceSet(deviceList[i], status, capt, _classOfSet, statusGUI);
+                deviceSets[counter++] = new DeviceSet(deviceNames[i], status, caption, _classOfSet, statusGUI);
             }
             Array.Resize<DeviceSet>(ref deviceSets, counter);
             // The confirmation choice lives only on the OFF profile; anything other than "YES",
@@ -296,9 +296,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
             bool hasPassed = false;
             // Works on the cached array itself, so the reset to 2 (no action) for every device is
             // also visible through GetDeviceList.
-            DeviceSet[] newDeviceSets = GetDeviceList();
-            for (int i = 0; i < newDeviceSets.Length; i++) {
-                newDeviceSets[i].StatusGUI = 2;
+            DeviceSet[] cachedDeviceSets = GetDeviceList();
+            for (int i = 0; i < cachedDeviceSets.Length; i++) {
+                cachedDeviceSets[i].StatusGUI = 2;
             }
             // Switch devices on button press
             hasPassed = _comAdapterOfSet.setAttributeValueByAttributeNameOfEventProfile(WIRELESS_PROFILE_NAME_OFF, CONFIRMATION_DIALOG_ATTRIBUT, CONFIRMATION_DIALOG_VALUE_YES);
@@ -306,7 +306,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                 _askUserBeforeSwitchingDevices = true;
                 // Defaults never switch devices immediately.
                 _switchDevicesNow = false;
-                hasPassed = SetUserSettingsForWireless(newDeviceSets);
+                hasPassed = SetUserSettingsForWireless(cachedDeviceSets);
             }
             else {
                 LogManager.Error(this, "Error on switching confirmation dialog attribut!");
@@ -665,15 +665,15 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
         }
 
         private bool GetProfileActiveState(string nameOfProfile) {
-            bool hasPassed = false;
+            bool isActive = false;
             // Only "NO" counts as inactive; any other value, including empty, reads as active.
             if (_comAdapterOfSet.getAttributeValueByAttributeNameOfEventProfile(nameOfProfile, ISACTIVE_ATTRIBUT) == ISACTIVE_VALUE_NO) {
-                hasPassed = false;
+                isActive = false;
             }
             else {
-                hasPassed = true;
+                isActive = true;
             }
-            return hasPassed;
+            return isActive;
         }
         #endregion profile methods
 
@@ -701,8 +701,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
             // The Info value is read as comma-separated fields with the mode first. It is empty
             // while the button profile has never been configured, which means no switching.
             string metaInfo = _comAdapterOfSet.getAttributeValueByAttributeNameOfEventProfile(BTN5_PROFILE_NAME, INFO_ATTRIBUT);
-            string[] tempArray = metaInfo.Split(',');
-            if (tempArray[METAINFO_MODE_INDEX] != INFO_VALUE_EMPTY && Int32.Parse(tempArray[METAINFO_MODE_INDEX]) == (int)eButtonMode.ProfileActive) {
+            string[] metaInfoFields = metaInfo.Split(',');
+            if (metaInfoFields[METAINFO_MODE_INDEX] != INFO_VALUE_EMPTY && Int32.Parse(metaInfoFields[METAINFO_MODE_INDEX]) == (int)eButtonMode.ProfileActive) {
                 isConfigured = true;
             }
             else {
