@@ -196,9 +196,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
 
             string[] classes = {CLASS_WIRELESS, CLASS_WIRED, CLASS_PCMCIA, CLASS_DRIVEBAY, CLASS_IMAGING, CLASS_MONITOR};
 
-            foreach (string s in classes)
+            foreach (string deviceClass in classes)
             {
-                devices = _comAdapterOfSet.getAllDevicesOfClass(s);
+                devices = _comAdapterOfSet.getAllDevicesOfClass(deviceClass);
 
                 for (int i = 0; i < devices.Length; i++)
                 {
@@ -851,11 +851,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
 
             string[] classes = {CLASS_WIRELESS, CLASS_WIRED, CLASS_PCMCIA, CLASS_DRIVEBAY, CLASS_IMAGING, CLASS_MONITOR};
             string[] arrayDevices;
-            int pos = 0, iter = 0;
+            int pos = 0, copyOffset = 0;
 
-            for (int i1 = 0; i1 < classes.Length; i1++)
+            for (int classIndex = 0; classIndex < classes.Length; classIndex++)
             {
-                arrayDevices = _comAdapterOfSet.getAllDevicesOfClass(classes[i1]);
+                arrayDevices = _comAdapterOfSet.getAllDevicesOfClass(classes[classIndex]);
 
                 for (i = 0; i < arrayDevices.Length; i++)
                 {
@@ -881,12 +881,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                     pos++;
                 }
 
-                // Device ids are copied in whole class blocks at offset iter, while properties and
-                // values are filled one by one at pos. Setting iter to pos after each class keeps
+                // Device ids are copied in whole class blocks at copyOffset, while properties and
+                // values are filled one by one at pos. Setting copyOffset to pos after each class keeps
                 // all three arrays on the same index, so entry k of devices, properties and values
                 // always describe the same device.
-                Array.Copy(arrayDevices, 0, devices, iter, arrayDevices.Length);
-                iter = pos;
+                Array.Copy(arrayDevices, 0, devices, copyOffset, arrayDevices.Length);
+                copyOffset = pos;
             }
 
             Array.Resize(ref devices, pos);
