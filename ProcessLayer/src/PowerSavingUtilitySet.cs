@@ -807,12 +807,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             string[] properties = new string[MAX_ARRAY_SIZE];
             string[] values = new string[MAX_ARRAY_SIZE];
 
-            bool result1, result2, result3, result4, result5, result6;
+            bool offProfileCreated, offAttributesSet, offPropertiesSet, onProfileCreated, onAttributesSet, onPropertiesSet;
 
             //-- PSU Profile Basic Config OFF--
-            result1 = _comAdapterOfSet.createEventProfile(PSU_PROFILE_NAME_OFF, BTN4_DEVICE, EVENT_VALUE_PRESSED,
+            offProfileCreated = _comAdapterOfSet.createEventProfile(PSU_PROFILE_NAME_OFF, BTN4_DEVICE, EVENT_VALUE_PRESSED,
                                                           ACTIONTYPE_VALUE_SET);
-            if (!result1)
+            if (!offProfileCreated)
             {
                 LogManager.Error(this, "Creating profile: Button 4 pressed A failed!");
             }
@@ -824,7 +824,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             // The OFF profile is created with the confirmation dialog on and toggle index 1, the
             // ON profile with the dialog off and index 2. Both start inactive and share the
             // ENERGY_SAVING group.
-            result2 = _comAdapterOfSet.setAttributesOfEventProfile(PSU_PROFILE_NAME_OFF,
+            offAttributesSet = _comAdapterOfSet.setAttributesOfEventProfile(PSU_PROFILE_NAME_OFF,
                                                                    new string[]
                                                                        {
                                                                            CONFIRMATION_DIALOG_ATTRIBUT,
@@ -840,7 +840,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                                                                            TOGGLE_GROUP_INDEX_VALUE1
                                                                        }
                 );
-            if (!result2)
+            if (!offAttributesSet)
             {
                 LogManager.Error(this, "Setting attributes of profile: Button 4 pressed A failed!");
             }
@@ -893,8 +893,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             Array.Resize(ref properties, pos);
             Array.Resize(ref values, pos);
 
-            result3 = _comAdapterOfSet.setPropertiesOfEventProfile(PSU_PROFILE_NAME_OFF, devices, properties, values);
-            if (!result3)
+            offPropertiesSet = _comAdapterOfSet.setPropertiesOfEventProfile(PSU_PROFILE_NAME_OFF, devices, properties, values);
+            if (!offPropertiesSet)
             {
                 LogManager.Error(this, "Setting properties of profile: Button 4 pressed A failed!");
             }
@@ -904,9 +904,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             }
 
             //-- PSU Profile Basic Config ON --
-            result4 = _comAdapterOfSet.createEventProfile(PSU_PROFILE_NAME_ON, BTN4_DEVICE, EVENT_VALUE_PRESSED,
+            onProfileCreated = _comAdapterOfSet.createEventProfile(PSU_PROFILE_NAME_ON, BTN4_DEVICE, EVENT_VALUE_PRESSED,
                                                           ACTIONTYPE_VALUE_SET);
-            if (!result4)
+            if (!onProfileCreated)
             {
                 LogManager.Error(this, "Creating profile: Button 4 pressed B failed!");
             }
@@ -915,7 +915,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                 LogManager.Debug(this, "Creating profile: Button 4 pressed B sucessfull!");
             }
 
-            result5 = _comAdapterOfSet.setAttributesOfEventProfile(PSU_PROFILE_NAME_ON,
+            onAttributesSet = _comAdapterOfSet.setAttributesOfEventProfile(PSU_PROFILE_NAME_ON,
                                                                    new string[]
                                                                        {
                                                                            CONFIRMATION_DIALOG_ATTRIBUT,
@@ -931,7 +931,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                                                                            TOGGLE_GROUP_INDEX_VALUE2
                                                                        }
                 );
-            if (!result5)
+            if (!onAttributesSet)
             {
                 LogManager.Error(this, "Setting attributes of profile: Button 4 pressed B failed!");
             }
@@ -943,8 +943,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             // The ON profile gets the same devices and values as the OFF profile here (all
             // enabled, Monitor 1 at brightness 7). The OFF profile only gets the user's
             // power-saving values later, in SetUserSettingsForPSU.
-            result6 = _comAdapterOfSet.setPropertiesOfEventProfile(PSU_PROFILE_NAME_ON, devices, properties, values);
-            if (!result6)
+            onPropertiesSet = _comAdapterOfSet.setPropertiesOfEventProfile(PSU_PROFILE_NAME_ON, devices, properties, values);
+            if (!onPropertiesSet)
             {
                 LogManager.Error(this, "Setting properties of profile: Button 4 pressed B failed!");
             }
@@ -956,7 +956,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             // The pair only counts as created when all six steps succeeded. A failed step does not
             // stop the later ones, so a partly built pair can remain; the next constructor run
             // finds it incomplete, deletes it and builds it again.
-            bool result = (!result1 || !result2 || !result3 || !result4 || !result5) ? false : result6;
+            bool result = (!offProfileCreated || !offAttributesSet || !offPropertiesSet || !onProfileCreated || !onAttributesSet) ? false : onPropertiesSet;
 
             return result;
         }
