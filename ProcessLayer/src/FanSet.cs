@@ -206,7 +206,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
             {
                 String[] allDevicesOfFanClass = _comAdapterOfSet.getAllDevicesOfClass(_classOfSet);
                 // The value read here is not used afterwards.
-                String s = allDevicesOfFanClass.Length > 0 ? _comAdapterOfSet.getPropertyValueByName(allDevicesOfFanClass[0], FAN_SETTING_ATTRIBUTE) : String.Empty;
+                String currentLevel = allDevicesOfFanClass.Length > 0 ? _comAdapterOfSet.getPropertyValueByName(allDevicesOfFanClass[0], FAN_SETTING_ATTRIBUTE) : String.Empty;
                 if (allDevicesOfFanClass.Length == 0)
                 {
                     LogManager.Warn(this, "No fan devices found; fan value cannot be set!");
@@ -247,17 +247,17 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
             const String FAN_SETTING_ATTRIBUTE = "Level";
 
             String[] allDevicesOfFanClass = _comAdapterOfSet.getAllDevicesOfClass(_classOfSet);
-            String s = _comAdapterOfSet.getPropertyValueByName(allDevicesOfFanClass[0], FAN_SETTING_ATTRIBUTE);
+            String level = _comAdapterOfSet.getPropertyValueByName(allDevicesOfFanClass[0], FAN_SETTING_ATTRIBUTE);
             // If current Fan level could not be read in, set Fan level to 0 by default
-            if (s == String.Empty)
+            if (level == String.Empty)
             {
                 CurrentFanValue = 0;
                 LogManager.Error(this, "Fan level could not be read, assuming 0!");
             }
             else
             {
-                CurrentFanValue = int.Parse(s);
-                LogManager.Debug(this, "Fan level is: " + s);
+                CurrentFanValue = int.Parse(level);
+                LogManager.Debug(this, "Fan level is: " + level);
             }
             return CurrentFanValue;
         }

@@ -248,7 +248,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
             if (concreteValue != -1)
             {
                 String[] allDevicesOfGSensorClass = _comAdapterOfSet.getAllDevicesOfClass(_classOfSet);
-                String s = allDevicesOfGSensorClass.Length > 0 ? _comAdapterOfSet.getPropertyValueByName(allDevicesOfGSensorClass[0], GSENSOR_SETTING_ATTRIBUTE) : String.Empty;
+                String currentSensitivity = allDevicesOfGSensorClass.Length > 0 ? _comAdapterOfSet.getPropertyValueByName(allDevicesOfGSensorClass[0], GSENSOR_SETTING_ATTRIBUTE) : String.Empty;
                 if (allDevicesOfGSensorClass.Length == 0)
                 {
                     LogManager.Warn(this, "No gsensor devices found; gsensor value cannot be set!");
@@ -376,17 +376,17 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
             const String GSENSOR_SETTING_ATTRIBUTE = "Sensitivity";
 
             String[] allDevicesOfGSensorClass = _comAdapterOfSet.getAllDevicesOfClass(_classOfSet);
-            String s = allDevicesOfGSensorClass.Length > 0 ? _comAdapterOfSet.getPropertyValueByName(allDevicesOfGSensorClass[0], GSENSOR_SETTING_ATTRIBUTE) : String.Empty;
+            String sensitivity = allDevicesOfGSensorClass.Length > 0 ? _comAdapterOfSet.getPropertyValueByName(allDevicesOfGSensorClass[0], GSENSOR_SETTING_ATTRIBUTE) : String.Empty;
 
-            if (s == String.Empty)
+            if (sensitivity == String.Empty)
             {
                 CurrentGSensorValue = SENSITIVITY_LEVEL_OFF;
                 LogManager.Error(this, "GSensor sensitivity could not be read, assuming 0!");
             }
             else
             {
-                CurrentGSensorValue = int.Parse(s);
-                LogManager.Debug(this, "GSensor sensitivity is: " + s);
+                CurrentGSensorValue = int.Parse(sensitivity);
+                LogManager.Debug(this, "GSensor sensitivity is: " + sensitivity);
             }
             return CurrentGSensorValue;
         }
