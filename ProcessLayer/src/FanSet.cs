@@ -71,7 +71,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
         /// </summary>
         public bool setEventChannelState(Boolean eventChannelOpened)
         {
-            Boolean SetEventChannelState = false;
+            Boolean wasSuccessful = false;
             String[] allDevicesOfFanClass;
             String[] allEventsOfDevice;
 
@@ -88,11 +88,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                         {
                             // A single failed registration unregisters everything and ends the
                             // registration; the channel stays closed.
-                            SetEventChannelState = _comAdapterOfSet.getRegisteredForEventOfDevice(allDevicesOfFanClass[i], allEventsOfDevice[j]);
-                            if (SetEventChannelState == false)
+                            wasSuccessful = _comAdapterOfSet.getRegisteredForEventOfDevice(allDevicesOfFanClass[i], allEventsOfDevice[j]);
+                            if (wasSuccessful == false)
                             {
-                                SetEventChannelState = _comAdapterOfSet.getUnregisteredForAllEventsOfAllDevices();
-                                SetEventChannelState = false;
+                                wasSuccessful = _comAdapterOfSet.getUnregisteredForAllEventsOfAllDevices();
+                                wasSuccessful = false;
                                 return false;
                             }
                         }
@@ -101,7 +101,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                     _comAdapterOfSet.COMAdapterGeneralEvent -= new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
                     _comAdapterOfSet.COMAdapterGeneralEvent += new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
 
-                    if (SetEventChannelState == true)
+                    if (wasSuccessful == true)
                     {
                         EventChannelOpenedState = true;
                     }
@@ -112,7 +112,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                 }
                 else
                 {
-                    SetEventChannelState = false;
+                    wasSuccessful = false;
                 }
             }
             else if (eventChannelOpened == false)
@@ -122,12 +122,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                 Int32[] allEventCookies = _comAdapterOfSet.getAllEventCookies();
                 for (Int32 i = 0; i < allEventCookies.Length; i++)
                 {
-                    SetEventChannelState = _comAdapterOfSet.getUnregisteredForEventOfDeviceByEventCookie(allEventCookies[i]);
+                    wasSuccessful = _comAdapterOfSet.getUnregisteredForEventOfDeviceByEventCookie(allEventCookies[i]);
                 }
                 EventChannelOpenedState = false;
-                SetEventChannelState = true;
+                wasSuccessful = true;
             }
-            return SetEventChannelState;
+            return wasSuccessful;
         }
 
         bool IEventChannel.EventChannelOpenedState

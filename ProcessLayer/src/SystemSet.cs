@@ -67,7 +67,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
         /// </summary>
         public bool setEventChannelState(Boolean eventChannelOpened)
         {
-            Boolean SetEventChannelState = false;
+            Boolean wasSuccessful = false;
             String[] allDevicesOfClass;
             String[] allEventsOfDevice;
 
@@ -82,11 +82,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                         allEventsOfDevice = _comAdapterOfSet.getAllEventsOfDevice(allDevicesOfClass[i]);
                         for (Int32 j = 0; j < allEventsOfDevice.Length; j++)
                         {
-                            SetEventChannelState = _comAdapterOfSet.getRegisteredForEventOfDevice(allDevicesOfClass[i], allEventsOfDevice[j]);
-                            if (SetEventChannelState == false)
+                            wasSuccessful = _comAdapterOfSet.getRegisteredForEventOfDevice(allDevicesOfClass[i], allEventsOfDevice[j]);
+                            if (wasSuccessful == false)
                             {
-                                SetEventChannelState = _comAdapterOfSet.getUnregisteredForAllEventsOfAllDevices();
-                                SetEventChannelState = false;
+                                wasSuccessful = _comAdapterOfSet.getUnregisteredForAllEventsOfAllDevices();
+                                wasSuccessful = false;
                                 return false;
                             }
                         }
@@ -95,7 +95,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                     _comAdapterOfSet.COMAdapterGeneralEvent -= new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
                     _comAdapterOfSet.COMAdapterGeneralEvent += new COMAdapter.COMAdapterGeneralEventHandler(comAdapter_COMAdapterGeneralEvent);
 
-                    if (SetEventChannelState == true)
+                    if (wasSuccessful == true)
                     {
                         EventChannelOpenedState = true;
                     }
@@ -106,7 +106,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                 }
                 else
                 {
-                    SetEventChannelState = false;
+                    wasSuccessful = false;
                 }
             }
             else if (eventChannelOpened == false)
@@ -114,12 +114,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                 Int32[] allEventCookies = _comAdapterOfSet.getAllEventCookies();
                 for (Int32 i = 0; i < allEventCookies.Length; i++)
                 {
-                    SetEventChannelState = _comAdapterOfSet.getUnregisteredForEventOfDeviceByEventCookie(allEventCookies[i]);
+                    wasSuccessful = _comAdapterOfSet.getUnregisteredForEventOfDeviceByEventCookie(allEventCookies[i]);
                 }
                 EventChannelOpenedState = false;
-                SetEventChannelState = true;
+                wasSuccessful = true;
             }
-            return SetEventChannelState;
+            return wasSuccessful;
         }
 
         bool IEventChannel.EventChannelOpenedState
