@@ -432,11 +432,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                 // other device. These values are written into the cached list returned by
                 // GetDeviceList, so callers holding that array see the change.
                 if (deviceSets[i].Id == MONITOR_DEVICE1)
-                    deviceSets[i].StatusGUI = 1;
+                    deviceSets[i].StatusGUI = (int)MONITOR1_DEVICE_VALUE_DEFAULT;
                 else if (deviceSets[i].Id == MONITOR_DEVICE2)
-                    deviceSets[i].StatusGUI = 2;
+                    deviceSets[i].StatusGUI = (int)MONITOR2_DEVICE_VALUE_DEFAULT;
                 else
-                    deviceSets[i].StatusGUI = 2;
+                    deviceSets[i].StatusGUI = (int)DEFAULT_DEVICE_VALUE_DEFAULT;
             }
 
             // The confirmation dialog is turned on first; if that fails, nothing else is saved and

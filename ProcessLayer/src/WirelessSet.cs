@@ -298,7 +298,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
             // also visible through GetDeviceList.
             DeviceSet[] cachedDeviceSets = GetDeviceList();
             for (int i = 0; i < cachedDeviceSets.Length; i++) {
-                cachedDeviceSets[i].StatusGUI = 2;
+                cachedDeviceSets[i].StatusGUI = (int)DEVICE_VALUE_DEFAULT;
             }
             // Switch devices on button press
             hasPassed = _comAdapterOfSet.setAttributeValueByAttributeNameOfEventProfile(WIRELESS_PROFILE_NAME_OFF, CONFIRMATION_DIALOG_ATTRIBUT, CONFIRMATION_DIALOG_VALUE_YES);
