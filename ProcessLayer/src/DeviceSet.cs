@@ -69,7 +69,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
             _caption = caption;
             _deviceClass = deviceclass;
             // Without an explicit choice the device defaults to 2, no action.
-            _statusGUI = 2;
+            _statusGUI = (int)eDeviceState.eNoAction;
             // Only "Monitor 1" counts as a monitor; "Monitor 2" does not.
             if (_id == MONITOR_DEVICE1) {
                 _isMonitor = true;

@@ -248,16 +248,16 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                         switch (savedStateValue)
                         {
                             case STATUS_VALUE_DISABLED:
-                                statusGUI = 0;
+                                statusGUI = (int)eDeviceState.eOff;
                                 break;
                             case STATUS_VALUE_ENABLED:
-                                statusGUI = 1;
+                                statusGUI = (int)eDeviceState.eOn;
                                 break;
                             case STATUS_VALUE_NOACTION:
-                                statusGUI = 2;
+                                statusGUI = (int)eDeviceState.eNoAction;
                                 break;
                             default:
-                                statusGUI = 2;
+                                statusGUI = (int)eDeviceState.eNoAction;
                                 break;
                         }
                     }
@@ -485,14 +485,14 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                     {
                         // Index 2 (no action) adds no entry, so the device is left out of the
                         // profile entirely rather than being stored with a NoAction value.
-                        case 2:
+                        case (int)eDeviceState.eNoAction:
                             break;
-                        case 1:
+                        case (int)eDeviceState.eOn:
                             devicesPSU[pos] = deviceSets[i].Id;
                             properties[pos] = CONNECTED_PROPERTY;
                             values[pos++] = STATUS_VALUE_ENABLED;
                             break;
-                        case 0:
+                        case (int)eDeviceState.eOff:
                             devicesPSU[pos] = deviceSets[i].Id;
                             properties[pos] = CONNECTED_PROPERTY;
                             values[pos++] = STATUS_VALUE_DISABLED;
@@ -505,14 +505,14 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                 {
                     switch (deviceSets[i].StatusGUI)
                     {
-                        case 2:
+                        case (int)eDeviceState.eNoAction:
                             break;
-                        case 1:
+                        case (int)eDeviceState.eOn:
                             devicesPSU[pos] = deviceSets[i].Id;
                             properties[pos] = STATUS_PROPERTY;
                             values[pos++] = STATUS_VALUE_ENABLED;
                             break;
-                        case 0:
+                        case (int)eDeviceState.eOff:
                             devicesPSU[pos] = deviceSets[i].Id;
                             properties[pos] = STATUS_PROPERTY;
                             values[pos++] = STATUS_VALUE_DISABLED;
@@ -604,13 +604,13 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                         {
                             switch (deviceSets[i].StatusGUI)
                             {
-                                case 1:
+                                case (int)eDeviceState.eOn:
                                     setResult = _comAdapterOfSet.setPropertyValueByName(deviceSets[i].Id, CONNECTED_PROPERTY, STATUS_VALUE_ENABLED);
                                     break;
-                                case 0:
+                                case (int)eDeviceState.eOff:
                                     setResult = _comAdapterOfSet.setPropertyValueByName(deviceSets[i].Id, CONNECTED_PROPERTY, STATUS_VALUE_DISABLED);
                                     break;
-                                case 2:
+                                case (int)eDeviceState.eNoAction:
                                     setResult = true;
                                     break;
                                 // A GUI index outside 0 to 2 leaves setResult false, which ends
@@ -623,10 +623,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                         {
                             switch (deviceSets[i].StatusGUI)
                             {
-                                case 2:
+                                case (int)eDeviceState.eNoAction:
                                     setResult = true;
                                     break;
-                                case 1:
+                                case (int)eDeviceState.eOn:
                                     // The call is still attempted when the device is disabled in
                                     // BIOS or by the switch, or not present; only a warning is
                                     // logged, and the return value decides success.
@@ -638,7 +638,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                                                                                         STATUS_PROPERTY,
                                                                                         STATUS_VALUE_ENABLED);
                                     break;
-                                case 0:
+                                case (int)eDeviceState.eOff:
                                     if (IsDeviceDisabled(deviceSets[i].Id))
                                     {
                                         LogManager.Warn(this, "Device is disabled in switch or bios.");

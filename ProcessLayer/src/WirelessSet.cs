@@ -172,16 +172,16 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                 profileStatus = _comAdapterOfSet.getPropertyValueByPropertyNameOfEventProfile(WIRELESS_PROFILE_NAME_OFF, deviceNames[i], STATUS_PROPERTY);
                 switch (profileStatus) {
                     case STATUS_VALUE_DISABLED:
-                        statusGUI = 0;
+                        statusGUI = (int)eDeviceState.eOff;
                         break;
                     case STATUS_VALUE_ENABLED:
-                        statusGUI = 1;
+                        statusGUI = (int)eDeviceState.eOn;
                         break;
                     case STATUS_VALUE_NOACTION:
-                        statusGUI = 2;
+                        statusGUI = (int)eDeviceState.eNoAction;
                         break;
                     default:
-                        statusGUI = 2;
+                        statusGUI = (int)eDeviceState.eNoAction;
                         break;
                 }
                 deviceSets[counter++] = new DeviceSet(deviceNames[i], status, caption, _classOfSet, statusGUI);
@@ -333,17 +333,17 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
             // Create scheme to supply COM-Adapter with new properties and values to the wireless profile
             for (int i = 0; i < deviceSets.Length; i++) {
                 switch (deviceSets[i].StatusGUI) {
-                    case 1:
+                    case (int)eDeviceState.eOn:
                         devices[counter] = deviceSets[i].Id;
                         properties[counter] = STATUS_PROPERTY;
                         propertyValues[counter++] = STATUS_VALUE_ENABLED;
                         break;
-                    case 0:
+                    case (int)eDeviceState.eOff:
                         devices[counter] = deviceSets[i].Id;
                         properties[counter] = STATUS_PROPERTY;
                         propertyValues[counter++] = STATUS_VALUE_DISABLED;
                         break;
-                    case 2:
+                    case (int)eDeviceState.eNoAction:
                         break;
                     default:
                         break;
@@ -391,21 +391,21 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                     for (int i = 0; i < deviceSets.Length; i++) {
                         deviceSwitched = false;
                         switch (deviceSets[i].StatusGUI) {
-                            case 1:
+                            case (int)eDeviceState.eOn:
                                 // Check if device can be switched, print out warning if not
                                 if (IsDeviceDisabled(deviceSets[i].Id)) {
                                     LogManager.Warn(this, "Device is disabled in switch or bios.");
                                 }
                                 deviceSwitched = _comAdapterOfSet.setPropertyValueByName(deviceSets[i].Id, STATUS_PROPERTY, STATUS_VALUE_ENABLED);
                                 break;
-                            case 0:
+                            case (int)eDeviceState.eOff:
                                 // Check if device can be switched, print out warning if not
                                 if (IsDeviceDisabled(deviceSets[i].Id)) {
                                     LogManager.Warn(this, "Device is disabled in switch or bios.");
                                 }
                                 deviceSwitched = _comAdapterOfSet.setPropertyValueByName(deviceSets[i].Id, STATUS_PROPERTY, STATUS_VALUE_DISABLED);
                                 break;
-                            case 2:
+                            case (int)eDeviceState.eNoAction:
                                 deviceSwitched = true;
                                 break;
                             default:
