@@ -32,14 +32,14 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
         {
             // This set offers no callable methods and no devices, so both lists are empty arrays
             // rather than null.
-            string[] methodeArray = new string[0];
-            return methodeArray;
+            string[] setMethods = new string[0];
+            return setMethods;
         }
 
         public DeviceSet[] GetDeviceList()
         {
-            DeviceSet[] _listOfDevices = new DeviceSet[0];
-            return _listOfDevices;            
+            DeviceSet[] listOfDevices = new DeviceSet[0];
+            return listOfDevices;            
         }
 
         /// <summary>
