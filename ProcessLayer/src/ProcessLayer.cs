@@ -33,7 +33,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
             private const String _FanName = "Fan Control";
             private const String _GeneralName = "General";
             private const String _SystemName = "System";
-            private const String _Impersonater = "Impersonater";
+            private const String _ImpersonaterName = "Impersonater";
 
         #endregion
 
@@ -87,7 +87,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                     _ConcreteSet = new GeneralSet(_comAdapter, _GeneralClass);
                     break;
 
-                case (_Impersonater):
+                case (_ImpersonaterName):
                     _ConcreteSet = new ImpersonaterSet(_comAdapter, _ImpersonaterClass);
                     break;
                 default:
