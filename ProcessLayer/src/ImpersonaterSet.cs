@@ -98,22 +98,22 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             DeviceSet[] deviceList = new DeviceSet[32];
 
             // get all devives of the given class of set
-            string[] usedDevices = _comAdapterOfSet.getAllDevicesOfClass(_classOfSet);
+            string[] devicesOfClass = _comAdapterOfSet.getAllDevicesOfClass(_classOfSet);
 
             string deviceCaption;
             string deviceState;
 
             // assign all devices of the class of set to the device list
-            for (int i = 0; i < usedDevices.Length; i++)
+            for (int i = 0; i < devicesOfClass.Length; i++)
             {
-                deviceCaption = _comAdapterOfSet.getPropertyValueByName(usedDevices[i], CAPTION_PROPERTY);
-                deviceState = _comAdapterOfSet.getPropertyValueByName(usedDevices[i], STATUS_PROPERTY);
+                deviceCaption = _comAdapterOfSet.getPropertyValueByName(devicesOfClass[i], CAPTION_PROPERTY);
+                deviceState = _comAdapterOfSet.getPropertyValueByName(devicesOfClass[i], STATUS_PROPERTY);
 
-                deviceList[i] = new DeviceSet(usedDevices[i], deviceState, deviceCaption, _classOfSet);
+                deviceList[i] = new DeviceSet(devicesOfClass[i], deviceState, deviceCaption, _classOfSet);
             }
 
             // resize the array
-            Array.Resize<DeviceSet>(ref deviceList, usedDevices.Length);
+            Array.Resize<DeviceSet>(ref deviceList, devicesOfClass.Length);
 
             return deviceList;
         }
