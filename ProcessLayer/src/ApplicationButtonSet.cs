@@ -193,18 +193,18 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             // The array starts with room for 32 entries and is trimmed to the real count
             // afterwards. More than 32 devices would throw IndexOutOfRangeException on list[i].
             DeviceSet[] list = new DeviceSet[32];
-            var count = _comAdapterOfSet.getAllDevicesOfClass(_classOfSet);
-            for (int i = 0; i < count.Length; i++)
+            var deviceNames = _comAdapterOfSet.getAllDevicesOfClass(_classOfSet);
+            for (int i = 0; i < deviceNames.Length; i++)
             {
-                string deviceCaption = _comAdapterOfSet.getPropertyValueByName(count[i], CAPTION_PROPERTY);
-                string deviceStatus = _comAdapterOfSet.getPropertyValueByName(count[i], STATUS_PROPERTY);
+                string deviceCaption = _comAdapterOfSet.getPropertyValueByName(deviceNames[i], CAPTION_PROPERTY);
+                string deviceStatus = _comAdapterOfSet.getPropertyValueByName(deviceNames[i], STATUS_PROPERTY);
 
-                list[i] = new DeviceSet(count[i], deviceStatus, deviceCaption, _classOfSet);
+                list[i] = new DeviceSet(deviceNames[i], deviceStatus, deviceCaption, _classOfSet);
             }
 
             // The array is trimmed to the number of devices found. Zero devices give an empty
             // array.
-            Array.Resize(ref list, count.Length);
+            Array.Resize(ref list, deviceNames.Length);
             return list;
         }
 
@@ -454,11 +454,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             {
                 return fileprogram[button];
             }
-            Dictionary<string, string> retobj = new Dictionary<string, string>();
-            retobj.Add("path", WINDOW_PROGRAM_DEFAULT);
-            retobj.Add("workingdirectory", string.Empty);
-            retobj.Add("parameter", string.Empty);
-            return retobj;
+            Dictionary<string, string> programSettings = new Dictionary<string, string>();
+            programSettings.Add("path", WINDOW_PROGRAM_DEFAULT);
+            programSettings.Add("workingdirectory", string.Empty);
+            programSettings.Add("parameter", string.Empty);
+            return programSettings;
         }
 
         /// <summary>
@@ -481,17 +481,17 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                 // A new dictionary is stored on every call, so callers holding the old instance
                 // from GetFileProgramForButton do not see the change.
                 buttonmode[button] = eButtonMode.UserProgramActive;
-                Dictionary<string, string> temp = new Dictionary<string, string>();
-                temp.Add("path",path);
-                temp.Add("workingdirectory",workingdirectory);
-                temp.Add("parameter",parameter);
+                Dictionary<string, string> programSettings = new Dictionary<string, string>();
+                programSettings.Add("path",path);
+                programSettings.Add("workingdirectory",workingdirectory);
+                programSettings.Add("parameter",parameter);
                 if (fileprogram.ContainsKey(button))
                 {
-                    fileprogram[button] = temp;
+                    fileprogram[button] = programSettings;
                 }
                 else
                 {
-                    fileprogram.Add(button, temp);
+                    fileprogram.Add(button, programSettings);
                 }
             }
 
@@ -716,7 +716,6 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             InitializeButtonFileProgram(eButtons.EcoButton);
             InitializeButtonFileProgram(eButtons.WirelessButton);
 
-            // Step .. : We done!
             return overallSuccess;
         }
 
@@ -794,11 +793,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
         private bool CreateProfileAB(string profileName, string deviceName)
         {
             bool overallSuccess;
-            bool part1;
-            bool part2;
+            bool profileCreated;
+            bool attributesWritten;
 
-            part1 = _comAdapterOfSet.createEventProfile(profileName, deviceName, EVENT_VALUE_PRESSED, ACTIONTYPE_VALUE_EXE);
-            if (part1 == false)
+            profileCreated = _comAdapterOfSet.createEventProfile(profileName, deviceName, EVENT_VALUE_PRESSED, ACTIONTYPE_VALUE_EXE);
+            if (profileCreated == false)
                 LogManager.Error(this, "Creating profile: " + profileName + " failed!");
             else
                 LogManager.Debug(this, "Creating profile: " + profileName + " sucessfull!");
@@ -806,17 +805,17 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
 
             // The Group slot receives INFO_VALUE_EMPTY. Both constants are empty strings, so the
             // group is written empty.
-            part2 = _comAdapterOfSet.setAttributesOfEventProfile(profileName,
+            attributesWritten = _comAdapterOfSet.setAttributesOfEventProfile(profileName,
                   new string[] { ISACTIVE_ATTRIBUT, GROUP_ATTRIBUT, INFO_ATTRIBUT },
                   new string[] { ISACTIVE_VALUE_NO, INFO_VALUE_EMPTY, INFO_VALUE_EMPTY });
-            if (part2 == false)
+            if (attributesWritten == false)
                 LogManager.Error(this, "Creating profile: " + profileName + " failed!");
             else
                 LogManager.Debug(this, "Creating profile: " + profileName + " sucessfull!");
 
             // Both steps always run, even when creation failed. The result is true only if both
             // succeeded.
-            overallSuccess = (part1 == false || part2 == false) ? false : true;
+            overallSuccess = (profileCreated == false || attributesWritten == false) ? false : true;
             return overallSuccess;
         }
 
@@ -865,7 +864,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
         private bool PersistProfileIndexForButton(eButtons button, int index)
         {
             bool overallSuccess = false;
-            string profilebutton4 = string.Empty;
+            string profileName = string.Empty;
             string metainfo;
 
             #region Check index to build profile: PROFILE-1: for Eco
@@ -895,7 +894,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             switch (button)
             {
                 case eButtons.EcoButton:
-                    profilebutton4 = BTN4_PROFILE_NAME;
+                    profileName = BTN4_PROFILE_NAME;
                     // The button's own profile is written with IsActive NO. The press is then
                     // handled by the "A" profile activated below, not by the button profile.
                     overallSuccess = SetProfileStandardAttributes(BTN4_PROFILE_NAME, GetDeviceByButton(button),
@@ -903,25 +902,25 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                                                                   eButtonMode.ProfileActive, metainfo);
                     break;
                 case eButtons.InfoButton:
-                    profilebutton4 = BTN3_PROFILE_NAME;
+                    profileName = BTN3_PROFILE_NAME;
                     overallSuccess = SetProfileStandardAttributes(BTN3_PROFILE_NAME, GetDeviceByButton(button),
                                                                   false,
                                                                   eButtonMode.ProfileActive, metainfo);
                     break;
                 case eButtons.MobilityCenter:
-                    profilebutton4 = BTN2_PROFILE_NAME;
+                    profileName = BTN2_PROFILE_NAME;
                     overallSuccess = SetProfileStandardAttributes(BTN2_PROFILE_NAME, GetDeviceByButton(button),
                                                                   false,
                                                                   eButtonMode.ProfileActive, metainfo);
                     break;
                 case eButtons.SecurityButton:
-                    profilebutton4 = BTN1_PROFILE_NAME;
+                    profileName = BTN1_PROFILE_NAME;
                     overallSuccess = SetProfileStandardAttributes(BTN1_PROFILE_NAME, GetDeviceByButton(button),
                                                                   false,
                                                                   eButtonMode.ProfileActive, metainfo);
                     break;
                 case eButtons.WirelessButton:
-                    profilebutton4 = BTN5_PROFILE_NAME;
+                    profileName = BTN5_PROFILE_NAME;
                     overallSuccess = SetProfileStandardAttributes(BTN5_PROFILE_NAME, GetDeviceByButton(button),
                                                                   false,
                                                                   eButtonMode.ProfileActive, metainfo);
@@ -972,7 +971,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             // The metainfo is written a second time through a separate attribute setter. It
             // already went into Info through SetProfileStandardAttributes, so this second write
             // decides the final result.
-            overallSuccess = SaveMetaInfo(button, profilebutton4, metainfo);
+            overallSuccess = SaveMetaInfo(button, profileName, metainfo);
             if (overallSuccess)
                 LogManager.Debug(this, "Part-2 of persist a profile for a button passed!");
             else
@@ -995,23 +994,23 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
         {
             bool overallSuccess = false;
 
-            bool part1;
-            bool part2;
-            bool part3;
-            bool part4;
+            bool attributesWritten;
+            bool propertiesWritten;
+            bool groupProfilesDeactivated;
+            bool profileActivated;
 
             string profile = GetProfileByButton(button);
             string device = GetDeviceByButton(button);
             string metainfo = BuildMetaInfo(eButtonMode.UserProgramActive, NO_PROFIL, NO_PROFIL);
 
-            part1 = SetProfileStandardAttributes(profile, device, false, eButtonMode.UserProgramActive, metainfo);
-            if (part1 == false)
+            attributesWritten = SetProfileStandardAttributes(profile, device, false, eButtonMode.UserProgramActive, metainfo);
+            if (attributesWritten == false)
                 LogManager.Error(this, "Writing attributes of profile: " + profile + " failed!");
             else
                 LogManager.Debug(this, "Writing attribute of profile: " + profile + " sucessfull!");
 
-            part2 = SetProfileStandardProperties(profile, path, parameter, workingdirectory);
-            if (part2 == false)
+            propertiesWritten = SetProfileStandardProperties(profile, path, parameter, workingdirectory);
+            if (propertiesWritten == false)
                 LogManager.Error(this, "Writing properties of profile: " + profile + " failed!");
             else
                 LogManager.Debug(this, "Writing properties of profile: " + profile + " sucessfull!");
@@ -1019,36 +1018,36 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             //Automatically set profile for ECO to inactive to prevent current of ECO profile state from re-triggerning
             if (button == eButtons.EcoButton)
             {
-                part3 = SetProfileActiveState(PSU_PROFILE_NAME_OFF, false)
+                groupProfilesDeactivated = SetProfileActiveState(PSU_PROFILE_NAME_OFF, false)
                         && SetProfileActiveState(PSU_PROFILE_NAME_ON, false);
-                if (part3 == false)
+                if (groupProfilesDeactivated == false)
                     LogManager.Error(this, "Setting eco profile to inactive failed!");
                 else
                     LogManager.Info(this, "Setting eco profile to inactive sucessfull!");
             }
             else if (button == eButtons.WirelessButton)
             {
-                part3 = SetProfileActiveState(WIRELESS_PROFILE_NAME_OFF, false)
+                groupProfilesDeactivated = SetProfileActiveState(WIRELESS_PROFILE_NAME_OFF, false)
                         && SetProfileActiveState(WIRELESS_PROFILE_NAME_ON, false);
-                if (part3 == false)
+                if (groupProfilesDeactivated == false)
                     LogManager.Error(this, "Setting wireless profile to inactive failed!");
                 else
                     LogManager.Info(this, "Setting wireless profile to inactive sucessfull!");
             }
             else
-                part3 = true;
+                groupProfilesDeactivated = true;
 
             // The button profile is activated last, after its attributes were written with
             // IsActive NO. Until this step the profile stays inactive.
-            part4 = SetProfileActiveState(profile, true);
-            if (part4 == false)
+            profileActivated = SetProfileActiveState(profile, true);
+            if (profileActivated == false)
                 LogManager.Error(this, "Activating profile: " + profile + " failed!");
             else
                 LogManager.Debug(this, "Activating profile: " + profile + " sucessfull!");
 
             // Every step runs regardless of earlier failures, so partial writes can remain. The
             // return value is true only if all four steps succeeded.
-            overallSuccess = (part1 == false || part2 == false || part3 == false) ? false : part4;
+            overallSuccess = (attributesWritten == false || propertiesWritten == false || groupProfilesDeactivated == false) ? false : profileActivated;
             return overallSuccess;
         }
 
@@ -1062,10 +1061,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
         {
             bool overallSuccess = false;
 
-            bool part1;
-            bool part2;
-            bool part3;
-            bool part4;
+            bool attributesWritten;
+            bool propertiesWritten;
+            bool groupProfilesDeactivated;
+            bool profileActivated;
 
             // WINDOWS_NOKEY is rejected before anything is written. Other unknown keys go through
             // the default branch below and store empty command values.
@@ -1138,14 +1137,14 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                     break;
             }
 
-            part1 = SetProfileStandardAttributes(profile, device, false, eButtonMode.WindowKeyActive, metainfo);
-            if (part1 == false)
+            attributesWritten = SetProfileStandardAttributes(profile, device, false, eButtonMode.WindowKeyActive, metainfo);
+            if (attributesWritten == false)
                 LogManager.Error(this, "Writing attributes of profile: " + profile + " failed!");
             else
                 LogManager.Debug(this, "Writing attribute of profile: " + profile + " sucessfull!");
 
-            part2 = SetProfileStandardProperties(profile, command, parameter, workingdirectory);
-            if (part2 == false)
+            propertiesWritten = SetProfileStandardProperties(profile, command, parameter, workingdirectory);
+            if (propertiesWritten == false)
                 LogManager.Error(this, "Writing properties of profile: " + profile + " failed!");
             else
                 LogManager.Debug(this, "Writing properties of profile: " + profile + " sucessfull!");
@@ -1153,34 +1152,34 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             //Automatically set profile for ECO to inactive to prevent current of ECO profile state from re-triggerning
             if (button == eButtons.EcoButton)
             {
-                part3 = SetProfileActiveState(PSU_PROFILE_NAME_OFF, false)
+                groupProfilesDeactivated = SetProfileActiveState(PSU_PROFILE_NAME_OFF, false)
                         && SetProfileActiveState(PSU_PROFILE_NAME_ON, false);
-                if (part3 == false)
+                if (groupProfilesDeactivated == false)
                     LogManager.Error(this, "Setting eco profile to inactive failed!");
                 else
                     LogManager.Info(this, "Setting eco profile to inactive sucessfull!");
             }
             else if (button == eButtons.WirelessButton)
             {
-                part3 = SetProfileActiveState(WIRELESS_PROFILE_NAME_OFF, false)
+                groupProfilesDeactivated = SetProfileActiveState(WIRELESS_PROFILE_NAME_OFF, false)
                         && SetProfileActiveState(WIRELESS_PROFILE_NAME_ON, false);
-                if (part3 == false)
+                if (groupProfilesDeactivated == false)
                     LogManager.Error(this, "Setting wireless profile to inactive failed!");
                 else
                     LogManager.Info(this, "Setting wireless profile to inactive sucessfull!");
             }
             else
-                part3 = true;
+                groupProfilesDeactivated = true;
 
-            part4 = SetProfileActiveState(profile, true);
-            if (part4 == false)
+            profileActivated = SetProfileActiveState(profile, true);
+            if (profileActivated == false)
                 LogManager.Error(this, "Activating profile: " + profile + " failed!");
             else
                 LogManager.Debug(this, "Activating profile: " + profile + " sucessfull!");
 
             // The result is the same as in PersistFileProgramForButton: every step runs, and
             // success requires all four.
-            overallSuccess = (part1 == false || part2 == false || part3 == false) ? false : part4;
+            overallSuccess = (attributesWritten == false || propertiesWritten == false || groupProfilesDeactivated == false) ? false : profileActivated;
             return overallSuccess;
         }
 
@@ -1369,8 +1368,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             int profile = NO_PROFIL;
             string[] metadata;
 
-            string buttonprofile = GetProfileByButton(button);
-            metadata = LoadMetaInfo(button, buttonprofile);
+            string profileName = GetProfileByButton(button);
+            metadata = LoadMetaInfo(button, profileName);
 
             if (metadata.Length != 3)
             {
@@ -1397,8 +1396,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             eButtonMode mode;
             string[] metadata;
 
-            string buttonprofile = GetProfileByButton(button);
-            metadata = LoadMetaInfo(button, buttonprofile);
+            string profileName = GetProfileByButton(button);
+            metadata = LoadMetaInfo(button, profileName);
 
             if (metadata.Length != 3)
             {
@@ -1426,8 +1425,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             int key = NO_PROFIL;
             string[] metadata;
 
-            string buttonprofile = GetProfileByButton(button);
-            metadata = LoadMetaInfo(button, buttonprofile);
+            string profileName = GetProfileByButton(button);
+            metadata = LoadMetaInfo(button, profileName);
 
             if (metadata.Length != 3)
             {
@@ -1450,8 +1449,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
         private void InitializeButtonFileProgram(eButtons button)
         {
             string[] metadata;
-            string buttonprofile = GetProfileByButton(button);
-            metadata = LoadMetaInfo(button, buttonprofile);
+            string profileName = GetProfileByButton(button);
+            metadata = LoadMetaInfo(button, profileName);
 
             // Without valid metainfo no fileprogram entry is created. GetFileProgramForButton then
             // returns its empty default.
@@ -1462,31 +1461,31 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             }
 
             LogManager.Debug(this, "Structure of metainfo is correct, we use the extracted mode for this button.");
-            eButtonMode button_mode = (eButtonMode)int.Parse(metadata[METAINFO_MODE_INDEX]);
+            eButtonMode mode = (eButtonMode)int.Parse(metadata[METAINFO_MODE_INDEX]);
 
-            if (button_mode == eButtonMode.UserProgramActive)
+            if (mode == eButtonMode.UserProgramActive)
             {
                 LogManager.Debug(this, "Button is in file program mode.");
                 // Command, working directory and parameter are read back from the SHELLEXECUTE
                 // properties written by SetProfileStandardProperties.
-                string path = _comAdapterOfSet.getPropertyValueByPropertyNameOfEventProfile(buttonprofile, SHELLEXECUTE_DEVICE,
+                string path = _comAdapterOfSet.getPropertyValueByPropertyNameOfEventProfile(profileName, SHELLEXECUTE_DEVICE,
                                                                          COMMAND_NAME);
-                string workingdirectory = _comAdapterOfSet.getPropertyValueByPropertyNameOfEventProfile(buttonprofile, SHELLEXECUTE_DEVICE,
+                string workingdirectory = _comAdapterOfSet.getPropertyValueByPropertyNameOfEventProfile(profileName, SHELLEXECUTE_DEVICE,
                                                                          WORKINGDIR_NAME);
-                string parameter = _comAdapterOfSet.getPropertyValueByPropertyNameOfEventProfile(buttonprofile, SHELLEXECUTE_DEVICE,
+                string parameter = _comAdapterOfSet.getPropertyValueByPropertyNameOfEventProfile(profileName, SHELLEXECUTE_DEVICE,
                                                                          PARAMETER_NAME);
-                Dictionary<string, string> temp = new Dictionary<string, string>();
-                temp.Add("path", path);
-                temp.Add("workingdirectory", workingdirectory);
-                temp.Add("parameter", parameter);
+                Dictionary<string, string> programSettings = new Dictionary<string, string>();
+                programSettings.Add("path", path);
+                programSettings.Add("workingdirectory", workingdirectory);
+                programSettings.Add("parameter", parameter);
                 // Any existing entry is overwritten, so calling this again does not throw.
                 if (fileprogram.ContainsKey(button))
                 {
-                    fileprogram[button] = temp;
+                    fileprogram[button] = programSettings;
                 }
                 else
                 {
-                    fileprogram.Add(button, temp);
+                    fileprogram.Add(button, programSettings);
                 }
                 return;
             }

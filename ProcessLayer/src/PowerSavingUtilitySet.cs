@@ -196,9 +196,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
 
             string[] classes = {CLASS_WIRELESS, CLASS_WIRED, CLASS_PCMCIA, CLASS_DRIVEBAY, CLASS_IMAGING, CLASS_MONITOR};
 
-            foreach (string s in classes)
+            foreach (string deviceClass in classes)
             {
-                devices = _comAdapterOfSet.getAllDevicesOfClass(s);
+                devices = _comAdapterOfSet.getAllDevicesOfClass(deviceClass);
 
                 for (int i = 0; i < devices.Length; i++)
                 {
@@ -233,7 +233,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                             _comAdapterOfSet.getPropertyValueByPropertyNameOfEventProfile(PSU_PROFILE_NAME_OFF,
                                                                                           devices[i], STATUS_PROPERTY);
 
-                    if (devices[i] == "Monitor 1")
+                    if (devices[i] == MONITOR_DEVICE1)
                     {
                         if (savedStateValue != INFO_VALUE_EMPTY)
                             statusGUI = Int32.Parse(savedStateValue) + 1;
@@ -248,16 +248,16 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                         switch (savedStateValue)
                         {
                             case STATUS_VALUE_DISABLED:
-                                statusGUI = 0;
+                                statusGUI = (int)eDeviceState.eOff;
                                 break;
                             case STATUS_VALUE_ENABLED:
-                                statusGUI = 1;
+                                statusGUI = (int)eDeviceState.eOn;
                                 break;
                             case STATUS_VALUE_NOACTION:
-                                statusGUI = 2;
+                                statusGUI = (int)eDeviceState.eNoAction;
                                 break;
                             default:
-                                statusGUI = 2;
+                                statusGUI = (int)eDeviceState.eNoAction;
                                 break;
                         }
                     }
@@ -397,7 +397,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                         LogManager.Debug(this,
                                          "PSU Event; Device: " + nameOfDevice + " Event: " + nameOfEvent + " Value: " +
                                          valueOfEvent +
-                                         " Cookie: " + (string) cookieOfEvent.ToString());
+                                         " Cookie: " + cookieOfEvent.ToString());
                     }
             }
         }
@@ -432,11 +432,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                 // other device. These values are written into the cached list returned by
                 // GetDeviceList, so callers holding that array see the change.
                 if (deviceSets[i].Id == MONITOR_DEVICE1)
-                    deviceSets[i].StatusGUI = 1;
+                    deviceSets[i].StatusGUI = (int)MONITOR1_DEVICE_VALUE_DEFAULT;
                 else if (deviceSets[i].Id == MONITOR_DEVICE2)
-                    deviceSets[i].StatusGUI = 2;
+                    deviceSets[i].StatusGUI = (int)MONITOR2_DEVICE_VALUE_DEFAULT;
                 else
-                    deviceSets[i].StatusGUI = 2;
+                    deviceSets[i].StatusGUI = (int)DEFAULT_DEVICE_VALUE_DEFAULT;
             }
 
             // The confirmation dialog is turned on first; if that fails, nothing else is saved and
@@ -485,14 +485,14 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                     {
                         // Index 2 (no action) adds no entry, so the device is left out of the
                         // profile entirely rather than being stored with a NoAction value.
-                        case 2:
+                        case (int)eDeviceState.eNoAction:
                             break;
-                        case 1:
+                        case (int)eDeviceState.eOn:
                             devicesPSU[pos] = deviceSets[i].Id;
                             properties[pos] = CONNECTED_PROPERTY;
                             values[pos++] = STATUS_VALUE_ENABLED;
                             break;
-                        case 0:
+                        case (int)eDeviceState.eOff:
                             devicesPSU[pos] = deviceSets[i].Id;
                             properties[pos] = CONNECTED_PROPERTY;
                             values[pos++] = STATUS_VALUE_DISABLED;
@@ -505,14 +505,14 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                 {
                     switch (deviceSets[i].StatusGUI)
                     {
-                        case 2:
+                        case (int)eDeviceState.eNoAction:
                             break;
-                        case 1:
+                        case (int)eDeviceState.eOn:
                             devicesPSU[pos] = deviceSets[i].Id;
                             properties[pos] = STATUS_PROPERTY;
                             values[pos++] = STATUS_VALUE_ENABLED;
                             break;
-                        case 0:
+                        case (int)eDeviceState.eOff:
                             devicesPSU[pos] = deviceSets[i].Id;
                             properties[pos] = STATUS_PROPERTY;
                             values[pos++] = STATUS_VALUE_DISABLED;
@@ -604,13 +604,13 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                         {
                             switch (deviceSets[i].StatusGUI)
                             {
-                                case 1:
+                                case (int)eDeviceState.eOn:
                                     setResult = _comAdapterOfSet.setPropertyValueByName(deviceSets[i].Id, CONNECTED_PROPERTY, STATUS_VALUE_ENABLED);
                                     break;
-                                case 0:
+                                case (int)eDeviceState.eOff:
                                     setResult = _comAdapterOfSet.setPropertyValueByName(deviceSets[i].Id, CONNECTED_PROPERTY, STATUS_VALUE_DISABLED);
                                     break;
-                                case 2:
+                                case (int)eDeviceState.eNoAction:
                                     setResult = true;
                                     break;
                                 // A GUI index outside 0 to 2 leaves setResult false, which ends
@@ -623,10 +623,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                         {
                             switch (deviceSets[i].StatusGUI)
                             {
-                                case 2:
+                                case (int)eDeviceState.eNoAction:
                                     setResult = true;
                                     break;
-                                case 1:
+                                case (int)eDeviceState.eOn:
                                     // The call is still attempted when the device is disabled in
                                     // BIOS or by the switch, or not present; only a warning is
                                     // logged, and the return value decides success.
@@ -638,7 +638,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                                                                                         STATUS_PROPERTY,
                                                                                         STATUS_VALUE_ENABLED);
                                     break;
-                                case 0:
+                                case (int)eDeviceState.eOff:
                                     if (IsDeviceDisabled(deviceSets[i].Id))
                                     {
                                         LogManager.Warn(this, "Device is disabled in switch or bios.");
@@ -807,12 +807,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             string[] properties = new string[MAX_ARRAY_SIZE];
             string[] values = new string[MAX_ARRAY_SIZE];
 
-            bool result1, result2, result3, result4, result5, result6;
+            bool offProfileCreated, offAttributesSet, offPropertiesSet, onProfileCreated, onAttributesSet, onPropertiesSet;
 
             //-- PSU Profile Basic Config OFF--
-            result1 = _comAdapterOfSet.createEventProfile(PSU_PROFILE_NAME_OFF, BTN4_DEVICE, EVENT_VALUE_PRESSED,
+            offProfileCreated = _comAdapterOfSet.createEventProfile(PSU_PROFILE_NAME_OFF, BTN4_DEVICE, EVENT_VALUE_PRESSED,
                                                           ACTIONTYPE_VALUE_SET);
-            if (!result1)
+            if (!offProfileCreated)
             {
                 LogManager.Error(this, "Creating profile: Button 4 pressed A failed!");
             }
@@ -824,7 +824,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             // The OFF profile is created with the confirmation dialog on and toggle index 1, the
             // ON profile with the dialog off and index 2. Both start inactive and share the
             // ENERGY_SAVING group.
-            result2 = _comAdapterOfSet.setAttributesOfEventProfile(PSU_PROFILE_NAME_OFF,
+            offAttributesSet = _comAdapterOfSet.setAttributesOfEventProfile(PSU_PROFILE_NAME_OFF,
                                                                    new string[]
                                                                        {
                                                                            CONFIRMATION_DIALOG_ATTRIBUT,
@@ -840,7 +840,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                                                                            TOGGLE_GROUP_INDEX_VALUE1
                                                                        }
                 );
-            if (!result2)
+            if (!offAttributesSet)
             {
                 LogManager.Error(this, "Setting attributes of profile: Button 4 pressed A failed!");
             }
@@ -851,11 +851,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
 
             string[] classes = {CLASS_WIRELESS, CLASS_WIRED, CLASS_PCMCIA, CLASS_DRIVEBAY, CLASS_IMAGING, CLASS_MONITOR};
             string[] arrayDevices;
-            int pos = 0, iter = 0;
+            int pos = 0, copyOffset = 0;
 
-            for (int i1 = 0; i1 < classes.Length; i1++)
+            for (int classIndex = 0; classIndex < classes.Length; classIndex++)
             {
-                arrayDevices = _comAdapterOfSet.getAllDevicesOfClass(classes[i1]);
+                arrayDevices = _comAdapterOfSet.getAllDevicesOfClass(classes[classIndex]);
 
                 for (i = 0; i < arrayDevices.Length; i++)
                 {
@@ -881,20 +881,20 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                     pos++;
                 }
 
-                // Device ids are copied in whole class blocks at offset iter, while properties and
-                // values are filled one by one at pos. Setting iter to pos after each class keeps
+                // Device ids are copied in whole class blocks at copyOffset, while properties and
+                // values are filled one by one at pos. Setting copyOffset to pos after each class keeps
                 // all three arrays on the same index, so entry k of devices, properties and values
                 // always describe the same device.
-                Array.Copy(arrayDevices, 0, devices, iter, arrayDevices.Length);
-                iter = pos;
+                Array.Copy(arrayDevices, 0, devices, copyOffset, arrayDevices.Length);
+                copyOffset = pos;
             }
 
             Array.Resize(ref devices, pos);
             Array.Resize(ref properties, pos);
             Array.Resize(ref values, pos);
 
-            result3 = _comAdapterOfSet.setPropertiesOfEventProfile(PSU_PROFILE_NAME_OFF, devices, properties, values);
-            if (!result3)
+            offPropertiesSet = _comAdapterOfSet.setPropertiesOfEventProfile(PSU_PROFILE_NAME_OFF, devices, properties, values);
+            if (!offPropertiesSet)
             {
                 LogManager.Error(this, "Setting properties of profile: Button 4 pressed A failed!");
             }
@@ -904,9 +904,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             }
 
             //-- PSU Profile Basic Config ON --
-            result4 = _comAdapterOfSet.createEventProfile(PSU_PROFILE_NAME_ON, BTN4_DEVICE, EVENT_VALUE_PRESSED,
+            onProfileCreated = _comAdapterOfSet.createEventProfile(PSU_PROFILE_NAME_ON, BTN4_DEVICE, EVENT_VALUE_PRESSED,
                                                           ACTIONTYPE_VALUE_SET);
-            if (!result4)
+            if (!onProfileCreated)
             {
                 LogManager.Error(this, "Creating profile: Button 4 pressed B failed!");
             }
@@ -915,7 +915,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                 LogManager.Debug(this, "Creating profile: Button 4 pressed B sucessfull!");
             }
 
-            result5 = _comAdapterOfSet.setAttributesOfEventProfile(PSU_PROFILE_NAME_ON,
+            onAttributesSet = _comAdapterOfSet.setAttributesOfEventProfile(PSU_PROFILE_NAME_ON,
                                                                    new string[]
                                                                        {
                                                                            CONFIRMATION_DIALOG_ATTRIBUT,
@@ -931,7 +931,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
                                                                            TOGGLE_GROUP_INDEX_VALUE2
                                                                        }
                 );
-            if (!result5)
+            if (!onAttributesSet)
             {
                 LogManager.Error(this, "Setting attributes of profile: Button 4 pressed B failed!");
             }
@@ -943,8 +943,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             // The ON profile gets the same devices and values as the OFF profile here (all
             // enabled, Monitor 1 at brightness 7). The OFF profile only gets the user's
             // power-saving values later, in SetUserSettingsForPSU.
-            result6 = _comAdapterOfSet.setPropertiesOfEventProfile(PSU_PROFILE_NAME_ON, devices, properties, values);
-            if (!result6)
+            onPropertiesSet = _comAdapterOfSet.setPropertiesOfEventProfile(PSU_PROFILE_NAME_ON, devices, properties, values);
+            if (!onPropertiesSet)
             {
                 LogManager.Error(this, "Setting properties of profile: Button 4 pressed B failed!");
             }
@@ -956,7 +956,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             // The pair only counts as created when all six steps succeeded. A failed step does not
             // stop the later ones, so a partly built pair can remain; the next constructor run
             // finds it incomplete, deletes it and builds it again.
-            bool result = (!result1 || !result2 || !result3 || !result4 || !result5) ? false : result6;
+            bool result = (!offProfileCreated || !offAttributesSet || !offPropertiesSet || !onProfileCreated || !onAttributesSet) ? false : onPropertiesSet;
 
             return result;
         }
@@ -1061,7 +1061,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer
             // The Info value is a comma-separated list whose first token holds the mode. It is
             // empty while the button profile has never been configured, which means no switching.
             string[] tokens = infoAttribute4.Split(',');
-            if (tokens[METAINFO_MODE_INDEX] != INFO_VALUE_EMPTY && Int32.Parse(tokens[METAINFO_MODE_INDEX]) == 4)
+            if (tokens[METAINFO_MODE_INDEX] != INFO_VALUE_EMPTY && Int32.Parse(tokens[METAINFO_MODE_INDEX]) == (int)eButtonMode.ProfileActive)
                 result = true;
             else
                 result = false;

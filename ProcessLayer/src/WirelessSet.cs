@@ -148,17 +148,17 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
             // IndexOutOfRangeException. The array is trimmed to the real count after the loop.
             deviceSets = new DeviceSet[32];
             String status;
-            String capt;
+            String caption;
             int statusGUI;
             int counter = 0;
             string profileStatus;
             // The list is read fresh from the adapter on each call, so the cached device array is
             // replaced, never merged.
-            string[] deviceList = _comAdapterOfSet.getAllDevicesOfClass(_classOfSet);
+            string[] deviceNames = _comAdapterOfSet.getAllDevicesOfClass(_classOfSet);
 
-            for (int i = 0; i < deviceList.Length; i++) {
-                capt = _comAdapterOfSet.getPropertyValueByName(deviceList[i], CAPTION_PROPERTY);
-                status = _comAdapterOfSet.getPropertyValueByName(deviceList[i], STATUS_PROPERTY);
+            for (int i = 0; i < deviceNames.Length; i++) {
+                caption = _comAdapterOfSet.getPropertyValueByName(deviceNames[i], CAPTION_PROPERTY);
+                status = _comAdapterOfSet.getPropertyValueByName(deviceNames[i], STATUS_PROPERTY);
                 // Any one device that is not locked by BIOS or hardware switch is enough to offer
                 // "switch now"; the flag is never reset to false here.
                 if (status != STATUS_VALUE_DISABLED_IN_BIOS &&
@@ -169,22 +169,22 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                 // The GUI state comes from the stored choice in the OFF profile, not from the live
                 // device status: DisabledInAp maps to 0, EnabledInAp to 1, and NoAction or any
                 // other value to 2.
-                profileStatus = _comAdapterOfSet.getPropertyValueByPropertyNameOfEventProfile(WIRELESS_PROFILE_NAME_OFF, deviceList[i], STATUS_PROPERTY);
+                profileStatus = _comAdapterOfSet.getPropertyValueByPropertyNameOfEventProfile(WIRELESS_PROFILE_NAME_OFF, deviceNames[i], STATUS_PROPERTY);
                 switch (profileStatus) {
                     case STATUS_VALUE_DISABLED:
-                        statusGUI = 0;
+                        statusGUI = (int)eDeviceState.eOff;
                         break;
                     case STATUS_VALUE_ENABLED:
-                        statusGUI = 1;
+                        statusGUI = (int)eDeviceState.eOn;
                         break;
                     case STATUS_VALUE_NOACTION:
-                        statusGUI = 2;
+                        statusGUI = (int)eDeviceState.eNoAction;
                         break;
                     default:
-                        statusGUI = 2;
+                        statusGUI = (int)eDeviceState.eNoAction;
                         break;
                 }
-                deviceSets[counter++] = new DeviceSet(deviceList[i], status, capt, _classOfSet, statusGUI);
+                deviceSets[counter++] = new DeviceSet(deviceNames[i], status, caption, _classOfSet, statusGUI);
             }
             Array.Resize<DeviceSet>(ref deviceSets, counter);
             // The confirmation choice lives only on the OFF profile; anything other than "YES",
@@ -293,25 +293,25 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
         }
           
         public bool SetDefaultSettingsForWireless() {
-            bool hasPasssed = false;
+            bool hasPassed = false;
             // Works on the cached array itself, so the reset to 2 (no action) for every device is
             // also visible through GetDeviceList.
-            DeviceSet[] newDeviceSets = GetDeviceList();
-            for (int i = 0; i < newDeviceSets.Length; i++) {
-                newDeviceSets[i].StatusGUI = 2;
+            DeviceSet[] cachedDeviceSets = GetDeviceList();
+            for (int i = 0; i < cachedDeviceSets.Length; i++) {
+                cachedDeviceSets[i].StatusGUI = (int)DEVICE_VALUE_DEFAULT;
             }
             // Switch devices on button press
-            hasPasssed = _comAdapterOfSet.setAttributeValueByAttributeNameOfEventProfile(WIRELESS_PROFILE_NAME_OFF, CONFIRMATION_DIALOG_ATTRIBUT, CONFIRMATION_DIALOG_VALUE_YES);
-            if (hasPasssed) {
+            hasPassed = _comAdapterOfSet.setAttributeValueByAttributeNameOfEventProfile(WIRELESS_PROFILE_NAME_OFF, CONFIRMATION_DIALOG_ATTRIBUT, CONFIRMATION_DIALOG_VALUE_YES);
+            if (hasPassed) {
                 _askUserBeforeSwitchingDevices = true;
                 // Defaults never switch devices immediately.
                 _switchDevicesNow = false;
-                hasPasssed = SetUserSettingsForWireless(newDeviceSets);
+                hasPassed = SetUserSettingsForWireless(cachedDeviceSets);
             }
             else {
                 LogManager.Error(this, "Error on switching confirmation dialog attribut!");
             }
-            return hasPasssed;
+            return hasPassed;
         }
 
         /// <summary>
@@ -319,7 +319,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
         /// which leaves the device out of the profile entirely.
         /// </summary>
         public bool SetUserSettingsForWireless(DeviceSet[] deviceSets) {
-            bool hasPasssed = true;
+            bool hasPassed = true;
             // At most 64 devices can carry a choice; more would overflow these arrays.
             string[] devices = new String[MAX_ARRAY_SIZE];
             string[] properties = new String[MAX_ARRAY_SIZE];
@@ -333,17 +333,17 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
             // Create scheme to supply COM-Adapter with new properties and values to the wireless profile
             for (int i = 0; i < deviceSets.Length; i++) {
                 switch (deviceSets[i].StatusGUI) {
-                    case 1:
+                    case (int)eDeviceState.eOn:
                         devices[counter] = deviceSets[i].Id;
                         properties[counter] = STATUS_PROPERTY;
                         propertyValues[counter++] = STATUS_VALUE_ENABLED;
                         break;
-                    case 0:
+                    case (int)eDeviceState.eOff:
                         devices[counter] = deviceSets[i].Id;
                         properties[counter] = STATUS_PROPERTY;
                         propertyValues[counter++] = STATUS_VALUE_DISABLED;
                         break;
-                    case 2:
+                    case (int)eDeviceState.eNoAction:
                         break;
                     default:
                         break;
@@ -357,7 +357,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
 
             if (!_comAdapterOfSet.setPropertiesOfEventProfile(WIRELESS_PROFILE_NAME_OFF, devices, properties, propertyValues)) {
                 LogManager.Error(this, "Setting profile: "+WIRELESS_PROFILE_NAME_OFF+" properties failed!");
-                hasPasssed = false;
+                hasPassed = false;
             }
 
             // The ON profile gets the same devices but always with "enabled". This reuses the
@@ -370,42 +370,42 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                 }
                 if (!_comAdapterOfSet.setPropertiesOfEventProfile(WIRELESS_PROFILE_NAME_ON, devices, properties, propertyValues)) {
                     LogManager.Error(this, "Setting profile: " + WIRELESS_PROFILE_NAME_ON + " properties failed!");
-                    hasPasssed = false;
+                    hasPassed = false;
                 }
             }
             
 
             // The confirmation attribute is written only when both profile writes succeeded.
-            if (hasPasssed) {
+            if (hasPassed) {
                 if (_askUserBeforeSwitchingDevices) {
-                    hasPasssed = SetAttributeValueByAttributeNameOfEventProfile(WIRELESS_PROFILE_NAME_OFF, CONFIRMATION_DIALOG_ATTRIBUT, CONFIRMATION_DIALOG_VALUE_YES);
+                    hasPassed = SetAttributeValueByAttributeNameOfEventProfile(WIRELESS_PROFILE_NAME_OFF, CONFIRMATION_DIALOG_ATTRIBUT, CONFIRMATION_DIALOG_VALUE_YES);
                 }
                 else {
-                    hasPasssed = SetAttributeValueByAttributeNameOfEventProfile(WIRELESS_PROFILE_NAME_OFF, CONFIRMATION_DIALOG_ATTRIBUT, CONFIRMATION_DIALOG_VALUE_NO);
+                    hasPassed = SetAttributeValueByAttributeNameOfEventProfile(WIRELESS_PROFILE_NAME_OFF, CONFIRMATION_DIALOG_ATTRIBUT, CONFIRMATION_DIALOG_VALUE_NO);
                 }
             }
 
             // Switch devices if needed 
-            if (hasPasssed) {
+            if (hasPassed) {
                 if (_switchDevicesNow) {
                     for (int i = 0; i < deviceSets.Length; i++) {
                         deviceSwitched = false;
                         switch (deviceSets[i].StatusGUI) {
-                            case 1:
+                            case (int)eDeviceState.eOn:
                                 // Check if device can be switched, print out warning if not
                                 if (IsDeviceDisabled(deviceSets[i].Id)) {
                                     LogManager.Warn(this, "Device is disabled in switch or bios.");
                                 }
                                 deviceSwitched = _comAdapterOfSet.setPropertyValueByName(deviceSets[i].Id, STATUS_PROPERTY, STATUS_VALUE_ENABLED);
                                 break;
-                            case 0:
+                            case (int)eDeviceState.eOff:
                                 // Check if device can be switched, print out warning if not
                                 if (IsDeviceDisabled(deviceSets[i].Id)) {
                                     LogManager.Warn(this, "Device is disabled in switch or bios.");
                                 }
                                 deviceSwitched = _comAdapterOfSet.setPropertyValueByName(deviceSets[i].Id, STATUS_PROPERTY, STATUS_VALUE_DISABLED);
                                 break;
-                            case 2:
+                            case (int)eDeviceState.eNoAction:
                                 deviceSwitched = true;
                                 break;
                             default:
@@ -413,7 +413,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                         }
                         if (!deviceSwitched) {
                             LogManager.Warn(this, "The device: " + deviceSets[i].Id + " could not be switched!");
-                            hasPasssed = false;
+                            hasPassed = false;
                             // Stops at the first device that cannot be switched. Later devices are
                             // neither switched nor refreshed, and the profile switch below still
                             // runs.
@@ -465,7 +465,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
                     }
                 }
             }
-            return hasPasssed;
+            return hasPassed;
         }
 
         // Private methods
@@ -665,15 +665,15 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
         }
 
         private bool GetProfileActiveState(string nameOfProfile) {
-            bool hasPassed = false;
+            bool isActive = false;
             // Only "NO" counts as inactive; any other value, including empty, reads as active.
             if (_comAdapterOfSet.getAttributeValueByAttributeNameOfEventProfile(nameOfProfile, ISACTIVE_ATTRIBUT) == ISACTIVE_VALUE_NO) {
-                hasPassed = false;
+                isActive = false;
             }
             else {
-                hasPassed = true;
+                isActive = true;
             }
-            return hasPassed;
+            return isActive;
         }
         #endregion profile methods
 
@@ -701,8 +701,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.process_layer 
             // The Info value is read as comma-separated fields with the mode first. It is empty
             // while the button profile has never been configured, which means no switching.
             string metaInfo = _comAdapterOfSet.getAttributeValueByAttributeNameOfEventProfile(BTN5_PROFILE_NAME, INFO_ATTRIBUT);
-            string[] tempArray = metaInfo.Split(',');
-            if (tempArray[METAINFO_MODE_INDEX] != INFO_VALUE_EMPTY && Int32.Parse(tempArray[METAINFO_MODE_INDEX]) == 4) {
+            string[] metaInfoFields = metaInfo.Split(',');
+            if (metaInfoFields[METAINFO_MODE_INDEX] != INFO_VALUE_EMPTY && Int32.Parse(metaInfoFields[METAINFO_MODE_INDEX]) == (int)eButtonMode.ProfileActive) {
                 isConfigured = true;
             }
             else {
