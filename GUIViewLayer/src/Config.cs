@@ -32,7 +32,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         private string m_eventQueue;
         private Dictionary<int, Item> m_items;
         private string m_language;
-        private IList<Listener> m_listerers = new List<Listener>();
+        private IList<Listener> m_listeners = new List<Listener>();
         private ItemContainer m_mainWindow;
         private Dictionary<string, string> m_referenceValues;
         private IList<ItemContainer> m_subWindows;
@@ -102,11 +102,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         {
             get
             {
-                return m_listerers;
+                return m_listeners;
             }
             set
             {
-                m_listerers = value;
+                m_listeners = value;
             }
         }
 
@@ -212,7 +212,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             mainWindow.controlItems.Clear();
             mainWindow.componentItems.Clear();
             m_actions.Clear();
-            m_listerers.Clear();
+            m_listeners.Clear();
 
             // If no matching main window exists, the id attribute is empty and int.Parse throws.
             // The process then logs the error and exits with code 0.
@@ -551,7 +551,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 if (iter.Current.GetAttribute("handling", "") != "")
                     listener.handling = iter.Current.GetAttribute("handling", "");
 
-                m_listerers.Add(listener);
+                m_listeners.Add(listener);
             }
         }
 
