@@ -316,7 +316,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         /// property set directly on the item.
         /// </summary>
         private void readProperties(
-            Item parent,
+            Item item,
             XPathNavigator navigator,
             string nodePath)
         {
@@ -324,7 +324,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             XPathNodeIterator iterator = navigator.Select(nodePath + "/fs:property", manager);
             while (iterator.MoveNext())
             {
-                if (!parent.setProperty(iterator.Current.GetAttribute("name", ""), iterator.Current.GetAttribute("value", "")))
+                if (!item.setProperty(iterator.Current.GetAttribute("name", ""), iterator.Current.GetAttribute("value", "")))
                 {
                     presentation.Diagnostics.LogManager.Debug(this, "Property " + iterator.Current.GetAttribute("name", "") + " not found");
                 }
@@ -339,7 +339,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 // property is left unset.
                 if (referenceValues.ContainsKey(refKey))
                 {
-                    if (!parent.setProperty(iterator.Current.GetAttribute("name", ""), referenceValues[refKey]))
+                    if (!item.setProperty(iterator.Current.GetAttribute("name", ""), referenceValues[refKey]))
                     {
                         presentation.Diagnostics.LogManager.Warn(this, "Property " + iterator.Current.GetAttribute("name", "") + " not found.");
                     }
@@ -366,7 +366,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 XPathNodeIterator rangeIterator = navigator.Select(nodePath + "/fs:property-range[@name='" + name + "']/fs:property-range-value", manager);
                 while (rangeIterator.MoveNext())
                 {
-                    if (!parent.setProperty(name, rangeIterator.Current.Value, rangeIterator.Current.GetAttribute("key", "").ToLower()))
+                    if (!item.setProperty(name, rangeIterator.Current.Value, rangeIterator.Current.GetAttribute("key", "").ToLower()))
                     {
                         presentation.Diagnostics.LogManager.Debug(this, "Property " + iterator.Current.GetAttribute("name", "") + " not found");
                     }
@@ -386,7 +386,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 foreach (string set in inclSets)
                 {
                     readProperties(
-                        parent,
+                        item,
                         navigator,
                         "/fs:s2guiviewlayer-configuration/fs:content/fs:property-sets/fs:property-set[@key='" + set + "']");
                 }
@@ -561,7 +561,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         /// values of the same name. Unknown property names are ignored silently.
         /// </summary>
         private void readResources(
-            Item it,
+            Item item,
             XPathNavigator navigator,
             int id)
         {
@@ -574,7 +574,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
 
             while (iter.MoveNext())
             {
-                it.setProperty(
+                item.setProperty(
                     iter.Current.GetAttribute("name", ""),
                     iter.Current.GetAttribute("value", ""));
             }
