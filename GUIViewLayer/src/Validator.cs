@@ -30,13 +30,13 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             String applicationPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\";
             LogManager.Debug(String.Empty, applicationPath);
 
-            if (File.Exists(configfile) && File.Exists(applicationPath + "sl2tools.xsd"))
+            if (File.Exists(configfile) && File.Exists(applicationPath + Config.schemaFile))
             {
                 XmlReaderSettings settings = new XmlReaderSettings();
                 settings.ValidationType = ValidationType.Schema;
 
                 settings.Schemas.Add(Config.xmlNamespace, applicationPath
-                        + "sl2tools.xsd");
+                        + Config.schemaFile);
 
                 // With no flags set, inline schemas and schema locations inside the document are
                 // ignored and warnings are not reported.
@@ -70,7 +70,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             {
                 LogManager.Error(String.Empty, "Validator: Configfile not exists");
             }
-            else if (!File.Exists(applicationPath + "sl2tools.xsd"))
+            else if (!File.Exists(applicationPath + Config.schemaFile))
             {
                 LogManager.Error(String.Empty, "Validator: Schema not exists");
             }
