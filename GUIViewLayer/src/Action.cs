@@ -389,7 +389,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             }
 
             // set-method-action
-            object obj = null;
+            object methodSource = null;
             MethodInfo method = null;
 
             try
@@ -411,7 +411,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                     }
 
 
-                    obj = source.component;
+                    methodSource = source.component;
                 }
                 else
                 {
@@ -420,21 +420,21 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                     // DerivedInstance. The first match fixes both the method and the object it is
                     // invoked on.
                     method = typeof(GUIViewLayer).GetMethod(this.method, BindingFlags.Public | BindingFlags.Instance);
-                    obj = ownerItem.topItem.component;
+                    methodSource = ownerItem.topItem.component;
                     if (method == null)
                     {
                         method = ((GUIViewLayer)ownerItem.topItem.component).Controller.ProcessLayer.ConcreteSet.GetType().
                             GetMethod(this.method, BindingFlags.Public | BindingFlags.Instance);
-                        obj = ((GUIViewLayer)ownerItem.topItem.component).Controller.ProcessLayer.ConcreteSet;
+                        methodSource = ((GUIViewLayer)ownerItem.topItem.component).Controller.ProcessLayer.ConcreteSet;
                         if (method == null)
                         {
                             method = ownerItem.component.GetType().GetMethod(this.method, BindingFlags.Public | BindingFlags.Instance);
-                            obj = ownerItem.component;
+                            methodSource = ownerItem.component;
                             if (method == null)
                             {
                                 method = ((GUIViewLayer)ownerItem.topItem.component).Controller.DerivedInstance.GetType().
                                     GetMethod(this.method, BindingFlags.Public | BindingFlags.Instance);
-                                obj = ((GUIViewLayer)ownerItem.topItem.component).Controller.DerivedInstance;
+                                methodSource = ((GUIViewLayer)ownerItem.topItem.component).Controller.DerivedInstance;
                             }
                         }
                     }
@@ -455,7 +455,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             if (method != null)
             {
                 methodInfo = method;
-                methodSourceObject = obj;
+                methodSourceObject = methodSource;
                 return true;
             }
             else
@@ -554,7 +554,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         /// 
         public void performMethodAction()
         {
-            object obj = this.methodSourceObject;
+            object methodSource = this.methodSourceObject;
             object[] parameter = new object[] { };
 
             // are there parameter for the method we have to take into account?
@@ -594,28 +594,28 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                     {
                         // The call goes through InvokeMember by name, not through the cached
                         // methodInfo, so overload resolution follows the runtime arguments.
-                        if (!((bool)obj.GetType().InvokeMember(this.method,
+                        if (!((bool)methodSource.GetType().InvokeMember(this.method,
                                      BindingFlags.InvokeMethod, null,
-                                     obj, parameter)))
+                                     methodSource, parameter)))
                         {
-                            presentation.Diagnostics.LogManager.Warn(obj,
+                            presentation.Diagnostics.LogManager.Warn(methodSource,
                                 "Invoking method " + method + " returned fail value");
                         }
                     }
                     else
                     {
-                        obj.GetType().InvokeMember(this.method,
+                        methodSource.GetType().InvokeMember(this.method,
                                     BindingFlags.InvokeMethod, null,
-                                    obj, parameter);
+                                    methodSource, parameter);
                     }
                 }
                 else
                 {
                     // The return value is written to the target, falling back to the owner item. A
                     // void method gives null.
-                    object val = obj.GetType().InvokeMember(this.method,
+                    object val = methodSource.GetType().InvokeMember(this.method,
                                                             BindingFlags.InvokeMethod, null,
-                                                            obj, parameter);
+                                                            methodSource, parameter);
                     Item target = ((GUIViewLayer)ownerItem.topItem.component).getItemById(targetId);
                     if (target == null)
                     {
@@ -626,7 +626,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             }
             catch (Exception e)
             {
-                presentation.Diagnostics.LogManager.Error(obj,
+                presentation.Diagnostics.LogManager.Error(methodSource,
                     "Failed invoking method " + method + ".", e);
             }
         }
