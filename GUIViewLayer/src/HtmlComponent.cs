@@ -161,9 +161,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
             if (result == null) {
 
                 if (Document.GetElementById(pname.Split('.')[0]) != null) {
-                    HtmlElement he;
-                    he = Document.GetElementById(pname.Split('.')[0]);
-                    result = he.GetAttribute(pname.Split('.')[1]);
+                    HtmlElement element = Document.GetElementById(pname.Split('.')[0]);
+                    result = element.GetAttribute(pname.Split('.')[1]);
                     return result;
                 }
             }
@@ -176,9 +175,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
         /// </summary>
         public bool setProperty(string pname, object value) {
             if (pname.Contains(".") && this.getProperty(pname) != null) {
-                HtmlElement he;
-                he = Document.GetElementById(pname.Split('.')[0]);
-                he.SetAttribute(pname.Split('.')[1], value.ToString());
+                HtmlElement element = Document.GetElementById(pname.Split('.')[0]);
+                element.SetAttribute(pname.Split('.')[1], value.ToString());
                 return true;
             }
 
