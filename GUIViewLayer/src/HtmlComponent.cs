@@ -371,28 +371,28 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                 // 26, green 43 and blue 60. Any other length leaves the empty default Color.
                 if (val.StartsWith("#")) {
                     val = val.ToUpper();
-                    char[] a = val.ToCharArray(1, val.Length - 1);
-                    int[] b = new int[val.Length - 1];
+                    char[] hexDigits = val.ToCharArray(1, val.Length - 1);
+                    int[] digitValues = new int[val.Length - 1];
 
-                    for (int i = 0; i < a.Length; i++) {
-                        if (a[i] > 58) {
-                            b[i] = a[i] - 55;
+                    for (int i = 0; i < hexDigits.Length; i++) {
+                        if (hexDigits[i] > 58) {
+                            digitValues[i] = hexDigits[i] - 55;
                         } else {
-                            b[i] = a[i] - 48;
+                            digitValues[i] = hexDigits[i] - 48;
                         }
                     }
 
                     if (val.Length == 7) {
-                        int rot = b[0] * 16 + b[1];
-                        int gruen = b[2] * 16 + b[3];
-                        int blau = b[4] * 16 + b[5];
+                        int rot = digitValues[0] * 16 + digitValues[1];
+                        int gruen = digitValues[2] * 16 + digitValues[3];
+                        int blau = digitValues[4] * 16 + digitValues[5];
 
                         c = Color.FromArgb(rot, gruen, blau);
                     } else if (val.Length == 9) {
-                        int rot = b[0] * 16 + b[1];
-                        int gruen = b[2] * 16 + b[3];
-                        int blau = b[4] * 16 + b[5];
-                        int alpha = b[6] * 16 + b[7];
+                        int rot = digitValues[0] * 16 + digitValues[1];
+                        int gruen = digitValues[2] * 16 + digitValues[3];
+                        int blau = digitValues[4] * 16 + digitValues[5];
+                        int alpha = digitValues[6] * 16 + digitValues[7];
                         c = Color.FromArgb(alpha, rot, gruen, blau);
                     }
                 } else {
