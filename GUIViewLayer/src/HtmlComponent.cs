@@ -432,16 +432,16 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
             } else if (type == typeof(AnchorStyles)) {
                 // Values are combined from a '|' list, for example "Top|Left". Unknown parts are
                 // ignored, and an empty list gives None.
-                string[] s = ((string)value).Split('|');
+                string[] anchorNames = ((string)value).Split('|');
                 AnchorStyles anchorStyles = AnchorStyles.None;
-                foreach (string s2 in s) {
-                    if (s2.Equals("Bottom")) {
+                foreach (string anchorName in anchorNames) {
+                    if (anchorName.Equals("Bottom")) {
                         anchorStyles |= System.Windows.Forms.AnchorStyles.Bottom;
-                    } else if (s2.Equals("Left")) {
+                    } else if (anchorName.Equals("Left")) {
                         anchorStyles |= System.Windows.Forms.AnchorStyles.Left;
-                    } else if (s2.Equals("Right")) {
+                    } else if (anchorName.Equals("Right")) {
                         anchorStyles |= System.Windows.Forms.AnchorStyles.Right;
-                    } else if (s2.Equals("Top")) {
+                    } else if (anchorName.Equals("Top")) {
                         anchorStyles |= System.Windows.Forms.AnchorStyles.Top;
                     }
                 }
