@@ -322,18 +322,18 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
 
             } else {
 
-                Type returnType = getPropertyType(pname);
-                if (returnType != null) {
-                    object[] val = { resolvePropertyValue(returnType, pname, value, handling) };
+                Type propertyType = getPropertyType(pname);
+                if (propertyType != null) {
+                    object[] val = { resolvePropertyValue(propertyType, pname, value, handling) };
                     try {
                         // For "Parent.Child", the child is set on the object read from the parent,
                         // and that object is then assigned back to the parent. A value-type parent
                         // such as a Size or Point is read as a boxed copy, so without the
                         // write-back the change would be lost.
                         if (pname.Contains(".")) {
-                            object source2 = getProperty(pname.Split('.')[0]);
-                            source2.GetType().InvokeMember(pname.Split('.')[1], System.Reflection.BindingFlags.SetProperty, null, source2, val);
-                            val = new object[]{ source2 };
+                            object parentValue = getProperty(pname.Split('.')[0]);
+                            parentValue.GetType().InvokeMember(pname.Split('.')[1], System.Reflection.BindingFlags.SetProperty, null, parentValue, val);
+                            val = new object[]{ parentValue };
                             pname = pname.Split('.')[0];
                         }
                         // FlatAppearance and Items are changed in place, either through the
