@@ -631,9 +631,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                 // Here "handling" is not a mode but the key for the new entry. The value is
                 // trimmed before it is stored. SortedList.Add throws if the key already exists,
                 // and that exception is not caught in this method.
-                SortedList<string, string> sz = (SortedList<string, string>)getProperty(pname);
-                sz.Add(handling, ((string)value).Trim());
-                return sz;
+                SortedList<string, string> sortedList = (SortedList<string, string>)getProperty(pname);
+                sortedList.Add(handling, ((string)value).Trim());
+                return sortedList;
 
                 //FixedPanel
             } else if (type == typeof(FixedPanel)) {
