@@ -877,8 +877,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                     System.Runtime.Remoting.ObjectHandle objectHandle = Activator.CreateInstance(assemblyFullName, type);
                     return objectHandle.Unwrap();
                 } else {
-                    Type returnType = Type.GetType(System.Reflection.Assembly.CreateQualifiedName(assemblyFullName, type));
-                    return Activator.CreateInstance(returnType);
+                    Type objectType = Type.GetType(System.Reflection.Assembly.CreateQualifiedName(assemblyFullName, type));
+                    return Activator.CreateInstance(objectType);
                 }
 
             } catch (Exception exc) {
