@@ -862,13 +862,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                 // base and taking the local path of that file URI. All other types come from
                 // Silverline2GUIViewLayer.dll in the current directory.
                 if (type.StartsWith("System.Windows.Forms")) {
-                    Type tmp = typeof(Object);
-                    filePath = tmp.Assembly.CodeBase.Replace("mscorlib.dll", "System.Windows.Forms.dll");
+                    filePath = typeof(Object).Assembly.CodeBase.Replace("mscorlib.dll", "System.Windows.Forms.dll");
                     filePath = new Uri(filePath).LocalPath;
                     assemblyFullName = System.Reflection.AssemblyName.GetAssemblyName(filePath).FullName;
                 } else {
-                    System.Reflection.Assembly a = System.Reflection.Assembly.LoadFile(Environment.CurrentDirectory + "\\Silverline2GUIViewLayer.dll");
-                    assemblyFullName = a.FullName;
+                    assemblyFullName = System.Reflection.Assembly.LoadFile(Environment.CurrentDirectory + "\\Silverline2GUIViewLayer.dll").FullName;
                 }
 
                 // createParam only chooses between the two creation paths. In both, the
