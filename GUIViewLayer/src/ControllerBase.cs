@@ -168,7 +168,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         /// </summary>
         public void PelvitiaSiemens_MouseEnter()
         {
-            ((Panel)this.getItemById<Panel>(403)).Cursor = Cursors.Hand;
+            this.getItemById<Panel>(403).Cursor = Cursors.Hand;
         // end member: PelvitiaSiemens_MouseEnter()
         }
 

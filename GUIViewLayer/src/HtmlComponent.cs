@@ -735,7 +735,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                     icon = new Icon(exePath + ((string)value));
                 }
                 catch (FileNotFoundException exc) {
-                    Diagnostics.LogManager.Error(this, de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogMessages.Error.fileNotFound((string)pname), exc);
+                    Diagnostics.LogManager.Error(this, de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogMessages.Error.fileNotFound(pname), exc);
                 }
                 return icon;
 
