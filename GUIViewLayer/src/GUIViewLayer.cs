@@ -490,10 +490,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             {
                 // For the info entry the id fits into an int; ToInt32 throws on 64-bit if WParam
                 // exceeds the int range.
-                int buttonId = m.WParam.ToInt32();                
+                int menuItemId = m.WParam.ToInt32();                
                 // The info click is consumed here and not passed to the base, so no default
                 // command runs for it.
-                if (buttonId == IDM_INFO)
+                if (menuItemId == IDM_INFO)
                 {
                     if (this.m_controller != null)
                     {
