@@ -264,11 +264,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             XPathDocument document = new XPathDocument(configFile);
             XPathNavigator navigator = document.CreateNavigator();
 
-            XmlNamespaceManager bufferManager = new XmlNamespaceManager(navigator.NameTable);
-            bufferManager.AddNamespace("fs", xmlNamespace);
+            XmlNamespaceManager namespaceManager = new XmlNamespaceManager(navigator.NameTable);
+            namespaceManager.AddNamespace("fs", xmlNamespace);
 
             String xmlLocationPath = "/fs:s2guiviewlayer-configuration/fs:content";
-            XPathNodeIterator iter = navigator.Select(xmlLocationPath, bufferManager);
+            XPathNodeIterator iter = navigator.Select(xmlLocationPath, namespaceManager);
 
             if (iter.MoveNext())
             {
@@ -294,11 +294,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             XPathDocument document = new XPathDocument(configFile);
             XPathNavigator navigator = document.CreateNavigator();
 
-            XmlNamespaceManager bufferManager = new XmlNamespaceManager(navigator.NameTable);
-            bufferManager.AddNamespace("fs", xmlNamespace);
+            XmlNamespaceManager namespaceManager = new XmlNamespaceManager(navigator.NameTable);
+            namespaceManager.AddNamespace("fs", xmlNamespace);
 
             String xmlLocationPath = "/fs:s2guiviewlayer-configuration/fs:resources/fs:resource";
-            XPathNodeIterator iter = navigator.Select(xmlLocationPath, bufferManager);
+            XPathNodeIterator iter = navigator.Select(xmlLocationPath, namespaceManager);
 
             while (!languageExists && iter.MoveNext())
             {
