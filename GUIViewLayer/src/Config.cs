@@ -632,11 +632,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                     presentation.Diagnostics.LogManager.Debug(this,
                         Diagnostics.LogMessages.Debug.startReadingItem(id));
 
-                    XPathNavigator new_nav = itemIter.Current;
+                    XPathNavigator item_info_nav = itemIter.Current;
                     // ListenStruktur
                     string item_path = "/fs:s2guiviewlayer-configuration/fs:content" +
                         "/fs:item-list/fs:item[@id=" + id + "]";
-                    XPathNodeIterator nav_iter = new_nav.Select(item_path, manager);
+                    XPathNodeIterator nav_iter = item_info_nav.Select(item_path, manager);
 
                     string item_type;
                     // ListItem
@@ -673,7 +673,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                     {
                         item_path = "/fs:s2guiviewlayer-configuration/fs:content" +
                          "/fs:container-list/fs:container[@id=" + id + "]";
-                        nav_iter = new_nav.Select(item_path, manager);
+                        nav_iter = item_info_nav.Select(item_path, manager);
 
                         if (nav_iter.MoveNext())
                         {
