@@ -613,7 +613,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 {
                     // The return value is written to the target, falling back to the owner item. A
                     // void method gives null.
-                    object val = methodSource.GetType().InvokeMember(this.method,
+                    object returnValue = methodSource.GetType().InvokeMember(this.method,
                                                             BindingFlags.InvokeMethod, null,
                                                             methodSource, parameter);
                     Item target = ((GUIViewLayer)ownerItem.topItem.component).getItemById(targetId);
@@ -621,7 +621,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                     {
                         target = ownerItem;
                     }
-                    target.setProperty(this.targetProperty, val, this.handling);
+                    target.setProperty(this.targetProperty, returnValue, this.handling);
                 }
             }
             catch (Exception e)
