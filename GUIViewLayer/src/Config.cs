@@ -32,7 +32,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         private string m_eventQueue;
         private Dictionary<int, Item> m_items;
         private string m_language;
-        private IList<Listener> m_listerers = new List<Listener>();
+        private IList<Listener> m_listeners = new List<Listener>();
         private ItemContainer m_mainWindow;
         private Dictionary<string, string> m_referenceValues;
         private IList<ItemContainer> m_subWindows;
@@ -102,11 +102,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         {
             get
             {
-                return m_listerers;
+                return m_listeners;
             }
             set
             {
-                m_listerers = value;
+                m_listeners = value;
             }
         }
 
@@ -212,7 +212,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             mainWindow.controlItems.Clear();
             mainWindow.componentItems.Clear();
             m_actions.Clear();
-            m_listerers.Clear();
+            m_listeners.Clear();
 
             // If no matching main window exists, the id attribute is empty and int.Parse throws.
             // The process then logs the error and exits with code 0.
@@ -264,11 +264,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             XPathDocument document = new XPathDocument(configFile);
             XPathNavigator navigator = document.CreateNavigator();
 
-            XmlNamespaceManager bufferManager = new XmlNamespaceManager(navigator.NameTable);
-            bufferManager.AddNamespace("fs", xmlNamespace);
+            XmlNamespaceManager namespaceManager = new XmlNamespaceManager(navigator.NameTable);
+            namespaceManager.AddNamespace("fs", xmlNamespace);
 
             String xmlLocationPath = "/fs:s2guiviewlayer-configuration/fs:content";
-            XPathNodeIterator iter = navigator.Select(xmlLocationPath, bufferManager);
+            XPathNodeIterator iter = navigator.Select(xmlLocationPath, namespaceManager);
 
             if (iter.MoveNext())
             {
@@ -294,11 +294,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             XPathDocument document = new XPathDocument(configFile);
             XPathNavigator navigator = document.CreateNavigator();
 
-            XmlNamespaceManager bufferManager = new XmlNamespaceManager(navigator.NameTable);
-            bufferManager.AddNamespace("fs", xmlNamespace);
+            XmlNamespaceManager namespaceManager = new XmlNamespaceManager(navigator.NameTable);
+            namespaceManager.AddNamespace("fs", xmlNamespace);
 
             String xmlLocationPath = "/fs:s2guiviewlayer-configuration/fs:resources/fs:resource";
-            XPathNodeIterator iter = navigator.Select(xmlLocationPath, bufferManager);
+            XPathNodeIterator iter = navigator.Select(xmlLocationPath, namespaceManager);
 
             while (!languageExists && iter.MoveNext())
             {
@@ -316,7 +316,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         /// property set directly on the item.
         /// </summary>
         private void readProperties(
-            Item parent,
+            Item item,
             XPathNavigator navigator,
             string nodePath)
         {
@@ -324,7 +324,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             XPathNodeIterator iterator = navigator.Select(nodePath + "/fs:property", manager);
             while (iterator.MoveNext())
             {
-                if (!parent.setProperty(iterator.Current.GetAttribute("name", ""), iterator.Current.GetAttribute("value", "")))
+                if (!item.setProperty(iterator.Current.GetAttribute("name", ""), iterator.Current.GetAttribute("value", "")))
                 {
                     presentation.Diagnostics.LogManager.Debug(this, "Property " + iterator.Current.GetAttribute("name", "") + " not found");
                 }
@@ -339,7 +339,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 // property is left unset.
                 if (referenceValues.ContainsKey(refKey))
                 {
-                    if (!parent.setProperty(iterator.Current.GetAttribute("name", ""), referenceValues[refKey]))
+                    if (!item.setProperty(iterator.Current.GetAttribute("name", ""), referenceValues[refKey]))
                     {
                         presentation.Diagnostics.LogManager.Warn(this, "Property " + iterator.Current.GetAttribute("name", "") + " not found.");
                     }
@@ -366,7 +366,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 XPathNodeIterator rangeIterator = navigator.Select(nodePath + "/fs:property-range[@name='" + name + "']/fs:property-range-value", manager);
                 while (rangeIterator.MoveNext())
                 {
-                    if (!parent.setProperty(name, rangeIterator.Current.Value, rangeIterator.Current.GetAttribute("key", "").ToLower()))
+                    if (!item.setProperty(name, rangeIterator.Current.Value, rangeIterator.Current.GetAttribute("key", "").ToLower()))
                     {
                         presentation.Diagnostics.LogManager.Debug(this, "Property " + iterator.Current.GetAttribute("name", "") + " not found");
                     }
@@ -386,7 +386,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 foreach (string set in inclSets)
                 {
                     readProperties(
-                        parent,
+                        item,
                         navigator,
                         "/fs:s2guiviewlayer-configuration/fs:content/fs:property-sets/fs:property-set[@key='" + set + "']");
                 }
@@ -551,7 +551,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 if (iter.Current.GetAttribute("handling", "") != "")
                     listener.handling = iter.Current.GetAttribute("handling", "");
 
-                m_listerers.Add(listener);
+                m_listeners.Add(listener);
             }
         }
 
@@ -561,7 +561,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         /// values of the same name. Unknown property names are ignored silently.
         /// </summary>
         private void readResources(
-            Item it,
+            Item item,
             XPathNavigator navigator,
             int id)
         {
@@ -574,7 +574,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
 
             while (iter.MoveNext())
             {
-                it.setProperty(
+                item.setProperty(
                     iter.Current.GetAttribute("name", ""),
                     iter.Current.GetAttribute("value", ""));
             }
@@ -632,11 +632,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                     presentation.Diagnostics.LogManager.Debug(this,
                         Diagnostics.LogMessages.Debug.startReadingItem(id));
 
-                    XPathNavigator new_nav = itemIter.Current;
+                    XPathNavigator item_info_nav = itemIter.Current;
                     // ListenStruktur
                     string item_path = "/fs:s2guiviewlayer-configuration/fs:content" +
                         "/fs:item-list/fs:item[@id=" + id + "]";
-                    XPathNodeIterator nav_iter = new_nav.Select(item_path, manager);
+                    XPathNodeIterator nav_iter = item_info_nav.Select(item_path, manager);
 
                     string item_type;
                     // ListItem
@@ -673,7 +673,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                     {
                         item_path = "/fs:s2guiviewlayer-configuration/fs:content" +
                          "/fs:container-list/fs:container[@id=" + id + "]";
-                        nav_iter = new_nav.Select(item_path, manager);
+                        nav_iter = item_info_nav.Select(item_path, manager);
 
                         if (nav_iter.MoveNext())
                         {

@@ -161,9 +161,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
             if (result == null) {
 
                 if (Document.GetElementById(pname.Split('.')[0]) != null) {
-                    HtmlElement he;
-                    he = Document.GetElementById(pname.Split('.')[0]);
-                    result = he.GetAttribute(pname.Split('.')[1]);
+                    HtmlElement element = Document.GetElementById(pname.Split('.')[0]);
+                    result = element.GetAttribute(pname.Split('.')[1]);
                     return result;
                 }
             }
@@ -176,9 +175,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
         /// </summary>
         public bool setProperty(string pname, object value) {
             if (pname.Contains(".") && this.getProperty(pname) != null) {
-                HtmlElement he;
-                he = Document.GetElementById(pname.Split('.')[0]);
-                he.SetAttribute(pname.Split('.')[1], value.ToString());
+                HtmlElement element = Document.GetElementById(pname.Split('.')[0]);
+                element.SetAttribute(pname.Split('.')[1], value.ToString());
                 return true;
             }
 
@@ -324,18 +322,18 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
 
             } else {
 
-                Type returnType = getPropertyType(pname);
-                if (returnType != null) {
-                    object[] val = { resolvePropertyValue(returnType, pname, value, handling) };
+                Type propertyType = getPropertyType(pname);
+                if (propertyType != null) {
+                    object[] val = { resolvePropertyValue(propertyType, pname, value, handling) };
                     try {
                         // For "Parent.Child", the child is set on the object read from the parent,
                         // and that object is then assigned back to the parent. A value-type parent
                         // such as a Size or Point is read as a boxed copy, so without the
                         // write-back the change would be lost.
                         if (pname.Contains(".")) {
-                            object source2 = getProperty(pname.Split('.')[0]);
-                            source2.GetType().InvokeMember(pname.Split('.')[1], System.Reflection.BindingFlags.SetProperty, null, source2, val);
-                            val = new object[]{ source2 };
+                            object parentValue = getProperty(pname.Split('.')[0]);
+                            parentValue.GetType().InvokeMember(pname.Split('.')[1], System.Reflection.BindingFlags.SetProperty, null, parentValue, val);
+                            val = new object[]{ parentValue };
                             pname = pname.Split('.')[0];
                         }
                         // FlatAppearance and Items are changed in place, either through the
@@ -373,28 +371,28 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                 // 26, green 43 and blue 60. Any other length leaves the empty default Color.
                 if (val.StartsWith("#")) {
                     val = val.ToUpper();
-                    char[] a = val.ToCharArray(1, val.Length - 1);
-                    int[] b = new int[val.Length - 1];
+                    char[] hexDigits = val.ToCharArray(1, val.Length - 1);
+                    int[] digitValues = new int[val.Length - 1];
 
-                    for (int i = 0; i < a.Length; i++) {
-                        if (a[i] > 58) {
-                            b[i] = a[i] - 55;
+                    for (int i = 0; i < hexDigits.Length; i++) {
+                        if (hexDigits[i] > 58) {
+                            digitValues[i] = hexDigits[i] - 55;
                         } else {
-                            b[i] = a[i] - 48;
+                            digitValues[i] = hexDigits[i] - 48;
                         }
                     }
 
                     if (val.Length == 7) {
-                        int rot = b[0] * 16 + b[1];
-                        int gruen = b[2] * 16 + b[3];
-                        int blau = b[4] * 16 + b[5];
+                        int rot = digitValues[0] * 16 + digitValues[1];
+                        int gruen = digitValues[2] * 16 + digitValues[3];
+                        int blau = digitValues[4] * 16 + digitValues[5];
 
                         c = Color.FromArgb(rot, gruen, blau);
                     } else if (val.Length == 9) {
-                        int rot = b[0] * 16 + b[1];
-                        int gruen = b[2] * 16 + b[3];
-                        int blau = b[4] * 16 + b[5];
-                        int alpha = b[6] * 16 + b[7];
+                        int rot = digitValues[0] * 16 + digitValues[1];
+                        int gruen = digitValues[2] * 16 + digitValues[3];
+                        int blau = digitValues[4] * 16 + digitValues[5];
+                        int alpha = digitValues[6] * 16 + digitValues[7];
                         c = Color.FromArgb(alpha, rot, gruen, blau);
                     }
                 } else {
@@ -434,16 +432,16 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
             } else if (type == typeof(AnchorStyles)) {
                 // Values are combined from a '|' list, for example "Top|Left". Unknown parts are
                 // ignored, and an empty list gives None.
-                string[] s = ((string)value).Split('|');
+                string[] anchorNames = ((string)value).Split('|');
                 AnchorStyles anchorStyles = AnchorStyles.None;
-                foreach (string s2 in s) {
-                    if (s2.Equals("Bottom")) {
+                foreach (string anchorName in anchorNames) {
+                    if (anchorName.Equals("Bottom")) {
                         anchorStyles |= System.Windows.Forms.AnchorStyles.Bottom;
-                    } else if (s2.Equals("Left")) {
+                    } else if (anchorName.Equals("Left")) {
                         anchorStyles |= System.Windows.Forms.AnchorStyles.Left;
-                    } else if (s2.Equals("Right")) {
+                    } else if (anchorName.Equals("Right")) {
                         anchorStyles |= System.Windows.Forms.AnchorStyles.Right;
-                    } else if (s2.Equals("Top")) {
+                    } else if (anchorName.Equals("Top")) {
                         anchorStyles |= System.Windows.Forms.AnchorStyles.Top;
                     }
                 }
@@ -633,9 +631,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                 // Here "handling" is not a mode but the key for the new entry. The value is
                 // trimmed before it is stored. SortedList.Add throws if the key already exists,
                 // and that exception is not caught in this method.
-                SortedList<string, string> sz = (SortedList<string, string>)getProperty(pname);
-                sz.Add(handling, ((string)value).Trim());
-                return sz;
+                SortedList<string, string> sortedList = (SortedList<string, string>)getProperty(pname);
+                sortedList.Add(handling, ((string)value).Trim());
+                return sortedList;
 
                 //FixedPanel
             } else if (type == typeof(FixedPanel)) {
@@ -737,7 +735,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                     icon = new Icon(exePath + ((string)value));
                 }
                 catch (FileNotFoundException exc) {
-                    Diagnostics.LogManager.Error(this, de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogMessages.Error.fileNotFound((string)pname), exc);
+                    Diagnostics.LogManager.Error(this, de.mirinia.quaberen.mobile.silverline2.presentation.Diagnostics.LogMessages.Error.fileNotFound(pname), exc);
                 }
                 return icon;
 
@@ -864,13 +862,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                 // base and taking the local path of that file URI. All other types come from
                 // Silverline2GUIViewLayer.dll in the current directory.
                 if (type.StartsWith("System.Windows.Forms")) {
-                    Type tmp = typeof(Object);
-                    filePath = tmp.Assembly.CodeBase.Replace("mscorlib.dll", "System.Windows.Forms.dll");
+                    filePath = typeof(Object).Assembly.CodeBase.Replace("mscorlib.dll", "System.Windows.Forms.dll");
                     filePath = new Uri(filePath).LocalPath;
                     assemblyFullName = System.Reflection.AssemblyName.GetAssemblyName(filePath).FullName;
                 } else {
-                    System.Reflection.Assembly a = System.Reflection.Assembly.LoadFile(Environment.CurrentDirectory + "\\Silverline2GUIViewLayer.dll");
-                    assemblyFullName = a.FullName;
+                    assemblyFullName = System.Reflection.Assembly.LoadFile(Environment.CurrentDirectory + "\\Silverline2GUIViewLayer.dll").FullName;
                 }
 
                 // createParam only chooses between the two creation paths. In both, the
@@ -879,8 +875,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                     System.Runtime.Remoting.ObjectHandle objectHandle = Activator.CreateInstance(assemblyFullName, type);
                     return objectHandle.Unwrap();
                 } else {
-                    Type returnType = Type.GetType(System.Reflection.Assembly.CreateQualifiedName(assemblyFullName, type));
-                    return Activator.CreateInstance(returnType);
+                    Type objectType = Type.GetType(System.Reflection.Assembly.CreateQualifiedName(assemblyFullName, type));
+                    return Activator.CreateInstance(objectType);
                 }
 
             } catch (Exception exc) {
