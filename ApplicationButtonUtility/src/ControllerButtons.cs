@@ -131,15 +131,15 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             oToolStripMenuItem_StartConfigMenuItem.Click += new EventHandler(StartConfigMenuClicked);
 
             // beschreibt Menue, "Info"
-            ToolStripMenuItem oToolStripMenuartInfoItem = new ToolStripMenuItem();
+            ToolStripMenuItem oToolStripMenuItem_InfoMenuItem = new ToolStripMenuItem();
             //Benennt Menue-Schalter.
-            oToolStripMenuartInfoItem.Text = base.getReferenceValue("TrayMenuItem_ItemInfo");
+            oToolStripMenuItem_InfoMenuItem.Text = base.getReferenceValue("TrayMenuItem_ItemInfo");
             //Aktion zum Menueschalter, das das Fenster angezeigt wird.
-            oToolStripMenuartInfoItem.Click += new EventHandler(InfoMenuClicked);
+            oToolStripMenuItem_InfoMenuItem.Click += new EventHandler(InfoMenuClicked);
             //Separator. Dient der optisch besseren Darstellung. Trennt Menueschalter von einander.
             ToolStripSeparator oToolStripSeparator = new ToolStripSeparator();
             //Weist dem Kontext-Menue die einzelnen Menü-Schalter zu.                   
-            oContextMenuStrip.Items.Add(oToolStripMenuartInfoItem);
+            oContextMenuStrip.Items.Add(oToolStripMenuItem_InfoMenuItem);
             // Items appear in the order they are added: Info, Configuration, a separator, then
             // Close. Reordering these calls reorders the tray menu.
             oContextMenuStrip.Items.Add(oToolStripMenuItem_StartConfigMenuItem);
@@ -205,7 +205,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         {
             // Builds one line per button in the form "Text - Description", joined by
             // Environment.NewLine. The last line gets no trailing newline.
-            System.Windows.Forms.Label oDescriptionLablel = getItemById<System.Windows.Forms.Label>((int)ViewLayer.Names.DescriptionLabel);
+            System.Windows.Forms.Label oDescriptionLabel = getItemById<System.Windows.Forms.Label>((int)ViewLayer.Names.DescriptionLabel);
             string separator = " - ";
             string strSentenceEnd = Environment.NewLine;
             StringBuilder descriptionList = new StringBuilder(null);
@@ -247,7 +247,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
 
             // The label is used without a null check, so Init requires a DescriptionLabel item to
             // be registered.
-            oDescriptionLablel.Text = descriptionList.ToString();
+            oDescriptionLabel.Text = descriptionList.ToString();
         }
         /// <summary>
         /// Event-Handler for context menu "Info".
@@ -565,10 +565,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 }
                 else
                 {
-                    RadioButton oRadioButton_PGH = getItemById<System.Windows.Forms.RadioButton>((int)ViewLayer.Names._Assist_04_RadioButton_PFH);
+                    RadioButton oRadioButton_PFH = getItemById<System.Windows.Forms.RadioButton>((int)ViewLayer.Names._Assist_04_RadioButton_PFH);
                     // Unlike the first radio button, this one is not null-checked. The PFH and PFL
                     // items must exist once WKA exists.
-                    if (oRadioButton_PGH.Checked)
+                    if (oRadioButton_PFH.Checked)
                     {
                         getItemById<System.Windows.Forms.Panel>((int)ViewLayer.Names._Assist_04_PFH_ForPanel).Visible = true;
                         string strPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
@@ -577,8 +577,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                     }
                     else
                     {
-                        RadioButton oRadioButton_PGL = getItemById<System.Windows.Forms.RadioButton>((int)ViewLayer.Names._Assist_04_RadioButton_PFL);
-                        if (oRadioButton_PGL.Checked)
+                        RadioButton oRadioButton_PFL = getItemById<System.Windows.Forms.RadioButton>((int)ViewLayer.Names._Assist_04_RadioButton_PFL);
+                        if (oRadioButton_PFL.Checked)
                         {
                             getItemById<System.Windows.Forms.Panel>((int)ViewLayer.Names._Assist_04_PFL_ForPanel).Visible = true;
                             string strPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
@@ -645,8 +645,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 }
                 else
                 {
-                    RadioButton oRadioButton_PGH = getItemById<System.Windows.Forms.RadioButton>((int)ViewLayer.Names._Assist_04_RadioButton_PFH);
-                    if (oRadioButton_PGH.Checked)
+                    RadioButton oRadioButton_PFH = getItemById<System.Windows.Forms.RadioButton>((int)ViewLayer.Names._Assist_04_RadioButton_PFH);
+                    if (oRadioButton_PFH.Checked)
                     {
                         getItemById<System.Windows.Forms.Panel>((int)ViewLayer.Names._Assist_04_PFH_ForPanel).Visible = true;
                         return;
