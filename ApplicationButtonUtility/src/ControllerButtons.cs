@@ -760,12 +760,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             // "<id>_WindowKey". For example, the list {4, 9} gives the texts for "4_WindowKey" and
             // "9_WindowKey", in list order.
             IApplicationButtonSet oSet = (IApplicationButtonSet)base.ProcessLayer.ConcreteSet;
-            int[] array = oSet.GetWindowKeyList();
-            string[] szList = new string[array.Length];
+            int[] aiWindowKeyIds = oSet.GetWindowKeyList();
+            string[] szList = new string[aiWindowKeyIds.Length];
 
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < aiWindowKeyIds.Length; i++)
             {
-                szList[i] = getReferenceValue(array[i] + "_WindowKey");                
+                szList[i] = getReferenceValue(aiWindowKeyIds[i] + "_WindowKey");                
             }
 
             return szList;
@@ -780,31 +780,31 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             IApplicationButtonSet oSet = (IApplicationButtonSet)base.ProcessLayer.ConcreteSet;
             oSet.GetWindowKeyList();
             //setup a temporary value of the WindowKey Id
-            int iIndex = -1;
+            int iWindowKeyId = -1;
             
-            // With no button selected, iIndex stays -1, which matches no list entry, so the method
+            // With no button selected, iWindowKeyId stays -1, which matches no list entry, so the method
             // returns -1.
             switch (this.m_iButtonsSelection)
             {
                 case (int)m_eButtons.SecurityButton:
-                    iIndex = oSet.GetWindowKeyForButton(eButtons.SecurityButton);
+                    iWindowKeyId = oSet.GetWindowKeyForButton(eButtons.SecurityButton);
                     break;
                 case (int)m_eButtons.MobilityCenter:
-                    iIndex = oSet.GetWindowKeyForButton(eButtons.MobilityCenter);
+                    iWindowKeyId = oSet.GetWindowKeyForButton(eButtons.MobilityCenter);
                     break;
                 case (int)m_eButtons.InfoButton:
-                    iIndex = oSet.GetWindowKeyForButton(eButtons.InfoButton);
+                    iWindowKeyId = oSet.GetWindowKeyForButton(eButtons.InfoButton);
                     break;
                 case (int)m_eButtons.EcoButton:
-                    iIndex = oSet.GetWindowKeyForButton(eButtons.EcoButton);
+                    iWindowKeyId = oSet.GetWindowKeyForButton(eButtons.EcoButton);
                     break;
                 case (int)m_eButtons.WirelessButton:
-                    iIndex = oSet.GetWindowKeyForButton(eButtons.WirelessButton);
+                    iWindowKeyId = oSet.GetWindowKeyForButton(eButtons.WirelessButton);
                     break;
             }
             // Turns the stored window-key id into its position in GetWindowKeyList. That position
             // is what the wizard selection uses.
-            int iValue = GetSelectedIdToWindowKeyIndex(iIndex);
+            int iValue = GetSelectedIdToWindowKeyIndex(iWindowKeyId);
             return iValue;
         }
         /// <summary>
@@ -818,24 +818,24 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             
             // Turns the list position chosen in the view into the window-key id the process layer
             // expects.
-            int Index = GetWindowKeyIndexToSelectedId(selectedId);            
+            int iWindowKeyId = GetWindowKeyIndexToSelectedId(selectedId);            
             
             switch (this.m_iButtonsSelection)
             {
                 case (int)m_eButtons.SecurityButton:
-                    return oSet.SetWindowKeyForButton(eButtons.SecurityButton, Index);
+                    return oSet.SetWindowKeyForButton(eButtons.SecurityButton, iWindowKeyId);
                     
                 case (int)m_eButtons.MobilityCenter:
-                    return oSet.SetWindowKeyForButton(eButtons.MobilityCenter, Index);
+                    return oSet.SetWindowKeyForButton(eButtons.MobilityCenter, iWindowKeyId);
                     
                 case (int)m_eButtons.InfoButton:
-                    return oSet.SetWindowKeyForButton(eButtons.InfoButton, Index);
+                    return oSet.SetWindowKeyForButton(eButtons.InfoButton, iWindowKeyId);
                     
                 case (int)m_eButtons.EcoButton:
-                    return oSet.SetWindowKeyForButton(eButtons.EcoButton, Index);
+                    return oSet.SetWindowKeyForButton(eButtons.EcoButton, iWindowKeyId);
                     
                 case (int)m_eButtons.WirelessButton:
-                    return oSet.SetWindowKeyForButton(eButtons.WirelessButton, Index);
+                    return oSet.SetWindowKeyForButton(eButtons.WirelessButton, iWindowKeyId);
             }
             // Reached only when no button is selected; nothing is stored.
             return false;
@@ -854,9 +854,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             // 1 gives 9. A position outside the list throws IndexOutOfRangeException.
             int nValueOfWindowKey = -1;
             //listet das einzelen Array der Windows Keys auf
-            int[] array = oSet.GetWindowKeyList();
+            int[] aiWindowKeyIds = oSet.GetWindowKeyList();
 
-            nValueOfWindowKey = array[iSelectedId];           
+            nValueOfWindowKey = aiWindowKeyIds[iSelectedId];           
 
             return nValueOfWindowKey;
         }
@@ -864,25 +864,25 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         /// Teilt der ausgewaehleten ID dem aus, vom GetWindowKeyList werte die im Assistent View angezeigeten Werten, dem jeweiligen Index 
         /// der  vom Process Layer genutzt wird zu
         /// </summary>
-        /// <param name="iIndex"></param>
+        /// <param name="iWindowKeyId"></param>
         /// <returns></returns>
-        private int GetSelectedIdToWindowKeyIndex(int iIndex)
+        private int GetSelectedIdToWindowKeyIndex(int iWindowKeyId)
         {
             //Wanelt iSelectedId um
             IApplicationButtonSet oSet = (IApplicationButtonSet)base.ProcessLayer.ConcreteSet;
             //listet das einzelen Array der Windows Keys auf
-            int[] array = oSet.GetWindowKeyList();
+            int[] aiWindowKeyIds = oSet.GetWindowKeyList();
             // Reverse lookup: id 9 in {4, 9} gives 1; an id not in the list gives -1. If an id
             // appears twice, the loop keeps the last position.
-            int id = -1;            
-            for (int i = 0; i < array.Length; i++)
+            int iListIndex = -1;            
+            for (int i = 0; i < aiWindowKeyIds.Length; i++)
             {
-                if (iIndex == array[i])
+                if (iWindowKeyId == aiWindowKeyIds[i])
                 {
-                    id = i;
+                    iListIndex = i;
                 }
             }
-            return id;
+            return iListIndex;
         }
         /// <summary>
         /// Methode holt die Ordner fuer den Button im Assistant Mode. Methode wird benoetigt fuer die Assistant View wo diese Daten eingegeben werden sollten 
