@@ -1177,11 +1177,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         /// </summary>
         public void AB_ShowSelectioForActualButton()
         {
-            eButtons prt_eButtons = getActualButton();
-            if (prt_eButtons != eButtons.UnknownButton)
+            eButtons eButton = getActualButton();
+            if (eButton != eButtons.UnknownButton)
             {
                 // With no valid selection, the expert view falls back to the Security button.
-                SelectExpertButton(prt_eButtons);
+                SelectExpertButton(eButton);
             }
             else
             {
@@ -1314,69 +1314,69 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             // any other value picks the profile view labels.
             IApplicationButtonSet oSet = (IApplicationButtonSet)base.ProcessLayer.ConcreteSet;
             // dummy variable for going throung the enum eButtons
-            List<eButtons> firstLoop = new List<eButtons>();
+            List<eButtons> oButtonList = new List<eButtons>();
             //adding a standard rang to the loop, using e.g.: (int)index, will be on each item the same.
-            firstLoop.Add(eButtons.SecurityButton);
+            oButtonList.Add(eButtons.SecurityButton);
             // The list order sets the order in which the labels are filled; each button writes
             // only its own label.
-            firstLoop.Add(eButtons.MobilityCenter);
-            firstLoop.Add(eButtons.InfoButton);
-            firstLoop.Add(eButtons.EcoButton);
-            firstLoop.Add(eButtons.WirelessButton);
+            oButtonList.Add(eButtons.MobilityCenter);
+            oButtonList.Add(eButtons.InfoButton);
+            oButtonList.Add(eButtons.EcoButton);
+            oButtonList.Add(eButtons.WirelessButton);
 
-            foreach (eButtons prt_eButtons in firstLoop)
+            foreach (eButtons eButton in oButtonList)
             {
-                int iViewIndex = 0;
-                string strProfileValue = "";
-                switch (prt_eButtons)
+                int iLabelId = 0;
+                string strProfileKeySuffix = "";
+                switch (eButton)
                 {
                     case eButtons.SecurityButton:
-                        iViewIndex = (index == 1) ? ((int)EXPERT_VIEW_NAMES.ExpertSecurityButton_ASSIGNMENT_LABEL) : ((int)EXPERT_VIEW_NAMES.ExpertSecurityButtonModelessView_ASSIGNMENT_LABEL);
-                        strProfileValue = "_ProfileSecurityButton";
+                        iLabelId = (index == 1) ? ((int)EXPERT_VIEW_NAMES.ExpertSecurityButton_ASSIGNMENT_LABEL) : ((int)EXPERT_VIEW_NAMES.ExpertSecurityButtonModelessView_ASSIGNMENT_LABEL);
+                        strProfileKeySuffix = "_ProfileSecurityButton";
                         break;
                     case eButtons.MobilityCenter:
-                        iViewIndex = (index == 1) ? ((int)EXPERT_VIEW_NAMES.ExpertMobilityButton_ASSIGNMENT_LABEL) : ((int)EXPERT_VIEW_NAMES.ExpertMobilityButtonModelessView_ASSIGNMENT_LABEL);
-                        strProfileValue = "_ProfileMobilityButton";
+                        iLabelId = (index == 1) ? ((int)EXPERT_VIEW_NAMES.ExpertMobilityButton_ASSIGNMENT_LABEL) : ((int)EXPERT_VIEW_NAMES.ExpertMobilityButtonModelessView_ASSIGNMENT_LABEL);
+                        strProfileKeySuffix = "_ProfileMobilityButton";
                         break;
                     case eButtons.InfoButton:
-                        iViewIndex = (index == 1) ? ((int)EXPERT_VIEW_NAMES.ExpertInfoButton_ASSIGNMENT_LABEL) : ((int)EXPERT_VIEW_NAMES.ExpertInfoButtonModelessView_ASSIGNMENT_LABEL);
-                        strProfileValue = "_ProfileInfoButton";
+                        iLabelId = (index == 1) ? ((int)EXPERT_VIEW_NAMES.ExpertInfoButton_ASSIGNMENT_LABEL) : ((int)EXPERT_VIEW_NAMES.ExpertInfoButtonModelessView_ASSIGNMENT_LABEL);
+                        strProfileKeySuffix = "_ProfileInfoButton";
                         break;
                     case eButtons.EcoButton:
-                        iViewIndex = (index == 1) ? ((int)EXPERT_VIEW_NAMES.ExpertEcoButton_ASSIGNMENT_LABEL) : ((int)EXPERT_VIEW_NAMES.ExpertEcoButtonModelessView_ASSIGNMENT_LABEL);
-                        strProfileValue = "_ProfileEcoButton";
+                        iLabelId = (index == 1) ? ((int)EXPERT_VIEW_NAMES.ExpertEcoButton_ASSIGNMENT_LABEL) : ((int)EXPERT_VIEW_NAMES.ExpertEcoButtonModelessView_ASSIGNMENT_LABEL);
+                        strProfileKeySuffix = "_ProfileEcoButton";
                         break;
                     case eButtons.WirelessButton:
-                        iViewIndex = (index == 1) ? ((int)EXPERT_VIEW_NAMES.ExpertWirelessButton_ASSIGNMENT_LABEL) : ((int)EXPERT_VIEW_NAMES.ExpertWirelessButtonModelessView_ASSIGNMENT_LABEL);
-                        strProfileValue = "_ProfileWirelessButton";
+                        iLabelId = (index == 1) ? ((int)EXPERT_VIEW_NAMES.ExpertWirelessButton_ASSIGNMENT_LABEL) : ((int)EXPERT_VIEW_NAMES.ExpertWirelessButtonModelessView_ASSIGNMENT_LABEL);
+                        strProfileKeySuffix = "_ProfileWirelessButton";
                         break;
                 }
-                eButtonMode pt_eButtonMode = oSet.GetButtonMode(prt_eButtons);
+                eButtonMode pt_eButtonMode = oSet.GetButtonMode(eButton);
 
                 switch (pt_eButtonMode)
                 {
                     case eButtonMode.DefaultActive:
-                        getItemById<System.Windows.Forms.Label>(iViewIndex).Text = getReferenceValue("DefaultMode");
+                        getItemById<System.Windows.Forms.Label>(iLabelId).Text = getReferenceValue("DefaultMode");
                         break;
                     case eButtonMode.WindowKeyActive:
                         // Text is built in two steps: mode name and ": ", then the detail. For
                         // example, a SYSTEM button with key 4 reads the mode text, ": ", then the
                         // text of "4_WindowKey".
-                        getItemById<System.Windows.Forms.Label>(iViewIndex).Text = getReferenceValue("WindowKeyMode") + ": ";
-                        getItemById<System.Windows.Forms.Label>(iViewIndex).Text += getReferenceValue(oSet.GetWindowKeyForButton(prt_eButtons) + "_WindowKey");
+                        getItemById<System.Windows.Forms.Label>(iLabelId).Text = getReferenceValue("WindowKeyMode") + ": ";
+                        getItemById<System.Windows.Forms.Label>(iLabelId).Text += getReferenceValue(oSet.GetWindowKeyForButton(eButton) + "_WindowKey");
                         break;
                     case eButtonMode.UserProgramActive:
-                        getItemById<System.Windows.Forms.Label>(iViewIndex).Text = getReferenceValue("UserProgramMode") + ": ";
-                        Dictionary<string, string> strArray = oSet.GetFileProgramForButton(prt_eButtons);
+                        getItemById<System.Windows.Forms.Label>(iLabelId).Text = getReferenceValue("UserProgramMode") + ": ";
+                        Dictionary<string, string> oFileProgram = oSet.GetFileProgramForButton(eButton);
                         // The three parts are joined with single spaces, so empty parts leave
                         // extra spaces. A missing key throws KeyNotFoundException.
-                        getItemById<System.Windows.Forms.Label>(iViewIndex).Text += strArray["path"] + " " + strArray["workingdirectory"] + " " + strArray["parameter"]; 
+                        getItemById<System.Windows.Forms.Label>(iLabelId).Text += oFileProgram["path"] + " " + oFileProgram["workingdirectory"] + " " + oFileProgram["parameter"]; 
                         break;
                     case eButtonMode.ProfileActive:
-                        getItemById<System.Windows.Forms.Label>(iViewIndex).Text = getReferenceValue("ProfileMode") + ": ";
+                        getItemById<System.Windows.Forms.Label>(iLabelId).Text = getReferenceValue("ProfileMode") + ": ";
                         // The profile label uses the index stored in the process layer, without
                         // the Wireless offset applied in AB_GetProfileIndexForButtonCB.
-                        getItemById<System.Windows.Forms.Label>(iViewIndex).Text += getReferenceValue(oSet.GetProfileIndexForButton(prt_eButtons) + strProfileValue);
+                        getItemById<System.Windows.Forms.Label>(iLabelId).Text += getReferenceValue(oSet.GetProfileIndexForButton(eButton) + strProfileKeySuffix);
                         break;
                     default:
                         break;
