@@ -907,14 +907,14 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
 
 
             IApplicationButtonSet oSet = (IApplicationButtonSet)base.ProcessLayer.ConcreteSet;
-            Dictionary<string, string> pair = oSet.GetFileProgramForButton(getActualButton());           
+            Dictionary<string, string> oFileProgram = oSet.GetFileProgramForButton(getActualButton());           
             // A null result leaves the text boxes as they are. A dictionary without the keys
             // "path", "workingdirectory" and "parameter" throws KeyNotFoundException.
-            if (pair != null)
+            if (oFileProgram != null)
             {
-                getItemById<System.Windows.Forms.TextBox>((int)intViewPath).Text = pair["path"];
-                getItemById<System.Windows.Forms.TextBox>((int)intViewWD).Text = pair["workingdirectory"];
-                getItemById<System.Windows.Forms.TextBox>((int)intViewParameter).Text = pair["parameter"];
+                getItemById<System.Windows.Forms.TextBox>((int)intViewPath).Text = oFileProgram["path"];
+                getItemById<System.Windows.Forms.TextBox>((int)intViewWD).Text = oFileProgram["workingdirectory"];
+                getItemById<System.Windows.Forms.TextBox>((int)intViewParameter).Text = oFileProgram["parameter"];
             }                        
         }
         /// <summary>
@@ -985,35 +985,35 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             // Profile ids become display texts through "<id>" plus a per-button suffix. For
             // example, profile 2 of the Eco button reads "2_ProfileEcoButton".
             IApplicationButtonSet oSet = (IApplicationButtonSet)base.ProcessLayer.ConcreteSet;
-            int[] array = oSet.GetProfileListForButton(getActualButton());
-            string[] szList = new string[array.Length];
-            string strValue = "";
+            int[] aiProfileIds = oSet.GetProfileListForButton(getActualButton());
+            string[] szList = new string[aiProfileIds.Length];
+            string strProfileKeySuffix = "";
 
             switch (this.getActualButton())
             {
                 case eButtons.SecurityButton:
-                    strValue = "_ProfileSecurityButton";
+                    strProfileKeySuffix = "_ProfileSecurityButton";
                     break;
                 case eButtons.MobilityCenter:
-                    strValue = "_ProfileMobilityButton";
+                    strProfileKeySuffix = "_ProfileMobilityButton";
                     break;
                 case eButtons.InfoButton:
-                    strValue = "_ProfileInfoButton";
+                    strProfileKeySuffix = "_ProfileInfoButton";
                     break;
                 case eButtons.EcoButton:
-                    strValue = "_ProfileEcoButton";
+                    strProfileKeySuffix = "_ProfileEcoButton";
                     break;
                 case eButtons.WirelessButton:
-                    strValue = "_ProfileWirelessButton";
+                    strProfileKeySuffix = "_ProfileWirelessButton";
                     break;
                 // With no button selected, the suffix stays empty and the keys are the bare ids.
                 default:
                     break;
             }
 
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < aiProfileIds.Length; i++)
             {
-                szList[i] = getReferenceValue(array[i] + strValue);
+                szList[i] = getReferenceValue(aiProfileIds[i] + strProfileKeySuffix);
 
             }
             return szList;
