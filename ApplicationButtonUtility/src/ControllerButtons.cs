@@ -734,7 +734,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             oToolTip.AutoPopDelay = 8000;
             // The control is looked up by the same id that chose the texts, so the id must belong
             // to a PictureBox.
-            oToolTip.SetToolTip((System.Windows.Forms.Control)base.getItemById<System.Windows.Forms.PictureBox>(value), getReferenceValue(strText));
+            oToolTip.SetToolTip(base.getItemById<System.Windows.Forms.PictureBox>(value), getReferenceValue(strText));
         }
         /// <summary>
         /// Oeffnet ein FolderBroserDialog. Hier wird ein Path ausgewaehl fuer den bestimmten Button.
@@ -912,9 +912,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             // "path", "workingdirectory" and "parameter" throws KeyNotFoundException.
             if (oFileProgram != null)
             {
-                getItemById<System.Windows.Forms.TextBox>((int)intViewPath).Text = oFileProgram["path"];
-                getItemById<System.Windows.Forms.TextBox>((int)intViewWD).Text = oFileProgram["workingdirectory"];
-                getItemById<System.Windows.Forms.TextBox>((int)intViewParameter).Text = oFileProgram["parameter"];
+                getItemById<System.Windows.Forms.TextBox>(intViewPath).Text = oFileProgram["path"];
+                getItemById<System.Windows.Forms.TextBox>(intViewWD).Text = oFileProgram["workingdirectory"];
+                getItemById<System.Windows.Forms.TextBox>(intViewParameter).Text = oFileProgram["parameter"];
             }                        
         }
         /// <summary>
