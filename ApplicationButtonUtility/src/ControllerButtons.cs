@@ -699,7 +699,6 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             string strTitle = String.Empty;
             string strText = String.Empty;
 
-            ToolTip oToolTip = m_oToolTip;
             //Definiert anhand verschiedener Ids und Zuordnung auf die entsprechend Beziehung Ressource String
             switch (value)
             {
@@ -729,12 +728,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                     }
             }
 
-            oToolTip.ToolTipTitle = getReferenceValue(strTitle);
+            m_oToolTip.ToolTipTitle = getReferenceValue(strTitle);
             // AutoPopDelay is in milliseconds, so the tooltip stays visible for 8 seconds.
-            oToolTip.AutoPopDelay = 8000;
+            m_oToolTip.AutoPopDelay = 8000;
             // The control is looked up by the same id that chose the texts, so the id must belong
             // to a PictureBox.
-            oToolTip.SetToolTip(base.getItemById<System.Windows.Forms.PictureBox>(value), getReferenceValue(strText));
+            m_oToolTip.SetToolTip(base.getItemById<System.Windows.Forms.PictureBox>(value), getReferenceValue(strText));
         }
         /// <summary>
         /// Oeffnet ein FolderBroserDialog. Hier wird ein Path ausgewaehl fuer den bestimmten Button.
@@ -804,8 +803,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             }
             // Turns the stored window-key id into its position in GetWindowKeyList. That position
             // is what the wizard selection uses.
-            int iValue = GetSelectedIdToWindowKeyIndex(iWindowKeyId);
-            return iValue;
+            return GetSelectedIdToWindowKeyIndex(iWindowKeyId);
         }
         /// <summary>
         /// Methode weist dem Button im jeweiligen Assistant View den Windowskey zu.
@@ -852,13 +850,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             IApplicationButtonSet oSet = (IApplicationButtonSet)base.ProcessLayer.ConcreteSet;
             // Maps a list position to the id stored there. For example, with list {4, 9}, position
             // 1 gives 9. A position outside the list throws IndexOutOfRangeException.
-            int nValueOfWindowKey = -1;
             //listet das einzelen Array der Windows Keys auf
             int[] aiWindowKeyIds = oSet.GetWindowKeyList();
 
-            nValueOfWindowKey = aiWindowKeyIds[iSelectedId];           
-
-            return nValueOfWindowKey;
+            return aiWindowKeyIds[iSelectedId];
         }
         /// <summary>
         /// Teilt der ausgewaehleten ID dem aus, vom GetWindowKeyList werte die im Assistent View angezeigeten Werten, dem jeweiligen Index 
@@ -970,11 +965,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         /// <returns></returns>
         public string AB_GetApplicationForder()
         {
-            string strValue = "";
             // Returns the Program Files folder of the running process. A 32-bit process on 64-bit
             // Windows gets the x86 folder.
-            strValue = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
-            return strValue;
+            return Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
         }
         /// <summary>
         /// Methode bekommt alle Ordnernamen wider, die sich im Modeless Application Mode befinden
@@ -1351,9 +1344,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                         strProfileKeySuffix = "_ProfileWirelessButton";
                         break;
                 }
-                eButtonMode pt_eButtonMode = oSet.GetButtonMode(eButton);
 
-                switch (pt_eButtonMode)
+                switch (oSet.GetButtonMode(eButton))
                 {
                     case eButtonMode.DefaultActive:
                         getItemById<System.Windows.Forms.Label>(iLabelId).Text = getReferenceValue("DefaultMode");
