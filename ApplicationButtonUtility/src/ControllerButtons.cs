@@ -375,9 +375,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         /// </summary>
         public void AB_setKeyToDefault()
         {
-            // Relies on eButtons.UnknownButton comparing not greater than 0, so with no button selected
+            // Relies on eButtons.UnknownButton being the lowest button value, so with no button selected
             // nothing is reset.
-            if (getActualButton() > 0)
+            if (getActualButton() > eButtons.UnknownButton)
             {
                 IApplicationButtonSet oSet = (IApplicationButtonSet)base.ProcessLayer.ConcreteSet;
                 oSet.SetDefaultSettingsForButton(getActualButton());
