@@ -14,7 +14,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.tools.buttons
     /// </summary>
     static class Program
     {
-        private static Mutex m;
+        private static Mutex mutex;
         [DllImport("user32", SetLastError = true)]
         private static extern Int32 SetForegroundWindow(IntPtr hwnd);
 
@@ -30,16 +30,16 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.tools.buttons
             bool createdNewMutex;
             string file = "ConfigDefault";
             string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\";
-            string handle = Config.getToolnameFromFile(path + file + "_de.xml");
+            string toolName = Config.getToolnameFromFile(path + file + "_de.xml");
 
-            m = new Mutex(true, handle, out createdNewMutex);
+            mutex = new Mutex(true, toolName, out createdNewMutex);
             if (!createdNewMutex)
             {
-                IntPtr wdwMprocIntPtr = new IntPtr(FindWindow(null, handle));
-                if (wdwMprocIntPtr != IntPtr.Zero)
+                IntPtr hWnd = new IntPtr(FindWindow(null, toolName));
+                if (hWnd != IntPtr.Zero)
                 {
-                    ShowWindow(wdwMprocIntPtr, 1);
-                    SetForegroundWindow(wdwMprocIntPtr);
+                    ShowWindow(hWnd, 1);
+                    SetForegroundWindow(hWnd);
                 }
                 return;
             }
@@ -48,7 +48,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.tools.buttons
             Application.SetCompatibleTextRenderingDefault(false);
 
             GUIViewLayer v_viewLayer = new GUIViewLayer(path + file, true);
-            ProcessLayer v_processLayer = new ProcessLayer(handle);
+            ProcessLayer v_processLayer = new ProcessLayer(toolName);
             ControllerButtons v_controller = new ControllerButtons(v_viewLayer, v_processLayer);
             v_viewLayer.Controller = v_controller;
 
