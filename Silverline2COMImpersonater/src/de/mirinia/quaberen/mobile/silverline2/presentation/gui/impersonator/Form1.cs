@@ -247,15 +247,15 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
             // Each utility counts as installed only if it has a subkey under App Paths. That is
             // also where shell execution looks up a bare file name like those passed to
             // Process.Start below, so a visible item is one the shell can resolve. If the App
-            // Paths key itself is missing, rk is null and every inner catch leaves its flag false,
+            // Paths key itself is missing, appPathsKey is null and every inner catch leaves its flag false,
             // so all utility items stay hidden.
-            using (Microsoft.Win32.RegistryKey rk = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\App Paths"))
+            using (Microsoft.Win32.RegistryKey appPathsKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"Software\Microsoft\Windows\CurrentVersion\App Paths"))
             {
                 try
                 {
                     try
                     {
-                        using (Microsoft.Win32.RegistryKey subKey = rk.OpenSubKey(COMMAND_VALUE_APPLICATIONBUTTON_UTILITY))
+                        using (Microsoft.Win32.RegistryKey subKey = appPathsKey.OpenSubKey(COMMAND_VALUE_APPLICATIONBUTTON_UTILITY))
                         if (subKey != null)
                         {
                             existingAppButton = true;
@@ -268,7 +268,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
 
                     try
                     {
-                        using (Microsoft.Win32.RegistryKey subKey = rk.OpenSubKey(COMMAND_VALUE_FAN_CONTROL))
+                        using (Microsoft.Win32.RegistryKey subKey = appPathsKey.OpenSubKey(COMMAND_VALUE_FAN_CONTROL))
                         if (subKey != null)
                         {
                             existingFan = true;
@@ -281,7 +281,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
 
                     try
                     {
-                        using (Microsoft.Win32.RegistryKey subKey = rk.OpenSubKey(COMMAND_VALUE_SHOCKSENSOR_UTILITY))
+                        using (Microsoft.Win32.RegistryKey subKey = appPathsKey.OpenSubKey(COMMAND_VALUE_SHOCKSENSOR_UTILITY))
                         if (subKey != null)
                         {
                             existingGSensor = true;
@@ -293,7 +293,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
                     }
                     try
                     {
-                        using (Microsoft.Win32.RegistryKey subKey = rk.OpenSubKey(COMMAND_VALUE_WIRELESS_SELECTOR))
+                        using (Microsoft.Win32.RegistryKey subKey = appPathsKey.OpenSubKey(COMMAND_VALUE_WIRELESS_SELECTOR))
                         if (subKey != null)
                         {
                             existingWirelessSelector = true;
@@ -306,7 +306,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
                     
                     try
                     {
-                        using (Microsoft.Win32.RegistryKey subKey = rk.OpenSubKey(COMMAND_VALUE_POWERSAVING_UTILITY))
+                        using (Microsoft.Win32.RegistryKey subKey = appPathsKey.OpenSubKey(COMMAND_VALUE_POWERSAVING_UTILITY))
                         if (subKey != null)
                         {
                             existingPowerSaving = true;
@@ -370,13 +370,13 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
             notifyIcon1.BalloonTipTitle = vl.getReferenceValue("DeviceEvent occured");
             // Names are compared exactly and case-sensitively. An unlisted event name falls
             // through to the generic "DeviceEvent" text.
-            string value = processLayerEvent.nameOfEvent;
-            if (value == "FreeFallDetected" || value == "HarddiscParked" || value == "HarddiscRecovered" ||
-                value == "DevicesModeswitchFailed" || value == "DevicesSwitchedToEnergySavingMode")
+            string eventName = processLayerEvent.nameOfEvent;
+            if (eventName == "FreeFallDetected" || eventName == "HarddiscParked" || eventName == "HarddiscRecovered" ||
+                eventName == "DevicesModeswitchFailed" || eventName == "DevicesSwitchedToEnergySavingMode")
             {
                 notifyIcon1.BalloonTipText = vl.getReferenceValue(processLayerEvent.nameOfEvent);
             }
-            else if(value == "SwitchedOn")
+            else if(eventName == "SwitchedOn")
             {
                 // For SwitchedOn or SwitchedOff from any device other than these three, the text
                 // is not set, so the balloon repeats the previous event's text.
@@ -393,7 +393,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
                     notifyIcon1.BalloonTipText = vl.getReferenceValue("WebcamSwitchedOn");
                 }
             }
-            else if(value == "SwitchedOff")
+            else if(eventName == "SwitchedOff")
             {
                 if (processLayerEvent.nameOfDevice == POINTING_DEVICE)
                 {
