@@ -63,8 +63,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
         private System.ComponentModel.IContainer components;
         private NotifyIcon notifyIcon1;
         private ContextMenuStrip contextMenuStrip1;
-        private ToolStripMenuItem toolStripMenuItem1;
-        private ToolStripMenuItem toolStripMenuItem2;
+        private ToolStripMenuItem toolStripMenuItemExit;
+        private ToolStripMenuItem toolStripMenuItemShowAllEvents;
         private ToolStripMenuItem toolStripMenuItemPowerSavingUtility;
         private ToolStripMenuItem toolStripMenuItemGSensor;
         private ToolStripMenuItem toolStripMenuItemFan;
@@ -107,8 +107,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(Form1));
             this.notifyIcon1 = new System.Windows.Forms.NotifyIcon(this.components);
             this.contextMenuStrip1 = new System.Windows.Forms.ContextMenuStrip(this.components);
-            this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripMenuItem();
-            this.toolStripMenuItem2 = new System.Windows.Forms.ToolStripMenuItem();
+            this.toolStripMenuItemExit = new System.Windows.Forms.ToolStripMenuItem();
+            this.toolStripMenuItemShowAllEvents = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuItemWireless = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuItemPowerSavingUtility = new System.Windows.Forms.ToolStripMenuItem();
             this.toolStripMenuItemGSensor = new System.Windows.Forms.ToolStripMenuItem();
@@ -131,8 +131,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
             // contextMenuStrip1
             // 
             this.contextMenuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
-            this.toolStripMenuItem1,
-            this.toolStripMenuItem2,
+            this.toolStripMenuItemExit,
+            this.toolStripMenuItemShowAllEvents,
             this.toolStripMenuItemWireless,
             this.toolStripMenuItemPowerSavingUtility,
             this.toolStripMenuItemGSensor,
@@ -142,23 +142,23 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
             this.contextMenuStrip1.Size = new System.Drawing.Size(203, 158);
             this.contextMenuStrip1.MouseLeave += new System.EventHandler(this.contextMenuStrip1_MouseLeave);
             // 
-            // toolStripMenuItem1
+            // toolStripMenuItemExit
             // 
-            this.toolStripMenuItem1.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
-            this.toolStripMenuItem1.Name = "toolStripMenuItem1";
-            this.toolStripMenuItem1.ShowShortcutKeys = false;
-            this.toolStripMenuItem1.Size = new System.Drawing.Size(202, 22);
-            this.toolStripMenuItem1.Text = "Exit";
-            this.toolStripMenuItem1.Click += new System.EventHandler(this.toolStripMenuItem1_Click);
+            this.toolStripMenuItemExit.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Text;
+            this.toolStripMenuItemExit.Name = "toolStripMenuItemExit";
+            this.toolStripMenuItemExit.ShowShortcutKeys = false;
+            this.toolStripMenuItemExit.Size = new System.Drawing.Size(202, 22);
+            this.toolStripMenuItemExit.Text = "Exit";
+            this.toolStripMenuItemExit.Click += new System.EventHandler(this.toolStripMenuItemExit_Click);
             // 
-            // toolStripMenuItem2
+            // toolStripMenuItemShowAllEvents
             // 
-            this.toolStripMenuItem2.CheckOnClick = true;
-            this.toolStripMenuItem2.Name = "toolStripMenuItem2";
-            this.toolStripMenuItem2.Size = new System.Drawing.Size(202, 22);
-            this.toolStripMenuItem2.Text = "Show all events";
-            this.toolStripMenuItem2.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
-            this.toolStripMenuItem2.Click += new System.EventHandler(this.toolStripMenuItem2_Click);
+            this.toolStripMenuItemShowAllEvents.CheckOnClick = true;
+            this.toolStripMenuItemShowAllEvents.Name = "toolStripMenuItemShowAllEvents";
+            this.toolStripMenuItemShowAllEvents.Size = new System.Drawing.Size(202, 22);
+            this.toolStripMenuItemShowAllEvents.Text = "Show all events";
+            this.toolStripMenuItemShowAllEvents.TextImageRelation = System.Windows.Forms.TextImageRelation.Overlay;
+            this.toolStripMenuItemShowAllEvents.Click += new System.EventHandler(this.toolStripMenuItemShowAllEvents_Click);
             // 
             // toolStripMenuItemWireless
             // 
@@ -237,8 +237,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
 
             // Exit and "Show all events" are hidden, so the menu lists only the utilities found in
             // the registry.
-            toolStripMenuItem1.Visible = false;
-            toolStripMenuItem2.Visible = false;
+            toolStripMenuItemExit.Visible = false;
+            toolStripMenuItemShowAllEvents.Visible = false;
             bool existingAppButton = false;
             bool existingFan = false;
             bool existingGSensor = false;
@@ -420,7 +420,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
         }
         #endregion COM-Emulation
 
-        private void toolStripMenuItem1_Click(object sender, EventArgs e)
+        private void toolStripMenuItemExit_Click(object sender, EventArgs e)
         {
             this.Close();
         }
@@ -430,9 +430,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.impersonator
         /// channel, opens the new one, and only then subscribes. If opening fails, it returns
         /// before subscribing, so no set delivers events until the next toggle.
         /// </summary>
-        private void toolStripMenuItem2_Click(object sender, EventArgs e)
+        private void toolStripMenuItemShowAllEvents_Click(object sender, EventArgs e)
         {
-            if (toolStripMenuItem2.Checked == true)
+            if (toolStripMenuItemShowAllEvents.Checked == true)
             {
                 pl = new ProcessLayer("General");
                 myGeneralSet = pl.ConcreteSet as GeneralSet;
