@@ -131,15 +131,15 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             oToolStripMenuItem_StartConfigMenuItem.Click += new EventHandler(StartConfigMenuClicked);
 
             // beschreibt Menue, "Info"
-            ToolStripMenuItem oToolStripMenuartInfoItem = new ToolStripMenuItem();
+            ToolStripMenuItem oToolStripMenuItem_InfoMenuItem = new ToolStripMenuItem();
             //Benennt Menue-Schalter.
-            oToolStripMenuartInfoItem.Text = base.getReferenceValue("TrayMenuItem_ItemInfo");
+            oToolStripMenuItem_InfoMenuItem.Text = base.getReferenceValue("TrayMenuItem_ItemInfo");
             //Aktion zum Menueschalter, das das Fenster angezeigt wird.
-            oToolStripMenuartInfoItem.Click += new EventHandler(InfoMenuClicked);
+            oToolStripMenuItem_InfoMenuItem.Click += new EventHandler(InfoMenuClicked);
             //Separator. Dient der optisch besseren Darstellung. Trennt Menueschalter von einander.
             ToolStripSeparator oToolStripSeparator = new ToolStripSeparator();
             //Weist dem Kontext-Menue die einzelnen Menü-Schalter zu.                   
-            oContextMenuStrip.Items.Add(oToolStripMenuartInfoItem);
+            oContextMenuStrip.Items.Add(oToolStripMenuItem_InfoMenuItem);
             // Items appear in the order they are added: Info, Configuration, a separator, then
             // Close. Reordering these calls reorders the tray menu.
             oContextMenuStrip.Items.Add(oToolStripMenuItem_StartConfigMenuItem);
@@ -205,7 +205,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         {
             // Builds one line per button in the form "Text - Description", joined by
             // Environment.NewLine. The last line gets no trailing newline.
-            System.Windows.Forms.Label oDescriptionLablel = getItemById<System.Windows.Forms.Label>((int)ViewLayer.Names.DescriptionLabel);
+            System.Windows.Forms.Label oDescriptionLabel = getItemById<System.Windows.Forms.Label>((int)ViewLayer.Names.DescriptionLabel);
             string separator = " - ";
             string strSentenceEnd = Environment.NewLine;
             StringBuilder descriptionList = new StringBuilder(null);
@@ -247,7 +247,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
 
             // The label is used without a null check, so Init requires a DescriptionLabel item to
             // be registered.
-            oDescriptionLablel.Text = descriptionList.ToString();
+            oDescriptionLabel.Text = descriptionList.ToString();
         }
         /// <summary>
         /// Event-Handler for context menu "Info".
@@ -375,9 +375,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         /// </summary>
         public void AB_setKeyToDefault()
         {
-            // Relies on eButtons.UnknownButton comparing not greater than 0, so with no button selected
+            // Relies on eButtons.UnknownButton being the lowest button value, so with no button selected
             // nothing is reset.
-            if (getActualButton() > 0)
+            if (getActualButton() > eButtons.UnknownButton)
             {
                 IApplicationButtonSet oSet = (IApplicationButtonSet)base.ProcessLayer.ConcreteSet;
                 oSet.SetDefaultSettingsForButton(getActualButton());
@@ -565,10 +565,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 }
                 else
                 {
-                    RadioButton oRadioButton_PGH = getItemById<System.Windows.Forms.RadioButton>((int)ViewLayer.Names._Assist_04_RadioButton_PFH);
+                    RadioButton oRadioButton_PFH = getItemById<System.Windows.Forms.RadioButton>((int)ViewLayer.Names._Assist_04_RadioButton_PFH);
                     // Unlike the first radio button, this one is not null-checked. The PFH and PFL
                     // items must exist once WKA exists.
-                    if (oRadioButton_PGH.Checked)
+                    if (oRadioButton_PFH.Checked)
                     {
                         getItemById<System.Windows.Forms.Panel>((int)ViewLayer.Names._Assist_04_PFH_ForPanel).Visible = true;
                         string strPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
@@ -577,8 +577,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                     }
                     else
                     {
-                        RadioButton oRadioButton_PGL = getItemById<System.Windows.Forms.RadioButton>((int)ViewLayer.Names._Assist_04_RadioButton_PFL);
-                        if (oRadioButton_PGL.Checked)
+                        RadioButton oRadioButton_PFL = getItemById<System.Windows.Forms.RadioButton>((int)ViewLayer.Names._Assist_04_RadioButton_PFL);
+                        if (oRadioButton_PFL.Checked)
                         {
                             getItemById<System.Windows.Forms.Panel>((int)ViewLayer.Names._Assist_04_PFL_ForPanel).Visible = true;
                             string strPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
@@ -645,8 +645,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 }
                 else
                 {
-                    RadioButton oRadioButton_PGH = getItemById<System.Windows.Forms.RadioButton>((int)ViewLayer.Names._Assist_04_RadioButton_PFH);
-                    if (oRadioButton_PGH.Checked)
+                    RadioButton oRadioButton_PFH = getItemById<System.Windows.Forms.RadioButton>((int)ViewLayer.Names._Assist_04_RadioButton_PFH);
+                    if (oRadioButton_PFH.Checked)
                     {
                         getItemById<System.Windows.Forms.Panel>((int)ViewLayer.Names._Assist_04_PFH_ForPanel).Visible = true;
                         return;
@@ -699,7 +699,6 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             string strTitle = String.Empty;
             string strText = String.Empty;
 
-            ToolTip oToolTip = m_oToolTip;
             //Definiert anhand verschiedener Ids und Zuordnung auf die entsprechend Beziehung Ressource String
             switch (value)
             {
@@ -729,12 +728,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                     }
             }
 
-            oToolTip.ToolTipTitle = getReferenceValue(strTitle);
+            m_oToolTip.ToolTipTitle = getReferenceValue(strTitle);
             // AutoPopDelay is in milliseconds, so the tooltip stays visible for 8 seconds.
-            oToolTip.AutoPopDelay = 8000;
+            m_oToolTip.AutoPopDelay = 8000;
             // The control is looked up by the same id that chose the texts, so the id must belong
             // to a PictureBox.
-            oToolTip.SetToolTip((System.Windows.Forms.Control)base.getItemById<System.Windows.Forms.PictureBox>(value), getReferenceValue(strText));
+            m_oToolTip.SetToolTip(base.getItemById<System.Windows.Forms.PictureBox>(value), getReferenceValue(strText));
         }
         /// <summary>
         /// Oeffnet ein FolderBroserDialog. Hier wird ein Path ausgewaehl fuer den bestimmten Button.
@@ -760,12 +759,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             // "<id>_WindowKey". For example, the list {4, 9} gives the texts for "4_WindowKey" and
             // "9_WindowKey", in list order.
             IApplicationButtonSet oSet = (IApplicationButtonSet)base.ProcessLayer.ConcreteSet;
-            int[] array = oSet.GetWindowKeyList();
-            string[] szList = new string[array.Length];
+            int[] aiWindowKeyIds = oSet.GetWindowKeyList();
+            string[] szList = new string[aiWindowKeyIds.Length];
 
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < aiWindowKeyIds.Length; i++)
             {
-                szList[i] = getReferenceValue(array[i] + "_WindowKey");                
+                szList[i] = getReferenceValue(aiWindowKeyIds[i] + "_WindowKey");                
             }
 
             return szList;
@@ -780,32 +779,31 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             IApplicationButtonSet oSet = (IApplicationButtonSet)base.ProcessLayer.ConcreteSet;
             oSet.GetWindowKeyList();
             //setup a temporary value of the WindowKey Id
-            int iIndex = -1;
+            int iWindowKeyId = -1;
             
-            // With no button selected, iIndex stays -1, which matches no list entry, so the method
+            // With no button selected, iWindowKeyId stays -1, which matches no list entry, so the method
             // returns -1.
             switch (this.m_iButtonsSelection)
             {
                 case (int)m_eButtons.SecurityButton:
-                    iIndex = oSet.GetWindowKeyForButton(eButtons.SecurityButton);
+                    iWindowKeyId = oSet.GetWindowKeyForButton(eButtons.SecurityButton);
                     break;
                 case (int)m_eButtons.MobilityCenter:
-                    iIndex = oSet.GetWindowKeyForButton(eButtons.MobilityCenter);
+                    iWindowKeyId = oSet.GetWindowKeyForButton(eButtons.MobilityCenter);
                     break;
                 case (int)m_eButtons.InfoButton:
-                    iIndex = oSet.GetWindowKeyForButton(eButtons.InfoButton);
+                    iWindowKeyId = oSet.GetWindowKeyForButton(eButtons.InfoButton);
                     break;
                 case (int)m_eButtons.EcoButton:
-                    iIndex = oSet.GetWindowKeyForButton(eButtons.EcoButton);
+                    iWindowKeyId = oSet.GetWindowKeyForButton(eButtons.EcoButton);
                     break;
                 case (int)m_eButtons.WirelessButton:
-                    iIndex = oSet.GetWindowKeyForButton(eButtons.WirelessButton);
+                    iWindowKeyId = oSet.GetWindowKeyForButton(eButtons.WirelessButton);
                     break;
             }
             // Turns the stored window-key id into its position in GetWindowKeyList. That position
             // is what the wizard selection uses.
-            int iValue = GetSelectedIdToWindowKeyIndex(iIndex);
-            return iValue;
+            return GetSelectedIdToWindowKeyIndex(iWindowKeyId);
         }
         /// <summary>
         /// Methode weist dem Button im jeweiligen Assistant View den Windowskey zu.
@@ -818,24 +816,24 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             
             // Turns the list position chosen in the view into the window-key id the process layer
             // expects.
-            int Index = GetWindowKeyIndexToSelectedId(selectedId);            
+            int iWindowKeyId = GetWindowKeyIndexToSelectedId(selectedId);            
             
             switch (this.m_iButtonsSelection)
             {
                 case (int)m_eButtons.SecurityButton:
-                    return oSet.SetWindowKeyForButton(eButtons.SecurityButton, Index);
+                    return oSet.SetWindowKeyForButton(eButtons.SecurityButton, iWindowKeyId);
                     
                 case (int)m_eButtons.MobilityCenter:
-                    return oSet.SetWindowKeyForButton(eButtons.MobilityCenter, Index);
+                    return oSet.SetWindowKeyForButton(eButtons.MobilityCenter, iWindowKeyId);
                     
                 case (int)m_eButtons.InfoButton:
-                    return oSet.SetWindowKeyForButton(eButtons.InfoButton, Index);
+                    return oSet.SetWindowKeyForButton(eButtons.InfoButton, iWindowKeyId);
                     
                 case (int)m_eButtons.EcoButton:
-                    return oSet.SetWindowKeyForButton(eButtons.EcoButton, Index);
+                    return oSet.SetWindowKeyForButton(eButtons.EcoButton, iWindowKeyId);
                     
                 case (int)m_eButtons.WirelessButton:
-                    return oSet.SetWindowKeyForButton(eButtons.WirelessButton, Index);
+                    return oSet.SetWindowKeyForButton(eButtons.WirelessButton, iWindowKeyId);
             }
             // Reached only when no button is selected; nothing is stored.
             return false;
@@ -852,37 +850,34 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             IApplicationButtonSet oSet = (IApplicationButtonSet)base.ProcessLayer.ConcreteSet;
             // Maps a list position to the id stored there. For example, with list {4, 9}, position
             // 1 gives 9. A position outside the list throws IndexOutOfRangeException.
-            int nValueOfWindowKey = -1;
             //listet das einzelen Array der Windows Keys auf
-            int[] array = oSet.GetWindowKeyList();
+            int[] aiWindowKeyIds = oSet.GetWindowKeyList();
 
-            nValueOfWindowKey = array[iSelectedId];           
-
-            return nValueOfWindowKey;
+            return aiWindowKeyIds[iSelectedId];
         }
         /// <summary>
         /// Teilt der ausgewaehleten ID dem aus, vom GetWindowKeyList werte die im Assistent View angezeigeten Werten, dem jeweiligen Index 
         /// der  vom Process Layer genutzt wird zu
         /// </summary>
-        /// <param name="iIndex"></param>
+        /// <param name="iWindowKeyId"></param>
         /// <returns></returns>
-        private int GetSelectedIdToWindowKeyIndex(int iIndex)
+        private int GetSelectedIdToWindowKeyIndex(int iWindowKeyId)
         {
             //Wanelt iSelectedId um
             IApplicationButtonSet oSet = (IApplicationButtonSet)base.ProcessLayer.ConcreteSet;
             //listet das einzelen Array der Windows Keys auf
-            int[] array = oSet.GetWindowKeyList();
+            int[] aiWindowKeyIds = oSet.GetWindowKeyList();
             // Reverse lookup: id 9 in {4, 9} gives 1; an id not in the list gives -1. If an id
             // appears twice, the loop keeps the last position.
-            int id = -1;            
-            for (int i = 0; i < array.Length; i++)
+            int iListIndex = -1;            
+            for (int i = 0; i < aiWindowKeyIds.Length; i++)
             {
-                if (iIndex == array[i])
+                if (iWindowKeyId == aiWindowKeyIds[i])
                 {
-                    id = i;
+                    iListIndex = i;
                 }
             }
-            return id;
+            return iListIndex;
         }
         /// <summary>
         /// Methode holt die Ordner fuer den Button im Assistant Mode. Methode wird benoetigt fuer die Assistant View wo diese Daten eingegeben werden sollten 
@@ -907,14 +902,14 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
 
 
             IApplicationButtonSet oSet = (IApplicationButtonSet)base.ProcessLayer.ConcreteSet;
-            Dictionary<string, string> pair = oSet.GetFileProgramForButton(getActualButton());           
+            Dictionary<string, string> oFileProgram = oSet.GetFileProgramForButton(getActualButton());           
             // A null result leaves the text boxes as they are. A dictionary without the keys
             // "path", "workingdirectory" and "parameter" throws KeyNotFoundException.
-            if (pair != null)
+            if (oFileProgram != null)
             {
-                getItemById<System.Windows.Forms.TextBox>((int)intViewPath).Text = pair["path"];
-                getItemById<System.Windows.Forms.TextBox>((int)intViewWD).Text = pair["workingdirectory"];
-                getItemById<System.Windows.Forms.TextBox>((int)intViewParameter).Text = pair["parameter"];
+                getItemById<System.Windows.Forms.TextBox>(intViewPath).Text = oFileProgram["path"];
+                getItemById<System.Windows.Forms.TextBox>(intViewWD).Text = oFileProgram["workingdirectory"];
+                getItemById<System.Windows.Forms.TextBox>(intViewParameter).Text = oFileProgram["parameter"];
             }                        
         }
         /// <summary>
@@ -970,11 +965,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         /// <returns></returns>
         public string AB_GetApplicationForder()
         {
-            string strValue = "";
             // Returns the Program Files folder of the running process. A 32-bit process on 64-bit
             // Windows gets the x86 folder.
-            strValue = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
-            return strValue;
+            return Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
         }
         /// <summary>
         /// Methode bekommt alle Ordnernamen wider, die sich im Modeless Application Mode befinden
@@ -985,35 +978,35 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             // Profile ids become display texts through "<id>" plus a per-button suffix. For
             // example, profile 2 of the Eco button reads "2_ProfileEcoButton".
             IApplicationButtonSet oSet = (IApplicationButtonSet)base.ProcessLayer.ConcreteSet;
-            int[] array = oSet.GetProfileListForButton(getActualButton());
-            string[] szList = new string[array.Length];
-            string strValue = "";
+            int[] aiProfileIds = oSet.GetProfileListForButton(getActualButton());
+            string[] szList = new string[aiProfileIds.Length];
+            string strProfileKeySuffix = "";
 
             switch (this.getActualButton())
             {
                 case eButtons.SecurityButton:
-                    strValue = "_ProfileSecurityButton";
+                    strProfileKeySuffix = "_ProfileSecurityButton";
                     break;
                 case eButtons.MobilityCenter:
-                    strValue = "_ProfileMobilityButton";
+                    strProfileKeySuffix = "_ProfileMobilityButton";
                     break;
                 case eButtons.InfoButton:
-                    strValue = "_ProfileInfoButton";
+                    strProfileKeySuffix = "_ProfileInfoButton";
                     break;
                 case eButtons.EcoButton:
-                    strValue = "_ProfileEcoButton";
+                    strProfileKeySuffix = "_ProfileEcoButton";
                     break;
                 case eButtons.WirelessButton:
-                    strValue = "_ProfileWirelessButton";
+                    strProfileKeySuffix = "_ProfileWirelessButton";
                     break;
                 // With no button selected, the suffix stays empty and the keys are the bare ids.
                 default:
                     break;
             }
 
-            for (int i = 0; i < array.Length; i++)
+            for (int i = 0; i < aiProfileIds.Length; i++)
             {
-                szList[i] = getReferenceValue(array[i] + strValue);
+                szList[i] = getReferenceValue(aiProfileIds[i] + strProfileKeySuffix);
 
             }
             return szList;
@@ -1177,11 +1170,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         /// </summary>
         public void AB_ShowSelectioForActualButton()
         {
-            eButtons prt_eButtons = getActualButton();
-            if (prt_eButtons != eButtons.UnknownButton)
+            eButtons eButton = getActualButton();
+            if (eButton != eButtons.UnknownButton)
             {
                 // With no valid selection, the expert view falls back to the Security button.
-                SelectExpertButton(prt_eButtons);
+                SelectExpertButton(eButton);
             }
             else
             {
@@ -1314,69 +1307,68 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             // any other value picks the profile view labels.
             IApplicationButtonSet oSet = (IApplicationButtonSet)base.ProcessLayer.ConcreteSet;
             // dummy variable for going throung the enum eButtons
-            List<eButtons> firstLoop = new List<eButtons>();
+            List<eButtons> oButtonList = new List<eButtons>();
             //adding a standard rang to the loop, using e.g.: (int)index, will be on each item the same.
-            firstLoop.Add(eButtons.SecurityButton);
+            oButtonList.Add(eButtons.SecurityButton);
             // The list order sets the order in which the labels are filled; each button writes
             // only its own label.
-            firstLoop.Add(eButtons.MobilityCenter);
-            firstLoop.Add(eButtons.InfoButton);
-            firstLoop.Add(eButtons.EcoButton);
-            firstLoop.Add(eButtons.WirelessButton);
+            oButtonList.Add(eButtons.MobilityCenter);
+            oButtonList.Add(eButtons.InfoButton);
+            oButtonList.Add(eButtons.EcoButton);
+            oButtonList.Add(eButtons.WirelessButton);
 
-            foreach (eButtons prt_eButtons in firstLoop)
+            foreach (eButtons eButton in oButtonList)
             {
-                int iViewIndex = 0;
-                string strProfileValue = "";
-                switch (prt_eButtons)
+                int iLabelId = 0;
+                string strProfileKeySuffix = "";
+                switch (eButton)
                 {
                     case eButtons.SecurityButton:
-                        iViewIndex = (index == 1) ? ((int)EXPERT_VIEW_NAMES.ExpertSecurityButton_ASSIGNMENT_LABEL) : ((int)EXPERT_VIEW_NAMES.ExpertSecurityButtonModelessView_ASSIGNMENT_LABEL);
-                        strProfileValue = "_ProfileSecurityButton";
+                        iLabelId = (index == 1) ? ((int)EXPERT_VIEW_NAMES.ExpertSecurityButton_ASSIGNMENT_LABEL) : ((int)EXPERT_VIEW_NAMES.ExpertSecurityButtonModelessView_ASSIGNMENT_LABEL);
+                        strProfileKeySuffix = "_ProfileSecurityButton";
                         break;
                     case eButtons.MobilityCenter:
-                        iViewIndex = (index == 1) ? ((int)EXPERT_VIEW_NAMES.ExpertMobilityButton_ASSIGNMENT_LABEL) : ((int)EXPERT_VIEW_NAMES.ExpertMobilityButtonModelessView_ASSIGNMENT_LABEL);
-                        strProfileValue = "_ProfileMobilityButton";
+                        iLabelId = (index == 1) ? ((int)EXPERT_VIEW_NAMES.ExpertMobilityButton_ASSIGNMENT_LABEL) : ((int)EXPERT_VIEW_NAMES.ExpertMobilityButtonModelessView_ASSIGNMENT_LABEL);
+                        strProfileKeySuffix = "_ProfileMobilityButton";
                         break;
                     case eButtons.InfoButton:
-                        iViewIndex = (index == 1) ? ((int)EXPERT_VIEW_NAMES.ExpertInfoButton_ASSIGNMENT_LABEL) : ((int)EXPERT_VIEW_NAMES.ExpertInfoButtonModelessView_ASSIGNMENT_LABEL);
-                        strProfileValue = "_ProfileInfoButton";
+                        iLabelId = (index == 1) ? ((int)EXPERT_VIEW_NAMES.ExpertInfoButton_ASSIGNMENT_LABEL) : ((int)EXPERT_VIEW_NAMES.ExpertInfoButtonModelessView_ASSIGNMENT_LABEL);
+                        strProfileKeySuffix = "_ProfileInfoButton";
                         break;
                     case eButtons.EcoButton:
-                        iViewIndex = (index == 1) ? ((int)EXPERT_VIEW_NAMES.ExpertEcoButton_ASSIGNMENT_LABEL) : ((int)EXPERT_VIEW_NAMES.ExpertEcoButtonModelessView_ASSIGNMENT_LABEL);
-                        strProfileValue = "_ProfileEcoButton";
+                        iLabelId = (index == 1) ? ((int)EXPERT_VIEW_NAMES.ExpertEcoButton_ASSIGNMENT_LABEL) : ((int)EXPERT_VIEW_NAMES.ExpertEcoButtonModelessView_ASSIGNMENT_LABEL);
+                        strProfileKeySuffix = "_ProfileEcoButton";
                         break;
                     case eButtons.WirelessButton:
-                        iViewIndex = (index == 1) ? ((int)EXPERT_VIEW_NAMES.ExpertWirelessButton_ASSIGNMENT_LABEL) : ((int)EXPERT_VIEW_NAMES.ExpertWirelessButtonModelessView_ASSIGNMENT_LABEL);
-                        strProfileValue = "_ProfileWirelessButton";
+                        iLabelId = (index == 1) ? ((int)EXPERT_VIEW_NAMES.ExpertWirelessButton_ASSIGNMENT_LABEL) : ((int)EXPERT_VIEW_NAMES.ExpertWirelessButtonModelessView_ASSIGNMENT_LABEL);
+                        strProfileKeySuffix = "_ProfileWirelessButton";
                         break;
                 }
-                eButtonMode pt_eButtonMode = oSet.GetButtonMode(prt_eButtons);
 
-                switch (pt_eButtonMode)
+                switch (oSet.GetButtonMode(eButton))
                 {
                     case eButtonMode.DefaultActive:
-                        getItemById<System.Windows.Forms.Label>(iViewIndex).Text = getReferenceValue("DefaultMode");
+                        getItemById<System.Windows.Forms.Label>(iLabelId).Text = getReferenceValue("DefaultMode");
                         break;
                     case eButtonMode.WindowKeyActive:
                         // Text is built in two steps: mode name and ": ", then the detail. For
                         // example, a SYSTEM button with key 4 reads the mode text, ": ", then the
                         // text of "4_WindowKey".
-                        getItemById<System.Windows.Forms.Label>(iViewIndex).Text = getReferenceValue("WindowKeyMode") + ": ";
-                        getItemById<System.Windows.Forms.Label>(iViewIndex).Text += getReferenceValue(oSet.GetWindowKeyForButton(prt_eButtons) + "_WindowKey");
+                        getItemById<System.Windows.Forms.Label>(iLabelId).Text = getReferenceValue("WindowKeyMode") + ": ";
+                        getItemById<System.Windows.Forms.Label>(iLabelId).Text += getReferenceValue(oSet.GetWindowKeyForButton(eButton) + "_WindowKey");
                         break;
                     case eButtonMode.UserProgramActive:
-                        getItemById<System.Windows.Forms.Label>(iViewIndex).Text = getReferenceValue("UserProgramMode") + ": ";
-                        Dictionary<string, string> strArray = oSet.GetFileProgramForButton(prt_eButtons);
+                        getItemById<System.Windows.Forms.Label>(iLabelId).Text = getReferenceValue("UserProgramMode") + ": ";
+                        Dictionary<string, string> oFileProgram = oSet.GetFileProgramForButton(eButton);
                         // The three parts are joined with single spaces, so empty parts leave
                         // extra spaces. A missing key throws KeyNotFoundException.
-                        getItemById<System.Windows.Forms.Label>(iViewIndex).Text += strArray["path"] + " " + strArray["workingdirectory"] + " " + strArray["parameter"]; 
+                        getItemById<System.Windows.Forms.Label>(iLabelId).Text += oFileProgram["path"] + " " + oFileProgram["workingdirectory"] + " " + oFileProgram["parameter"]; 
                         break;
                     case eButtonMode.ProfileActive:
-                        getItemById<System.Windows.Forms.Label>(iViewIndex).Text = getReferenceValue("ProfileMode") + ": ";
+                        getItemById<System.Windows.Forms.Label>(iLabelId).Text = getReferenceValue("ProfileMode") + ": ";
                         // The profile label uses the index stored in the process layer, without
                         // the Wireless offset applied in AB_GetProfileIndexForButtonCB.
-                        getItemById<System.Windows.Forms.Label>(iViewIndex).Text += getReferenceValue(oSet.GetProfileIndexForButton(prt_eButtons) + strProfileValue);
+                        getItemById<System.Windows.Forms.Label>(iLabelId).Text += getReferenceValue(oSet.GetProfileIndexForButton(eButton) + strProfileKeySuffix);
                         break;
                     default:
                         break;
