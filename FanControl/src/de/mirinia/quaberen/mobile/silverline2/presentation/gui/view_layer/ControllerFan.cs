@@ -106,12 +106,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
             }
             /// <summary>
             /// Hides the tray icon while the form closes so that no icon is left in the tray after
-            /// exit. ID 11 is used here as the tray icon ID.
+            /// exit.
             /// </summary>
             private void ViewLayerClosing(object sender, System.Windows.Forms.FormClosingEventArgs e)
             {
                 // close symbol
-                System.Windows.Forms.NotifyIcon v_notifyIcon = getItemById<System.Windows.Forms.NotifyIcon>(11);
+                System.Windows.Forms.NotifyIcon v_notifyIcon = getItemById<System.Windows.Forms.NotifyIcon>(ViewItemIDs.IDNotifyIcon);
                 if (v_notifyIcon != null)
                 {
                     v_notifyIcon.Visible = false;
