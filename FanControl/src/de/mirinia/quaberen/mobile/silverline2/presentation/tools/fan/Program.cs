@@ -15,7 +15,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.tools.fan
     /// </summary>
     static class Program
     {
-        private static Mutex m;
+        private static Mutex mutex;
         [DllImport("user32", SetLastError = true)]
         private static extern Int32 SetForegroundWindow(IntPtr hwnd);
 
@@ -32,26 +32,26 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.tools.fan
           string file = "ConfigDefault";
 
           string path = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + "\\";
-          string handle = Config.getToolnameFromFile(path + file + "_de.xml");
+          string toolName = Config.getToolnameFromFile(path + file + "_de.xml");
 
           // The mutex name is the tool name read from the German config file, so two builds with
           // different tool names can run side by side. The field keeps the mutex referenced for
           // the life of the process.
-          m = new Mutex(true, handle, out createdNewMutex);
+          mutex = new Mutex(true, toolName, out createdNewMutex);
 
           if (!createdNewMutex)
           {
             // This looks for a top-level window whose title equals the tool name, so the main
             // form's caption must match it for the running copy to be found.
-            int wdwMproc = FindWindow(null, handle);
-            IntPtr wdwMprocIntPtr = new
-            System.IntPtr(wdwMproc);
-            if (wdwMprocIntPtr != IntPtr.Zero)
+            int windowHandle = FindWindow(null, toolName);
+            IntPtr window = new
+            System.IntPtr(windowHandle);
+            if (window != IntPtr.Zero)
             {
               // 1 is SW_SHOWNORMAL, which restores a minimized window before it is brought
               // forward.
-              ShowWindow(wdwMprocIntPtr, 1);
-              SetForegroundWindow(wdwMprocIntPtr);
+              ShowWindow(window, 1);
+              SetForegroundWindow(window);
             }
           }
           else
@@ -61,7 +61,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.tools.fan
 
           // The view takes the config path without the "_de.xml" suffix.
           GUIViewLayer v_viewLayer = new GUIViewLayer(path + file, true);
-          ProcessLayer v_processLayer = new ProcessLayer(handle);
+          ProcessLayer v_processLayer = new ProcessLayer(toolName);
           ControllerFan v_controller = new ControllerFan(v_viewLayer, v_processLayer);
           // The view needs the controller set before Application.Run shows it.
           v_viewLayer.Controller = v_controller;
