@@ -65,8 +65,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 LogManager.Error(this, "Event channel could not be opened!");
             }
             
-            ((Form)(ViewLayer)).FormClosing += new FormClosingEventHandler(ViewLayerClosing);
-            ((Control)ViewLayer).Resize += new EventHandler(ViewLayer_Resize);
+            ViewLayer.FormClosing += new FormClosingEventHandler(ViewLayerClosing);
+            ViewLayer.Resize += new EventHandler(ViewLayer_Resize);
             
             //------------------------------------------------------------------------------
             NotifyIcon notifyIcon = getItemById<NotifyIcon>((int)EnumIDStore.TrayIconMenu);
@@ -348,7 +348,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         //=================================================================================
         private void CloseMenuClicked(object sender, EventArgs e)
         {
-            ((Form)ViewLayer).Close();
+            ViewLayer.Close();
         }
 
         //=================================================================================
@@ -357,9 +357,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         /// </summary>
         private void StartConfigMenuClicked(object sender, EventArgs e)
         {
-            ((Form)ViewLayer).WindowState = FormWindowState.Normal;
-            ((Form)ViewLayer).ShowInTaskbar = true;
-            ((Control)ViewLayer).Focus();
+            ViewLayer.WindowState = FormWindowState.Normal;
+            ViewLayer.ShowInTaskbar = true;
+            ViewLayer.Focus();
         }
 
         //=================================================================================
@@ -520,7 +520,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
 
             if (aboutBox != null)
             {
-                ((Form)ViewLayer).WindowState = FormWindowState.Normal;
+                ViewLayer.WindowState = FormWindowState.Normal;
                 aboutBox.StartPosition = FormStartPosition.CenterParent;
 
                 // ShowDialog would throw on a form that is already visible. An existing box is
@@ -532,7 +532,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 }
                 else
                 {
-                    aboutBox.ShowDialog((IWin32Window)ViewLayer);
+                    aboutBox.ShowDialog(ViewLayer);
                 }
             }
         }
