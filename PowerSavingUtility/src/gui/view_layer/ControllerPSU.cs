@@ -401,14 +401,14 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                             if (actionCell != null)
                             {
                                 // read the status id from grid
-                                int iStatusGuiIdId = 0;
+                                int iStatusGuiId = 0;
                                 // A status value that cannot be converted leaves the id at 0 and
                                 // does not throw. The row is then not greyed.
                                 if (viewRow.Cells["statusGuiId"] != null)
                                 {
                                     try
                                     {
-                                        iStatusGuiIdId = Convert.ToInt32(viewRow.Cells["statusGuiId"].Value);
+                                        iStatusGuiId = Convert.ToInt32(viewRow.Cells["statusGuiId"].Value);
                                     }
                                     catch
                                     {
@@ -427,9 +427,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                                     // on / off / no action posibility
                                     // in this case it is a disabled within bios cell 
                                     // or a forbidden state because the other resource is on!
-                                    if ((iStatusGuiIdId == (int)eDeviceState.eDisabledInBios)||
-                                        (iStatusGuiIdId == (int)eDeviceState.eDisabledInSwitch)||
-                                        (iStatusGuiIdId == (int)eDeviceState.eNotPresent))
+                                    if ((iStatusGuiId == (int)eDeviceState.eDisabledInBios)||
+                                        (iStatusGuiId == (int)eDeviceState.eDisabledInSwitch)||
+                                        (iStatusGuiId == (int)eDeviceState.eNotPresent))
                                     {
                                         // Devices disabled in the BIOS, disabled by switch, or not
                                         // present are locked. Their action cannot be changed, and
@@ -832,7 +832,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 IPowerSavingUtilitySet psuSet = ((IPowerSavingUtilitySet)base.ProcessLayer.ConcreteSet);
                 // A fresh list from the process layer is used here for display only. The field
                 // m_rDeviceList keeps its own objects.
-                DeviceSet[] m_rDeviceList = psuSet.GetDeviceList();
+                DeviceSet[] rDeviceList = psuSet.GetDeviceList();
 
                 foreach (DataGridViewRow viewRow in viewDevices.Rows)
                 {
@@ -843,7 +843,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                             if (viewRow.Cells["deviceId"].Value != null)
                             {
                                 string sDeviceId = viewRow.Cells["deviceId"].Value.ToString();
-                                DeviceSet setDevice = GetDeviceSet(sDeviceId, m_rDeviceList);
+                                DeviceSet setDevice = GetDeviceSet(sDeviceId, rDeviceList);
                                 if (setDevice != null)
                                 {
                                     if (setDevice.IsMonitor == true)
