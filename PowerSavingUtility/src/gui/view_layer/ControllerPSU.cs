@@ -332,7 +332,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                     helpTextTag = "ToolTipConfirm";
                     break;
             }
-            toolTip.ToolTipTitle = getReferenceValue(helpTitleTag); ;
+            toolTip.ToolTipTitle = getReferenceValue(helpTitleTag);
             // The tooltip stays visible for 8000 ms, i.e. 8 seconds.
             toolTip.AutoPopDelay = 8000;
 
@@ -682,14 +682,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                     // Status is a zero-based brightness level while GetMonitorState counts from 1.
                     // For example, Status "0" shows level 1 and Status "7" shows level 8.
                     // int.Parse throws on non-numeric text.
-                    String s = GetMonitorState(int.Parse(device.Status) + 1);
-                    dtRow["state"] = s;
+                    dtRow["state"] = GetMonitorState(int.Parse(device.Status) + 1);
                 }
                 else
                 {
                     // For other devices, Status is itself a reference key, and its text is shown.
-                    String s = getReferenceValue(device.Status);
-                    dtRow["state"] = s;
+                    dtRow["state"] = getReferenceValue(device.Status);
                 }
 
                 dtRow["action"] = device.StatusGUI;
@@ -861,8 +859,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                                         String sDeviceState = GetDeviceState(setDevice.StatusGUI);
                                         viewRow.Cells["action"].Value = sDeviceState;
 
-                                        String value = setDevice.Status;
-                                        viewRow.Cells["state"].Value = getReferenceValue(value);
+                                        viewRow.Cells["state"].Value = getReferenceValue(setDevice.Status);
                                     }
                                 }
                             }
