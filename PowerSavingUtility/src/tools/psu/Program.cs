@@ -25,7 +25,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.tools.psu
         [DllImport( "user32.dll", CharSet = CharSet.Auto )]
         public static extern bool ShowWindow( IntPtr hWnd,
                                               short State );
-        private static Mutex m;
+        private static Mutex mutex;
 
         /// <summary>
         /// Der Haupteinstiegspunkt für die Anwendung.
@@ -35,13 +35,13 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.tools.psu
         {
             bool FirstRun;
             string configName = "ConfigDefault";
-            string confifPath = Path.GetDirectoryName( Assembly.GetExecutingAssembly().Location ) + @"\";
-            string toolName = Config.getToolnameFromFile( confifPath + configName + "_de.xml" );
+            string configPath = Path.GetDirectoryName( Assembly.GetExecutingAssembly().Location ) + @"\";
+            string toolName = Config.getToolnameFromFile( configPath + configName + "_de.xml" );
 
             // The mutex is named after the tool name read from the German config file, so every
             // instance that finds the same name shares one lock; the field keeps it referenced
             // while Application.Run holds the first instance open.
-            m = new Mutex( true, toolName, out FirstRun );
+            mutex = new Mutex( true, toolName, out FirstRun );
             if ( ! FirstRun )
             {
 
@@ -66,7 +66,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.tools.psu
             Application.SetCompatibleTextRenderingDefault( false );
 
             //load config files from local path
-            GUIViewLayer myView = new GUIViewLayer( confifPath + configName , true );
+            GUIViewLayer myView = new GUIViewLayer( configPath + configName , true );
             ProcessLayer myProzess = new ProcessLayer( toolName );
 
             
