@@ -64,8 +64,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
 
             //\endcond DOXY_SUPPRESS
 
-            ((Form)this.ViewLayer).FormClosing += new FormClosingEventHandler(ViewLayerClosing);
-            ((Control)this.ViewLayer).Resize += new System.EventHandler(ViewLayer_Resize);
+            this.ViewLayer.FormClosing += new FormClosingEventHandler(ViewLayerClosing);
+            this.ViewLayer.Resize += new System.EventHandler(ViewLayer_Resize);
 
             // The state texts are read once here. GSensor_SetGSensorSettingValue appends them, so
             // it relies on Init having run first.
@@ -117,7 +117,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void CloseMenuClicked(object sender, System.EventArgs e) {
-            ((Form)this.ViewLayer).Close();
+            this.ViewLayer.Close();
         }
 
         /// <summary>
@@ -126,10 +126,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void StartConfigMenuClicked(object sender, System.EventArgs e) {
-            ((Form)this.ViewLayer).WindowState = FormWindowState.Normal;
-            ((Form)this.ViewLayer).ShowInTaskbar = true;
+            this.ViewLayer.WindowState = FormWindowState.Normal;
+            this.ViewLayer.ShowInTaskbar = true;
 
-            ((Control)this.ViewLayer).Focus();
+            this.ViewLayer.Focus();
         }
 
         private void InfoMenuClicked(object sender, System.EventArgs e) {
@@ -217,7 +217,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
             Form oFormInfoBox = base.getItemById<Form>(5);
             if (oFormInfoBox != null) {
 
-                ((Form)ViewLayer).WindowState = FormWindowState.Normal;
+                ViewLayer.WindowState = FormWindowState.Normal;
 
                 oFormInfoBox.StartPosition = FormStartPosition.CenterParent;
 
@@ -227,7 +227,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                     oFormInfoBox.WindowState = FormWindowState.Normal;
                     oFormInfoBox.Focus();
                 } else {
-                    oFormInfoBox.ShowDialog((IWin32Window)ViewLayer);
+                    oFormInfoBox.ShowDialog(ViewLayer);
                 }
             }
         }
@@ -246,7 +246,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
 
             // Item 11 is the tray icon. Its component type is checked before the casts below, so a
             // differently configured item is skipped rather than throwing.
-            Item item = (Item)this.ViewLayer.getItemById(11);
+            Item item = this.ViewLayer.getItemById(11);
 
             if (((item != null) && (item.component.GetType() == typeof(NotifyIcon)))) {
                 NotifyIcon trayIcon = base.getItemById<NotifyIcon>(11);
