@@ -56,9 +56,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
             // The handler is attached before the event channel opens, so no event is lost in
             // between. A failure is only logged; the tool keeps running but shows no event
             // notices.
-            bool res = false;
-            res = ((GSensorSet)(this.ProcessLayer.ConcreteSet)).setEventChannelState(true);
-            if (!res) {
+            bool eventChannelOpened = ((GSensorSet)(this.ProcessLayer.ConcreteSet)).setEventChannelState(true);
+            if (!eventChannelOpened) {
                 LogManager.Error(this, "Event channel could not be opened!");
             }
 
