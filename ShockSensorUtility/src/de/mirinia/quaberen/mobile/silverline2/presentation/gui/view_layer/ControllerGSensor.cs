@@ -157,20 +157,20 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                     base.getItemById<Label>(652).Text = base.getReferenceValue("DefaultSettingsSuccessText");
                     // Result images are loaded from the executable's folder, with the file name
                     // taken from the configuration. A missing file makes Image.FromFile throw.
-                    string DefaultSuccessImagePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                    base.getItemById<PictureBox>(656).Image = Image.FromFile(Path.Combine(DefaultSuccessImagePath, 
+                    string exeFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                    base.getItemById<PictureBox>(656).Image = Image.FromFile(Path.Combine(exeFolder, 
                         base.getReferenceValue("DefaultSettingsSuccessImage")));
                 } else {
                     base.getItemById<Label>(652).Text = base.getReferenceValue("DefaultSettingsFailedText");
-                    string DefaultFailedImagePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                    base.getItemById<PictureBox>(656).Image = Image.FromFile(Path.Combine(DefaultFailedImagePath, 
+                    string exeFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                    base.getItemById<PictureBox>(656).Image = Image.FromFile(Path.Combine(exeFolder, 
                         base.getReferenceValue("DefaultSettingsFailedImage")));
                 }
             } else {
                 base.getItemById<Label>(652).Text = base.getReferenceValue("DefaultSettingsNoNText");
-                string DefaultNoNImagePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                string exeFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 base.getItemById<PictureBox>(656).Image = 
-                    Image.FromFile(Path.Combine(DefaultNoNImagePath,
+                    Image.FromFile(Path.Combine(exeFolder,
                     base.getReferenceValue("DefaultSettingsNoNImage")));
             }
         }
@@ -201,13 +201,13 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                 // Only the success text gets the state appended, e.g. the success text followed by
                 // the "high" text for value 3.
                 base.getItemById<Label>(842).Text = base.getReferenceValue("ExpertStateSuccessText") + expertStateTxt;
-                string expertsetSuccessImagePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                base.getItemById<PictureBox>(846).Image = Image.FromFile(Path.Combine(expertsetSuccessImagePath, 
+                string exeFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                base.getItemById<PictureBox>(846).Image = Image.FromFile(Path.Combine(exeFolder, 
                     base.getReferenceValue("ExpertStateSuccessImage")));
             } else {
                 base.getItemById<Label>(842).Text = base.getReferenceValue("ExpertStateFailedText");
-                string expertsetFailedImagePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                base.getItemById<PictureBox>(846).Image = Image.FromFile(Path.Combine(expertsetFailedImagePath, 
+                string exeFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                base.getItemById<PictureBox>(846).Image = Image.FromFile(Path.Combine(exeFolder, 
                     base.getReferenceValue("ExpertStateFailedImage")));
             }
         }
