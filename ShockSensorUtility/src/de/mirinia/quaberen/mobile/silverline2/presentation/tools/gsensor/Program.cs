@@ -13,7 +13,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.tools.gsensor {
         /// Kept in a static field so the mutex stays alive, and its name stays taken, for the whole
         /// run.
         /// </summary>
-        private static Mutex m;
+        private static Mutex mutex;
 
         [DllImport("user32", SetLastError = true)]
         private static extern int SetForegroundWindow(IntPtr hwnd);
@@ -28,27 +28,27 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.tools.gsensor {
         /// </summary>
         [STAThread]
         static void Main(string[] argv) {
-            bool mutexExisting;
+            bool mutexCreated;
 
             #region " search for existing tool config file "
             // a part of config function
-            String configFile = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\";
+            String configFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\";
             string strDefaultConfigFileName = "ConfigDefault";
             string strSearchFile = strDefaultConfigFileName + "_" + @"de.xml";
             // The tool name from the default German config names both the mutex and the window
             // searched for below.
-            var toolName = Config.getToolnameFromFile(configFile + strSearchFile);
+            var toolName = Config.getToolnameFromFile(configFolder + strSearchFile);
             #endregion
 
-            // mutexExisting is set true when this call created the mutex, so false means another
+            // mutexCreated is set true when this call created the mutex, so false means another
             // copy already holds it.
-            m = new Mutex(true, toolName, out mutexExisting);
+            mutex = new Mutex(true, toolName, out mutexCreated);
 
-            if (mutexExisting == false) {
+            if (mutexCreated == false) {
                 // The running copy is found by a window title equal to the tool name. If none is
                 // found, this copy just exits.
-                int rv = FindWindow(null, toolName);
-                IntPtr window = new System.IntPtr(rv);
+                int windowHandle = FindWindow(null, toolName);
+                IntPtr window = new System.IntPtr(windowHandle);
                 if (window != IntPtr.Zero) {
                     // 1 shows the window at its normal size and position before it is brought to
                     // the front.
@@ -61,7 +61,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.tools.gsensor {
                 Application.SetCompatibleTextRenderingDefault(false);
 
                 ////initialization of all Objetcs
-                GUIViewLayer viewLayer = new GUIViewLayer(configFile + strDefaultConfigFileName, true);
+                GUIViewLayer viewLayer = new GUIViewLayer(configFolder + strDefaultConfigFileName, true);
                 ProcessLayer processLayer = new ProcessLayer(toolName);
 
                 ControllerGSensor controllerEntry = new ControllerGSensor(viewLayer, processLayer);
