@@ -347,7 +347,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
       /// </summary>
       private void CloseMenuClicked(object sender, EventArgs e)
       {
-         ((Form)ViewLayer).Close();
+         ViewLayer.Close();
       }
 
       /// <summary>
@@ -356,8 +356,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
       private void StartConfigMenuClicked(object sender, EventArgs e)
       {
          ViewLayer.SuspendLayout();
-         ((Form)ViewLayer).WindowState = FormWindowState.Normal;
-         ((Form)ViewLayer).ShowInTaskbar = true;
+         ViewLayer.WindowState = FormWindowState.Normal;
+         ViewLayer.ShowInTaskbar = true;
          ViewLayer.Focus();
          ViewLayer.ResumeLayout();
       }
@@ -466,7 +466,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
 
          if (SystemInfoForm != null)
          {
-            ((Form)ViewLayer).WindowState = FormWindowState.Normal;
+            ViewLayer.WindowState = FormWindowState.Normal;
 
             SystemInfoForm.StartPosition = FormStartPosition.CenterParent;
 
