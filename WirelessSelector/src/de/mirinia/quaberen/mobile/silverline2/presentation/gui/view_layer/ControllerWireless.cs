@@ -78,9 +78,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
          ((WirelessSet)ProcessLayer.ConcreteSet).SetEvent += new WirelessSet.SetEventHandler(ProcessLayerEventHandler);
 
          //Open event channel with process layer to accomplish events about wlan device state changes
-         bool initial = ((WirelessSet)ProcessLayer.ConcreteSet).setEventChannelState(true);
+         bool eventChannelOpened = ((WirelessSet)ProcessLayer.ConcreteSet).setEventChannelState(true);
          // A failed channel is only logged; the tool keeps running without live device events.
-         if (!initial)
+         if (!eventChannelOpened)
          {
             LogManager.Error(this, "Event channel could not be opened!");
          }
@@ -273,21 +273,21 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
          foreach (DataGridViewRow row in view.Rows)
          {
             DataGridViewTextBoxCell textBoxInRowDevice = row.Cells["device"] as System.Windows.Forms.DataGridViewTextBoxCell;
-            DataGridViewComboBoxCell comoBoxInRowGuiId = row.Cells["action"] as System.Windows.Forms.DataGridViewComboBoxCell;
+            DataGridViewComboBoxCell comboBoxInRowAction = row.Cells["action"] as System.Windows.Forms.DataGridViewComboBoxCell;
             DataGridViewTextBoxCell textBoxInRowDescription = row.Cells["description"] as System.Windows.Forms.DataGridViewTextBoxCell;
-            DataGridViewTextBoxCell textBoxInRowStaus = row.Cells["state"] as System.Windows.Forms.DataGridViewTextBoxCell;
+            DataGridViewTextBoxCell textBoxInRowState = row.Cells["state"] as System.Windows.Forms.DataGridViewTextBoxCell;
 
             if (textBoxInRowDevice != null)
             {
                textBoxInRowDevice.Style.ForeColor = Color.Gray;
             }
 
-            if (comoBoxInRowGuiId != null)
+            if (comboBoxInRowAction != null)
             {
-               comoBoxInRowGuiId.Style.ForeColor = Color.Gray;
+               comboBoxInRowAction.Style.ForeColor = Color.Gray;
                // DisplayStyle Nothing hides the drop-down button so the action cell looks like
                // plain text.
-               comoBoxInRowGuiId.DisplayStyle = DataGridViewComboBoxDisplayStyle.Nothing;
+               comboBoxInRowAction.DisplayStyle = DataGridViewComboBoxDisplayStyle.Nothing;
             }
 
             if (textBoxInRowDescription != null)
@@ -295,9 +295,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                textBoxInRowDescription.Style.ForeColor = Color.Gray;
             }
 
-            if (textBoxInRowStaus != null)
+            if (textBoxInRowState != null)
             {
-               textBoxInRowStaus.Style.ForeColor = Color.Gray;
+               textBoxInRowState.Style.ForeColor = Color.Gray;
             }
 
             //Make rows within the dataGridView readonly
@@ -443,17 +443,17 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
          string deviceState = processLayerEventArg.valueOfEvent;
 
          //Set balloon tip text and show it
-         Item ViewLayerItem = ViewLayer.getItemById((int)EGUI_COMPONENT.TOOL_TRAY_ICON);
+         Item trayIconItem = ViewLayer.getItemById((int)EGUI_COMPONENT.TOOL_TRAY_ICON);
          // The item is checked to be a NotifyIcon before it is cast, so a different component
          // under this id just drops the event.
-         if ((ViewLayerItem != null) && (ViewLayerItem.component.GetType() == typeof(NotifyIcon)))
+         if ((trayIconItem != null) && (trayIconItem.component.GetType() == typeof(NotifyIcon)))
          {
             NotifyIcon notifyIcon = getItemById<NotifyIcon>((int)EGUI_COMPONENT.TOOL_TRAY_ICON);
             // Example: device "wlan", event "state", value "on" gives the text "wlan - state -
             // on".
             notifyIcon.BalloonTipText = device + " - " + eventType + " - " + deviceState;
             ((NotifyIcon)(getItemById((int)EGUI_COMPONENT.TOOL_TRAY_ICON).component)).BalloonTipTitle = "Wireless Event";
-            ((NotifyIcon)ViewLayerItem.component).ShowBalloonTip(10);
+            ((NotifyIcon)trayIconItem.component).ShowBalloonTip(10);
          }
       }
 
@@ -486,11 +486,11 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
       /// <summary>
       /// Builds the columns of the device DataGridView with the given id.
       /// </summary>
-      private DataGridView BuildDataGridViewDevices(EGUI_COMPONENT p_iControlI)
+      private DataGridView BuildDataGridViewDevices(EGUI_COMPONENT p_eControlId)
       {
          // Shared by the result and summary grids; returns null if no grid has this id, and the
          // caller must check that.
-         DataGridView dataGridView = getItemById<DataGridView>((int)p_iControlI);
+         DataGridView dataGridView = getItemById<DataGridView>((int)p_eControlId);
 
          if (dataGridView != null)
          {
@@ -749,7 +749,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
       /// </summary>
       private bool SetDeviceSettingsToHardWare()
       {
-         bool isdeviceSend = false;
+         bool isGridRead = false;
 
          // The check box values are written to the process layer before the rows, independent of
          // whether the grid is found.
@@ -780,10 +780,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                }
             }
 
-            isdeviceSend = true;
+            isGridRead = true;
          }
 
-         return (isdeviceSend);
+         return (isGridRead);
       }
 
       /// <summary>
