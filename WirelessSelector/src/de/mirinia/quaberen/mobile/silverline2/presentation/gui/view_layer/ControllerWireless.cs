@@ -212,7 +212,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
       public void WL_ExpertShowNextView(int value)
       {
          //First we read the settings from gui and put them to local data storage list 
-         if (SetDeviceSettingsToHardWare())
+         if (GetDeviceSettingsFromGridView())
          {
             //Then we set drivers and check for errors
             //Set the new device settings to hardware and to flash
@@ -747,7 +747,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
       /// <summary>
       /// Reads the settings from the gui into the local device list.
       /// </summary>
-      private bool SetDeviceSettingsToHardWare()
+      private bool GetDeviceSettingsFromGridView()
       {
          bool isGridRead = false;
 
