@@ -20,7 +20,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
       /// <summary>
       /// Enum defines the kinds of wireless devices.
       /// </summary>
-      private enum m_eDevices
+      private enum eDevices
       {
          bluetooth = 0,
          wlan,
