@@ -641,8 +641,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                row["device"] = deviceSet.Id;
             }
 
-            string strDeviceDeviceState = getReferenceValue(deviceSet.Status);
-            row["state"] = strDeviceDeviceState;
+            row["state"] = getReferenceValue(deviceSet.Status);
 
             row["action"] = deviceSet.StatusGUI;
 
@@ -813,8 +812,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                         string strDeviceState = GetDeviceStateDescription(deviceSet.StatusGUI);
                         row.Cells["action"].Value = strDeviceState;
 
-                        string strDeviceDeviceState = deviceSet.Status;
-                        row.Cells["state"].Value = getReferenceValue(strDeviceDeviceState);
+                        row.Cells["state"].Value = getReferenceValue(deviceSet.Status);
                      }
                   }
                }
