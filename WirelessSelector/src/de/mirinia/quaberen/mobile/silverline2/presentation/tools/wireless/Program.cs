@@ -12,7 +12,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.tools.wireless
 {
    static class Program
    {
-      static Mutex m;
+      static Mutex m_rMutex;
 
       [DllImport("user32.dll", SetLastError = true)]
       private static extern int SetForegroundWindow(IntPtr hwnd);
@@ -24,31 +24,31 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.tools.wireless
       [STAThread]
       static void Main(string[] argv)
       {
-         bool m_bNew;
-         string m_strConfigName = @"ConfigDefault";
-         GUIViewLayer m_rViewLayer;
-         string m_strToolName;
+         bool bNew;
+         string strConfigName = @"ConfigDefault";
+         GUIViewLayer rViewLayer;
+         string strToolName;
 
          // The trailing backslash is needed because the config file name is appended by plain
          // string concatenation, not Path.Combine.
          string strExeFilePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location) + @"\";
 
          //Look if tool name is available in configuration file
-         m_strToolName = Config.getToolnameFromFile(strExeFilePath + m_strConfigName + @"_de.xml");
+         strToolName = Config.getToolnameFromFile(strExeFilePath + strConfigName + @"_de.xml");
 
          //Look if the app is already running, then show it in foreground
-         m = new Mutex(true, m_strToolName, out m_bNew);
+         m_rMutex = new Mutex(true, strToolName, out bNew);
          // The tool name from the config file is both the mutex name and the window title, so a
          // second start can find the first one's window and bring it forward.
-         if (!m_bNew)
+         if (!bNew)
          {
             // FindWindow returns the handle as an int here; zero means no window with that title
             // exists, and then the second copy just exits.
-            int id = Program.FindWindow(null,m_strToolName);
-            IntPtr pHandle = new IntPtr(id);
+            int iWindowHandle = Program.FindWindow(null,strToolName);
+            IntPtr pHandle = new IntPtr(iWindowHandle);
             if (pHandle != IntPtr.Zero)
             {
-               Program.ShowWindow((IntPtr)id, 1);
+               Program.ShowWindow((IntPtr)iWindowHandle, 1);
                SetForegroundWindow((IntPtr)pHandle);
             }
             return;
@@ -60,15 +60,15 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.tools.wireless
          Application.SetCompatibleTextRenderingDefault(false);
 
          //Init view layer and process layer and controller layer
-         m_rViewLayer = new GUIViewLayer(strExeFilePath + m_strConfigName, true);
-         ProcessLayer m_rProcessLayer = new ProcessLayer(m_strToolName);
-         ControllerWireless r_controller = new ControllerWireless(m_rViewLayer, m_rProcessLayer);
+         rViewLayer = new GUIViewLayer(strExeFilePath + strConfigName, true);
+         ProcessLayer rProcessLayer = new ProcessLayer(strToolName);
+         ControllerWireless rController = new ControllerWireless(rViewLayer, rProcessLayer);
          // The controller is set only after both layers exist because its base constructor
          // receives both of them.
-         m_rViewLayer.Controller = r_controller;
+         rViewLayer.Controller = rController;
 
          //Start application
-         Application.Run(m_rViewLayer);
+         Application.Run(rViewLayer);
       }
    }
 }
