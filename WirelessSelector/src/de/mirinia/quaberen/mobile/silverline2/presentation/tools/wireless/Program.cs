@@ -48,8 +48,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.tools.wireless
             IntPtr pHandle = new IntPtr(iWindowHandle);
             if (pHandle != IntPtr.Zero)
             {
-               Program.ShowWindow((IntPtr)iWindowHandle, 1);
-               SetForegroundWindow((IntPtr)pHandle);
+               Program.ShowWindow(pHandle, 1);
+               SetForegroundWindow(pHandle);
             }
             return;
          }
