@@ -83,7 +83,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
             }
 
             //Tray Icon & menu
-            NotifyIcon oNotifyIcon1 = base.getItemById<NotifyIcon>(11);
+            NotifyIcon oNotifyIcon = base.getItemById<NotifyIcon>(11);
             ContextMenuStrip oContextMenu = new ContextMenuStrip();
             ToolStripMenuItem oMenuItemClose = new ToolStripMenuItem();
             oMenuItemClose.Text = base.getReferenceValue("TrayMenuItem_ItemClose");
@@ -105,8 +105,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
             oContextMenu.Items.Add(oMenuItemSeperatorAfterInfo);
             oContextMenu.Items.Add(oMenuItemClose);
 
-            if (oNotifyIcon1 != null) {
-                oNotifyIcon1.ContextMenuStrip = oContextMenu;
+            if (oNotifyIcon != null) {
+                oNotifyIcon.ContextMenuStrip = oContextMenu;
             }
         }
 
@@ -141,9 +141,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
         /// process ends.
         /// </summary>
         private void ViewLayerClosing(object sender, FormClosingEventArgs e) {
-            NotifyIcon oNotifyIcon1 = base.getItemById<NotifyIcon>(11);
-            if (oNotifyIcon1 != null) {
-                oNotifyIcon1.Visible = false;
+            NotifyIcon oNotifyIcon = base.getItemById<NotifyIcon>(11);
+            if (oNotifyIcon != null) {
+                oNotifyIcon.Visible = false;
             }
         }
 
