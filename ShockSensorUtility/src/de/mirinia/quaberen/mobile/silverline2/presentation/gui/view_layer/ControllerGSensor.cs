@@ -251,7 +251,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                 NotifyIcon trayIcon = base.getItemById<NotifyIcon>(11);
                 // The tip reads "device - event - value", e.g. "Sensor", "Shock" and "1" give
                 // "Sensor - Shock - 1".
-                trayIcon.BalloonTipText = (nameOfDevice + (" - " + (nameOfEvent + (" - " + valueOfEvent))));
+                trayIcon.BalloonTipText = nameOfDevice + " - " + nameOfEvent + " - " + valueOfEvent;
                 ((NotifyIcon)(base.getItemById(11).component)).BalloonTipTitle = "ShockSensor Event detected";
                 ((NotifyIcon)(item.component)).ShowBalloonTip(10);
             }
