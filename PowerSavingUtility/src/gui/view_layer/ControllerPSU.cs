@@ -65,8 +65,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 LogManager.Error(this, "Event channel could not be opened!");
             }
             
-            ((Form)(ViewLayer)).FormClosing += new FormClosingEventHandler(ViewLayerClosing);
-            ((Control)ViewLayer).Resize += new EventHandler(ViewLayer_Resize);
+            ViewLayer.FormClosing += new FormClosingEventHandler(ViewLayerClosing);
+            ViewLayer.Resize += new EventHandler(ViewLayer_Resize);
             
             //------------------------------------------------------------------------------
             NotifyIcon notifyIcon = getItemById<NotifyIcon>((int)EnumIDStore.TrayIconMenu);
@@ -332,7 +332,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                     helpTextTag = "ToolTipConfirm";
                     break;
             }
-            toolTip.ToolTipTitle = getReferenceValue(helpTitleTag); ;
+            toolTip.ToolTipTitle = getReferenceValue(helpTitleTag);
             // The tooltip stays visible for 8000 ms, i.e. 8 seconds.
             toolTip.AutoPopDelay = 8000;
 
@@ -348,7 +348,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         //=================================================================================
         private void CloseMenuClicked(object sender, EventArgs e)
         {
-            ((Form)ViewLayer).Close();
+            ViewLayer.Close();
         }
 
         //=================================================================================
@@ -357,9 +357,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
         /// </summary>
         private void StartConfigMenuClicked(object sender, EventArgs e)
         {
-            ((Form)ViewLayer).WindowState = FormWindowState.Normal;
-            ((Form)ViewLayer).ShowInTaskbar = true;
-            ((Control)ViewLayer).Focus();
+            ViewLayer.WindowState = FormWindowState.Normal;
+            ViewLayer.ShowInTaskbar = true;
+            ViewLayer.Focus();
         }
 
         //=================================================================================
@@ -401,14 +401,14 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                             if (actionCell != null)
                             {
                                 // read the status id from grid
-                                int iStatusGuiIdId = 0;
+                                int iStatusGuiId = 0;
                                 // A status value that cannot be converted leaves the id at 0 and
                                 // does not throw. The row is then not greyed.
                                 if (viewRow.Cells["statusGuiId"] != null)
                                 {
                                     try
                                     {
-                                        iStatusGuiIdId = Convert.ToInt32(viewRow.Cells["statusGuiId"].Value);
+                                        iStatusGuiId = Convert.ToInt32(viewRow.Cells["statusGuiId"].Value);
                                     }
                                     catch
                                     {
@@ -427,9 +427,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                                     // on / off / no action posibility
                                     // in this case it is a disabled within bios cell 
                                     // or a forbidden state because the other resource is on!
-                                    if ((iStatusGuiIdId == (int)eDeviceState.eDisabledInBios)||
-                                        (iStatusGuiIdId == (int)eDeviceState.eDisabledInSwitch)||
-                                        (iStatusGuiIdId == (int)eDeviceState.eNotPresent))
+                                    if ((iStatusGuiId == (int)eDeviceState.eDisabledInBios)||
+                                        (iStatusGuiId == (int)eDeviceState.eDisabledInSwitch)||
+                                        (iStatusGuiId == (int)eDeviceState.eNotPresent))
                                     {
                                         // Devices disabled in the BIOS, disabled by switch, or not
                                         // present are locked. Their action cannot be changed, and
@@ -520,7 +520,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
 
             if (aboutBox != null)
             {
-                ((Form)ViewLayer).WindowState = FormWindowState.Normal;
+                ViewLayer.WindowState = FormWindowState.Normal;
                 aboutBox.StartPosition = FormStartPosition.CenterParent;
 
                 // ShowDialog would throw on a form that is already visible. An existing box is
@@ -532,7 +532,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 }
                 else
                 {
-                    aboutBox.ShowDialog((IWin32Window)ViewLayer);
+                    aboutBox.ShowDialog(ViewLayer);
                 }
             }
         }
@@ -682,14 +682,12 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                     // Status is a zero-based brightness level while GetMonitorState counts from 1.
                     // For example, Status "0" shows level 1 and Status "7" shows level 8.
                     // int.Parse throws on non-numeric text.
-                    String s = GetMonitorState(int.Parse(device.Status) + 1);
-                    dtRow["state"] = s;
+                    dtRow["state"] = GetMonitorState(int.Parse(device.Status) + 1);
                 }
                 else
                 {
                     // For other devices, Status is itself a reference key, and its text is shown.
-                    String s = getReferenceValue(device.Status);
-                    dtRow["state"] = s;
+                    dtRow["state"] = getReferenceValue(device.Status);
                 }
 
                 dtRow["action"] = device.StatusGUI;
@@ -832,7 +830,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                 IPowerSavingUtilitySet psuSet = ((IPowerSavingUtilitySet)base.ProcessLayer.ConcreteSet);
                 // A fresh list from the process layer is used here for display only. The field
                 // m_rDeviceList keeps its own objects.
-                DeviceSet[] m_rDeviceList = psuSet.GetDeviceList();
+                DeviceSet[] rDeviceList = psuSet.GetDeviceList();
 
                 foreach (DataGridViewRow viewRow in viewDevices.Rows)
                 {
@@ -843,7 +841,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                             if (viewRow.Cells["deviceId"].Value != null)
                             {
                                 string sDeviceId = viewRow.Cells["deviceId"].Value.ToString();
-                                DeviceSet setDevice = GetDeviceSet(sDeviceId, m_rDeviceList);
+                                DeviceSet setDevice = GetDeviceSet(sDeviceId, rDeviceList);
                                 if (setDevice != null)
                                 {
                                     if (setDevice.IsMonitor == true)
@@ -861,8 +859,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer
                                         String sDeviceState = GetDeviceState(setDevice.StatusGUI);
                                         viewRow.Cells["action"].Value = sDeviceState;
 
-                                        String value = setDevice.Status;
-                                        viewRow.Cells["state"].Value = getReferenceValue(value);
+                                        viewRow.Cells["state"].Value = getReferenceValue(setDevice.Status);
                                     }
                                 }
                             }

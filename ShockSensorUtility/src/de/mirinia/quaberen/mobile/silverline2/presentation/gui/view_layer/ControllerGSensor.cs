@@ -56,16 +56,15 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
             // The handler is attached before the event channel opens, so no event is lost in
             // between. A failure is only logged; the tool keeps running but shows no event
             // notices.
-            bool res = false;
-            res = ((GSensorSet)(this.ProcessLayer.ConcreteSet)).setEventChannelState(true);
-            if (!res) {
+            bool eventChannelOpened = ((GSensorSet)(this.ProcessLayer.ConcreteSet)).setEventChannelState(true);
+            if (!eventChannelOpened) {
                 LogManager.Error(this, "Event channel could not be opened!");
             }
 
             //\endcond DOXY_SUPPRESS
 
-            ((Form)this.ViewLayer).FormClosing += new FormClosingEventHandler(ViewLayerClosing);
-            ((Control)this.ViewLayer).Resize += new System.EventHandler(ViewLayer_Resize);
+            this.ViewLayer.FormClosing += new FormClosingEventHandler(ViewLayerClosing);
+            this.ViewLayer.Resize += new System.EventHandler(ViewLayer_Resize);
 
             // The state texts are read once here. GSensor_SetGSensorSettingValue appends them, so
             // it relies on Init having run first.
@@ -84,7 +83,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
             }
 
             //Tray Icon & menu
-            NotifyIcon oNotifyIcon1 = base.getItemById<NotifyIcon>(11);
+            NotifyIcon oNotifyIcon = base.getItemById<NotifyIcon>(11);
             ContextMenuStrip oContextMenu = new ContextMenuStrip();
             ToolStripMenuItem oMenuItemClose = new ToolStripMenuItem();
             oMenuItemClose.Text = base.getReferenceValue("TrayMenuItem_ItemClose");
@@ -106,8 +105,8 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
             oContextMenu.Items.Add(oMenuItemSeperatorAfterInfo);
             oContextMenu.Items.Add(oMenuItemClose);
 
-            if (oNotifyIcon1 != null) {
-                oNotifyIcon1.ContextMenuStrip = oContextMenu;
+            if (oNotifyIcon != null) {
+                oNotifyIcon.ContextMenuStrip = oContextMenu;
             }
         }
 
@@ -117,7 +116,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void CloseMenuClicked(object sender, System.EventArgs e) {
-            ((Form)this.ViewLayer).Close();
+            this.ViewLayer.Close();
         }
 
         /// <summary>
@@ -126,10 +125,10 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
         /// <param name="sender"></param>
         /// <param name="e"></param>
         private void StartConfigMenuClicked(object sender, System.EventArgs e) {
-            ((Form)this.ViewLayer).WindowState = FormWindowState.Normal;
-            ((Form)this.ViewLayer).ShowInTaskbar = true;
+            this.ViewLayer.WindowState = FormWindowState.Normal;
+            this.ViewLayer.ShowInTaskbar = true;
 
-            ((Control)this.ViewLayer).Focus();
+            this.ViewLayer.Focus();
         }
 
         private void InfoMenuClicked(object sender, System.EventArgs e) {
@@ -142,9 +141,9 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
         /// process ends.
         /// </summary>
         private void ViewLayerClosing(object sender, FormClosingEventArgs e) {
-            NotifyIcon oNotifyIcon1 = base.getItemById<NotifyIcon>(11);
-            if (oNotifyIcon1 != null) {
-                oNotifyIcon1.Visible = false;
+            NotifyIcon oNotifyIcon = base.getItemById<NotifyIcon>(11);
+            if (oNotifyIcon != null) {
+                oNotifyIcon.Visible = false;
             }
         }
 
@@ -158,20 +157,20 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                     base.getItemById<Label>(652).Text = base.getReferenceValue("DefaultSettingsSuccessText");
                     // Result images are loaded from the executable's folder, with the file name
                     // taken from the configuration. A missing file makes Image.FromFile throw.
-                    string DefaultSuccessImagePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                    base.getItemById<PictureBox>(656).Image = Image.FromFile(Path.Combine(DefaultSuccessImagePath, 
+                    string exeFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                    base.getItemById<PictureBox>(656).Image = Image.FromFile(Path.Combine(exeFolder, 
                         base.getReferenceValue("DefaultSettingsSuccessImage")));
                 } else {
                     base.getItemById<Label>(652).Text = base.getReferenceValue("DefaultSettingsFailedText");
-                    string DefaultFailedImagePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                    base.getItemById<PictureBox>(656).Image = Image.FromFile(Path.Combine(DefaultFailedImagePath, 
+                    string exeFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                    base.getItemById<PictureBox>(656).Image = Image.FromFile(Path.Combine(exeFolder, 
                         base.getReferenceValue("DefaultSettingsFailedImage")));
                 }
             } else {
                 base.getItemById<Label>(652).Text = base.getReferenceValue("DefaultSettingsNoNText");
-                string DefaultNoNImagePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                string exeFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 base.getItemById<PictureBox>(656).Image = 
-                    Image.FromFile(Path.Combine(DefaultNoNImagePath,
+                    Image.FromFile(Path.Combine(exeFolder,
                     base.getReferenceValue("DefaultSettingsNoNImage")));
             }
         }
@@ -202,13 +201,13 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                 // Only the success text gets the state appended, e.g. the success text followed by
                 // the "high" text for value 3.
                 base.getItemById<Label>(842).Text = base.getReferenceValue("ExpertStateSuccessText") + expertStateTxt;
-                string expertsetSuccessImagePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                base.getItemById<PictureBox>(846).Image = Image.FromFile(Path.Combine(expertsetSuccessImagePath, 
+                string exeFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                base.getItemById<PictureBox>(846).Image = Image.FromFile(Path.Combine(exeFolder, 
                     base.getReferenceValue("ExpertStateSuccessImage")));
             } else {
                 base.getItemById<Label>(842).Text = base.getReferenceValue("ExpertStateFailedText");
-                string expertsetFailedImagePath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-                base.getItemById<PictureBox>(846).Image = Image.FromFile(Path.Combine(expertsetFailedImagePath, 
+                string exeFolder = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                base.getItemById<PictureBox>(846).Image = Image.FromFile(Path.Combine(exeFolder, 
                     base.getReferenceValue("ExpertStateFailedImage")));
             }
         }
@@ -217,7 +216,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
             Form oFormInfoBox = base.getItemById<Form>(5);
             if (oFormInfoBox != null) {
 
-                ((Form)ViewLayer).WindowState = FormWindowState.Normal;
+                ViewLayer.WindowState = FormWindowState.Normal;
 
                 oFormInfoBox.StartPosition = FormStartPosition.CenterParent;
 
@@ -227,7 +226,7 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
                     oFormInfoBox.WindowState = FormWindowState.Normal;
                     oFormInfoBox.Focus();
                 } else {
-                    oFormInfoBox.ShowDialog((IWin32Window)ViewLayer);
+                    oFormInfoBox.ShowDialog(ViewLayer);
                 }
             }
         }
@@ -246,13 +245,13 @@ namespace de.mirinia.quaberen.mobile.silverline2.presentation.gui.view_layer {
 
             // Item 11 is the tray icon. Its component type is checked before the casts below, so a
             // differently configured item is skipped rather than throwing.
-            Item item = (Item)this.ViewLayer.getItemById(11);
+            Item item = this.ViewLayer.getItemById(11);
 
             if (((item != null) && (item.component.GetType() == typeof(NotifyIcon)))) {
                 NotifyIcon trayIcon = base.getItemById<NotifyIcon>(11);
                 // The tip reads "device - event - value", e.g. "Sensor", "Shock" and "1" give
                 // "Sensor - Shock - 1".
-                trayIcon.BalloonTipText = (nameOfDevice + (" - " + (nameOfEvent + (" - " + valueOfEvent))));
+                trayIcon.BalloonTipText = nameOfDevice + " - " + nameOfEvent + " - " + valueOfEvent;
                 ((NotifyIcon)(base.getItemById(11).component)).BalloonTipTitle = "ShockSensor Event detected";
                 ((NotifyIcon)(item.component)).ShowBalloonTip(10);
             }
